@@ -17,7 +17,9 @@ public class ChatMiniBar : MonoBehaviour
 		PopupInvalidChannel,
 		DisableOpenChat,
 		SetJoin,
-		SetText
+		SetText,
+		Enable,
+		Disable
 	}
 
 	#region variables
@@ -62,6 +64,7 @@ public class ChatMiniBar : MonoBehaviour
 		_chatBtn = GameObject.Find("DlgChatControl/BtnChat").GetComponent<UIButton>();
 		
 		_miniChatIcon = GameObject.Find("DlgChatControl/MiniChatBar/IconProfile").GetComponent<UISprite>();
+		_wdgChatIcon = GameObject.Find("DlgChatControl/MiniChatBar/IconProfile").GetComponent<UIWidget>();
 		
 		SetDelegate();
 		ShowChatIcon(false);
@@ -94,6 +97,10 @@ public class ChatMiniBar : MonoBehaviour
 					if(printThisMsg) SetText(ci);
 				}
 				EnableChatBtn();
+			}
+			else if(handleType == MiniChatMassageHandlerType.Enable || handleType == MiniChatMassageHandlerType.Disable)
+			{
+				EnableChat(handleType == MiniChatMassageHandlerType.Enable);
 			}
 			else if(handleType == MiniChatMassageHandlerType.DisableOpenChat)
 			{
@@ -181,7 +188,8 @@ public class ChatMiniBar : MonoBehaviour
 			bForceDisplayNotic = true;
 		}
 
-		// Empty text leaves the previous line on the bar.
+		// Empty text clears the bar.
+		if(bForceDisplayNotic && orgStr.Length == 0 && _miniChatTxt != null) { _miniChatTxt.text = string.Empty; ShowChatIcon(false); }
 		if(bForceDisplayNotic && orgStr.Length > 0 && _wdgMiniChatBar != null && _miniChatTxt != null)
 		{
 			int limitWidth = _wdgMiniChatBar.width;

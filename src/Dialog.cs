@@ -87,7 +87,9 @@ public class Dialog : MonoBehaviour
 
 	void Update()
 	{
-		if(PauseOnShow)
+		// The buttons lock when one is tapped; from then on time is left running, as the dialog
+		// is closing.
+		if(PauseOnShow && !mIsAllButtonDiasbled)
 		{
 			// This runs every frame, so anything that restarts time while the dialog is open is
 			// overridden.

@@ -31,7 +31,7 @@ public class Dialog_Build_ListItem : MonoBehaviour
         UILabel btnTxt = transform.Find("Btn/Txt").GetComponent<UILabel>();
         btnTxt.text = StringTable.Get("str.btn.build");
 
-        this.SetBtnHandler("BtnClose", "OnBtnClose");
+        this.SetBtnHandler("BtnClose", "OnClose");
         this.SetBtnHandler("Btn", "OnTouch");
     }
 	
@@ -61,47 +61,47 @@ public class Dialog_Build_ListItem : MonoBehaviour
         string flag = string.Empty;
         switch (type)
         {
-            case FoodType.FOODTYPE_KR:
+            case FoodType.KOREAN:
                 typeName = StringTable.Get("str.name.store.kr");
                 imageN = "build_kr";
                 flag = "ui_icn_korea";
                 break;
-            case FoodType.FOODTYPE_US:
+            case FoodType.AMERICAN:
                 typeName = StringTable.Get("str.name.store.us");
                 imageN = "build_usa";
                 flag = "ui_icn_usa";
                 break;
-            case FoodType.FOODTYPE_JP:
+            case FoodType.JAPANESE:
                 typeName = StringTable.Get("str.name.store.jp");
                 imageN = "build_jp";
                 flag = "ui_icn_japan";
                 break;
-            case FoodType.FOODTYPE_IT:
+            case FoodType.ITALIAN:
                 typeName = StringTable.Get("str.name.store.it");
                 imageN = "build_it";
                 flag = "ui_icn_italy";
                 break;
-            case FoodType.FOODTYPE_CAFE:
+            case FoodType.CAFE:
                 typeName = StringTable.Get("str.name.store.cafe");
                 imageN = "build_cafe";
                 flag = "ui_icn_cafe";
                 break;
-            case FoodType.FOODTYPE_CH:
+            case FoodType.CHINESE:
                 typeName = StringTable.Get("str.name.store.ch");
                 imageN = "build_chn";
                 flag = "ui_icn_china";
                 break;
-            case FoodType.FOODTYPE_THAI:
+            case FoodType.THAI:
                 typeName = StringTable.Get("str.name.store.th");
                 imageN = "build_thai";
                 flag = "ui_icn_thai";
                 break;
-            case FoodType.FOODTYPE_FR:
+            case FoodType.FRENCH:
                 typeName = StringTable.Get("str.name.store.fr");
                 imageN = "build_fr";
                 flag = "ui_icn_fr";
                 break;
-            case FoodType.FOODTYPE_MEX:
+            case FoodType.MEXICAN:
                 typeName = StringTable.Get("str.name.store.mx");
                 imageN = "build_mx";
                 flag = "ui_icn_mx";
@@ -115,7 +115,7 @@ public class Dialog_Build_ListItem : MonoBehaviour
 
 
         MsgPrice unitPrice = new Protocol.MsgPrice();
-        unitPrice.type = PriceType.PRICE_TYPE_GOLD;
+        unitPrice.type = PriceType.PRICE_GOLD;
         // Base cost is the first upgrade entry's cost times the research reduction. For example,
         // 1000 × 0.9 gives 900, and the ulong cast drops any fraction.
         unitPrice.price = (ulong)(store.upgrade_list[0].cost.price * Melsanor.UserDataManager.instance.GetBuildCostReduceByResearch());

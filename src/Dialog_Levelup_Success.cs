@@ -11,6 +11,7 @@ public class Dialog_Levelup_Success : MonoBehaviour {
 	private UIButton mBtnOK;
 	private Protocol.MsgUserChef mUserChef;
 	void Awake () {
+		mGameUI = GameObject.Find("UI Root").GetComponent<GameUI>();
 		transform.Find("Title").GetComponent<UILabel>().text = Melsanor.StringTable.Get("str.level.up.succ");
 		
 		mBtnOK = transform.Find("BtnOK").GetComponent<UIButton>();
@@ -27,8 +28,7 @@ public class Dialog_Levelup_Success : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Escape confirms only when this dialog is topmost and no tutorial is showing; mGameUI is
-		// never assigned in this class, so this stays inactive.
+		// Escape confirms only when this dialog is topmost and no tutorial is showing.
 		if(Input.GetKeyDown(KeyCode.Escape) && mGameUI != null && gameObject.GetComponent<UIPanel>().depth == mGameUI.GetMaxDialogDepth() && !mGameUI.isTutorialShowing()){
 			OnConfirm();
 		}
@@ -109,15 +109,15 @@ public class Dialog_Levelup_Success : MonoBehaviour {
 		
 		UISprite typeIcon = transform.Find("TypeIcon").GetComponent<UISprite>();;
 		switch(chef.type){
-		case Protocol.FoodType.FT_KR:		typeIcon.spriteName = "ui_icn_korea";break;
-		case Protocol.FoodType.FT_US:		typeIcon.spriteName = "ui_icn_usa";break;
-		case Protocol.FoodType.FT_JP:		typeIcon.spriteName = "ui_icn_japan";break;
-		case Protocol.FoodType.FT_IT:		typeIcon.spriteName = "ui_icn_italy";break;
-		case Protocol.FoodType.FT_CF:		typeIcon.spriteName = "ui_icn_cafe";break;
-		case Protocol.FoodType.FT_CH:		typeIcon.spriteName = "ui_icn_china";break;
-		case Protocol.FoodType.FT_TH:		typeIcon.spriteName = "ui_icn_thai";break;
-		case Protocol.FoodType.FT_FR:		typeIcon.spriteName = "ui_icn_fr";break;
-		case Protocol.FoodType.FT_MX:		typeIcon.spriteName = "ui_icn_mx";break;
+		case Protocol.FoodType.KOREAN:		typeIcon.spriteName = "ui_icn_korea";break;
+		case Protocol.FoodType.AMERICAN:		typeIcon.spriteName = "ui_icn_usa";break;
+		case Protocol.FoodType.JAPANESE:		typeIcon.spriteName = "ui_icn_japan";break;
+		case Protocol.FoodType.ITALIAN:		typeIcon.spriteName = "ui_icn_italy";break;
+		case Protocol.FoodType.CAFE:		typeIcon.spriteName = "ui_icn_cafe";break;
+		case Protocol.FoodType.CHINESE:		typeIcon.spriteName = "ui_icn_china";break;
+		case Protocol.FoodType.THAI:		typeIcon.spriteName = "ui_icn_thai";break;
+		case Protocol.FoodType.FRENCH:		typeIcon.spriteName = "ui_icn_fr";break;
+		case Protocol.FoodType.MEXICAN:		typeIcon.spriteName = "ui_icn_mx";break;
 		default:break;
 		}
 		

@@ -108,43 +108,43 @@ public class Dialog_Nego : MonoBehaviour
 		MsgUserChef userChefM = UserDataManager.instance.GetUserChefByUid(chef.uid);
 
 		minCost = new MsgPrice();
-		minCost.type = PriceType.GOLD;
+		minCost.type = PriceType.PRICE_GOLD;
 		minCost.price = userChef.cost_min;
 		minCost.price_upper = userChef.cost_min_upper;
 
 		maxCost = new MsgPrice();
-		maxCost.type = PriceType.GOLD;
+		maxCost.type = PriceType.PRICE_GOLD;
 		maxCost.price = userChef.cost_max;
 		maxCost.price_upper = userChef.cost_max_upper;
 
 		UISprite sprType = transform.Find("TypeIcon").GetComponent<UISprite>();
 		switch (chef.type)
 		{
-		case FoodType.KOREA:
+		case FoodType.KOREAN:
 			sprType.spriteName = "ui_icn_korea";
 			break;
-		case FoodType.USA:
+		case FoodType.AMERICAN:
 			sprType.spriteName = "ui_icn_usa";
 			break;
-		case FoodType.JAPAN:
+		case FoodType.JAPANESE:
 			sprType.spriteName = "ui_icn_japan";
 			break;
-		case FoodType.ITALY:
+		case FoodType.ITALIAN:
 			sprType.spriteName = "ui_icn_italy";
 			break;
-		case FoodType.COFFEE:
+		case FoodType.CAFE:
 			sprType.spriteName = "ui_icn_cafe";
 			break;
-		case FoodType.CHINA:
+		case FoodType.CHINESE:
 			sprType.spriteName = "ui_icn_china";
 			break;
 		case FoodType.THAI:
 			sprType.spriteName = "ui_icn_thai";
 			break;
-		case FoodType.FR:
+		case FoodType.FRENCH:
 			sprType.spriteName = "ui_icn_fr";
 			break;
-		case FoodType.MX:
+		case FoodType.MEXICAN:
 			sprType.spriteName = "ui_icn_mx";
 			break;
 		default:
@@ -261,7 +261,7 @@ public class Dialog_Nego : MonoBehaviour
 		if (mOffer == null)
 		{
 			mOffer = new MsgPrice();
-			mOffer.type = PriceType.GOLD;
+			mOffer.type = PriceType.PRICE_GOLD;
 			mOffer.price = 0;
 			mOffer.price_upper = 0;
 		}

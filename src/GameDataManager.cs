@@ -173,6 +173,7 @@ public class GameDataManager : ScriptableObject
                 {
                     Application.Quit();
                 };
+                return;
             }
 
             // The downloaded file and the bundled asset both hold one serialized MsgGameData, read

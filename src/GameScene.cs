@@ -6,7 +6,6 @@ using SSUnityGameLib;
 using Melsanor;
 using UnityEngine;
 using UnityEngine.UI;
-using Debug=SSUnityGameLib.Debug;
 
 public class GameScene : MonoBehaviour, SSUnityGameIServiceAPIHandler
 {
@@ -249,7 +248,7 @@ public class GameScene : MonoBehaviour, SSUnityGameIServiceAPIHandler
 						#if UNITY_ANDROID || UNITY_IPHONE
 						productId = item.product_id_playstore;
 						#else
-						productId = item.product_id_apple;
+						productId = item.product_id_appstore;
 						#endif
 						
 						if(!string.IsNullOrEmpty(productId) && productId == pi.productId)
@@ -301,8 +300,8 @@ public class GameScene : MonoBehaviour, SSUnityGameIServiceAPIHandler
 			{
 				SSUnityGameLib.SSUnityGameIAP.ProductInfo product = new SSUnityGameLib.SSUnityGameIAP.ProductInfo();
 				#if UNITY_IPHONE                                
-				product.productId = item.product_id_apple;
-				#elif UNITY_ANDROID                                
+				product.productId = item.product_id_appstore;
+				#else                                
 				product.productId = item.product_id_playstore; 
 				#endif                                                                  
 				product.title = string.Format(StringTable.Get(item.title), item.amount);
@@ -460,6 +459,10 @@ public class GameScene : MonoBehaviour, SSUnityGameIServiceAPIHandler
 				{
 					tip.OnTap();
 				}
+				
+				// The tutorial's balloon step ends when the balloon is tapped.
+				if(hitObj == mBalloon && mGameUI.GetTutorialStep() == TUTORIAL_STEP.TAP_BALLON)
+					mGameUI.StartTutorialStep(TUTORIAL_STEP.LAST_COMMENT);
 			}
 			
 			if(targetFound.Count > 0)

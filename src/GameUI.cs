@@ -996,7 +996,7 @@ public class GameUI : MonoBehaviour
 						HideAllBadges ();
 						
 						mMenuPanel_Shop.gameObject.SetActive (true);
-						mMenuPanel_Shop.GetComponent<MenuPanel_Shop> ().LoadItems ();
+						mMenuPanel_Shop.GetComponent<MenuPanel_Shop> ().LoadItems (true);
 						
 						mGameScene.CancelChefLocateMode ();
 				}
@@ -1122,7 +1122,7 @@ public class GameUI : MonoBehaviour
 						transform.Find ("BottomMenu/BtnSwap/Img").transform.localScale = new Vector3 (1f, -1f, 1f);
 						
 						if (mIsTutorialShowing && mTutorial.GetStep () == TUTORIAL_STEP.EXPLAIN_SKILL_MENU) {
-								Vector3 pos = transform.Find ("BottomMenu/RootMenuBtn/MenuBtnSkill").transform.position;
+								Vector3 pos = transform.Find ("BottomMenu/RootMenuBtn/BtnMenuSkill").transform.position;
 								SetTutorialArrowPos (pos);
 						}
 				} else {

@@ -45,6 +45,7 @@ public class LoginManager : Melsanor.MonoBehaviourSingleton<LoginManager>
     {
         base.gameObject.AddComponent<SSUnityGamePatcher>();
         base.gameObject.AddComponent<SSUnityGamePatcherDummyImpl>();
+        UnityEngine.Application.logMessageReceived += HandleLog;
     }
 
     private void OnDestroy()

@@ -164,7 +164,7 @@ public class MenuCell_Food : MonoBehaviour {
             uispIcon.gameObject.SetActive(true);
             mButtonTxt.transform.localPosition = new Vector3( 0, 12, 0 );
 
-            isDia = ( learnCost.type == PriceType.DIA );
+            isDia = ( learnCost.type == PriceType.PRICE_DIA );
 
             var strId = "";
             // A cuisine outside this switch leaves strId empty and the condition text falls back
@@ -244,7 +244,7 @@ public class MenuCell_Food : MonoBehaviour {
                 uispIcon.gameObject.SetActive(true);
                 mButtonTxt.transform.localPosition = new Vector3( 0, 12, 0 );
 
-                isDia = ( nextUpgadeCost.type == PriceType.DIA );
+                isDia = ( nextUpgadeCost.type == PriceType.PRICE_DIA );
             }
 
             mDimmer.gameObject.SetActive(false);

@@ -134,9 +134,7 @@ public class MenuCell_Quest : MonoBehaviour {
             }
         }
 
-        // This sets the component's enabled flag and not isEnabled, so only input handling stops
-        // and the colours above stay as set.
-        mBtn.enabled = isBtnEnabled;
+        mBtn.isEnabled = isBtnEnabled;
     }
 
     void OnTouch()

@@ -50,16 +50,16 @@ public class MenuCell_Research : MonoBehaviour {
         string strId = string.Empty;
         switch (research.bonusType)
         {
-            case Protocol.MsgResearch.BonusType.PRICE:
+            case Protocol.MsgResearch.BonusType.Price:
                 strId = "str.research.reward.price";
                 break;
-            case Protocol.MsgResearch.BonusType.CRITICAL:
+            case Protocol.MsgResearch.BonusType.Critical:
                 strId = "str.research.reward.critical";
                 break;
-            case Protocol.MsgResearch.BonusType.BUILD:
+            case Protocol.MsgResearch.BonusType.BuildCost:
                 strId = "str.research.reward.build";
                 break;
-            case Protocol.MsgResearch.BonusType.EXP:
+            case Protocol.MsgResearch.BonusType.UpgradeCost:
                 strId = "str.research.reward.exp";
                 break;
         }
@@ -70,16 +70,16 @@ public class MenuCell_Research : MonoBehaviour {
         string typeIconName = string.Empty;
         switch (research.bonusType)
         {
-            case Protocol.MsgResearch.BonusType.PRICE:
+            case Protocol.MsgResearch.BonusType.Price:
                 typeIconName = "ui_label_price";
                 break;
-            case Protocol.MsgResearch.BonusType.CRITICAL:
+            case Protocol.MsgResearch.BonusType.Critical:
                 typeIconName = "ui_label_critical";
                 break;
-            case Protocol.MsgResearch.BonusType.BUILD:
+            case Protocol.MsgResearch.BonusType.BuildCost:
                 typeIconName = "ui_label_build";
                 break;
-            case Protocol.MsgResearch.BonusType.EXP:
+            case Protocol.MsgResearch.BonusType.UpgradeCost:
                 typeIconName = "ui_label_upgrade";
                 break;
         }

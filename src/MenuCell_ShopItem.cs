@@ -42,7 +42,7 @@ public class MenuCell_ShopItem : MonoBehaviour
 	{
 		if(mShopItem != null)
 		{
-			if(mShopItem.type == MsgShopItem.ShopItemType.ST_BONUS_VIDEOAD)
+			if(mShopItem.type == MsgShopItem.ShopItemType.ShopItem_VideoAd)
 			{
 				bool isActiveBtn = false;
 				if(UserDataManager.instance.IsWaitingForVideoAdInterval())
@@ -80,7 +80,7 @@ public class MenuCell_ShopItem : MonoBehaviour
 		
 		mIcon.spriteName = shopItem.icon;
 
-		if(shopItem.price.type == PriceType.PT_DOLLAR)
+		if(shopItem.price.type == PriceType.PRICE_DOLLAR)
 		{
 			string product_id_platform = string.Empty;
 #if UNITY_ANDROID

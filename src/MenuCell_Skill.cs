@@ -150,12 +150,12 @@ public class MenuCell_Skill : MonoBehaviour
 			btnIcon.gameObject.SetActive(true);
 			btnTxtLabel.transform.localPosition = new Vector3(0, 12.0f, 0);
 			
-			is_gem = (price.type == PriceType.PT_GEM);
+			is_gem = (price.type == PriceType.PRICE_DIA);
 
 			enablePay = Melsanor.UserDataManager.instance.CanPay(price);
 
 			btnTxtLabel.text = Melsanor.StringTable.Get("str.btn.level.up");
-			btnCostLabel.text = Utils.ConvertToStringWithComma(price.price);
+			btnCostLabel.text = Utils.ConvertToStringWithComma(price.price, 4);
 		}
 
 		// Gold and gem icons have different widths, so the icon and the cost label shift together

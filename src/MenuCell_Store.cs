@@ -128,15 +128,15 @@ public class MenuCell_Store : MonoBehaviour
 		
 		switch(store.type)
 		{
-			case FoodType.FT_KOR: mTypeIcon.spriteName = "ui_icn_korea"; break;
-			case FoodType.FT_USA: mTypeIcon.spriteName = "ui_icn_usa"; break;
-			case FoodType.FT_JAP: mTypeIcon.spriteName = "ui_icn_japan"; break;
-			case FoodType.FT_ITL: mTypeIcon.spriteName = "ui_icn_italy"; break;
-			case FoodType.FT_CHA: mTypeIcon.spriteName = "ui_icn_cafe"; break;
-			case FoodType.FT_CHI: mTypeIcon.spriteName = "ui_icn_china"; break;
-			case FoodType.FT_THA: mTypeIcon.spriteName = "ui_icn_thai"; break;
-			case FoodType.FT_FRA: mTypeIcon.spriteName = "ui_icn_fr"; break;
-			case FoodType.FT_MEX: mTypeIcon.spriteName = "ui_icn_mx"; break;
+			case FoodType.KOREAN: mTypeIcon.spriteName = "ui_icn_korea"; break;
+			case FoodType.AMERICAN: mTypeIcon.spriteName = "ui_icn_usa"; break;
+			case FoodType.JAPANESE: mTypeIcon.spriteName = "ui_icn_japan"; break;
+			case FoodType.ITALIAN: mTypeIcon.spriteName = "ui_icn_italy"; break;
+			case FoodType.CAFE: mTypeIcon.spriteName = "ui_icn_cafe"; break;
+			case FoodType.CHINESE: mTypeIcon.spriteName = "ui_icn_china"; break;
+			case FoodType.THAI: mTypeIcon.spriteName = "ui_icn_thai"; break;
+			case FoodType.FRENCH: mTypeIcon.spriteName = "ui_icn_fr"; break;
+			case FoodType.MEXICAN: mTypeIcon.spriteName = "ui_icn_mx"; break;
 		}
 		
 		
@@ -183,7 +183,7 @@ public class MenuCell_Store : MonoBehaviour
 			MsgPrice cost = Melsanor.UserDataManager.instance.GetStoreLevelUpCost(mUserStore);
 			// Costs that use price_upper are shown in the upper-gold format, and other costs are
 			// shown with commas.
-			mUpgradeCostLabel.text = (cost.price_upper > 0) ? Utils.ConvertToStringWithUpperGold(cost): Utils.ConvertToStringWithComma(cost.price);
+			mUpgradeCostLabel.text = (cost.price_upper > 0) ? Utils.ConvertToStringWithUpperGold(cost): Utils.ConvertToStringWithComma(cost.price, 4);
 			mUpgradeBtn.isEnabled = cur_sales_count >= req_sales_count && Melsanor.UserDataManager.instance.CanPay(cost) && is_enough_food;
 			
 			// The tutorial always enables upgrade, whatever the sales, gold or food.

@@ -84,31 +84,31 @@ public class MenuChef_SelectedChefInfo : MonoBehaviour {
 		UISprite typeUI   = transform.Find("RootInfo/TypeIcon").GetComponent<UISprite>();
 		// A food type with no case here keeps whatever icon was shown before.
 		switch (chef.type) {
-		case FoodType.KR:
+		case FoodType.KOREAN:
 			typeUI.spriteName = "ui_icn_korea_2";
 			break;
-		case FoodType.US:
+		case FoodType.AMERICAN:
 			typeUI.spriteName = "ui_icn_usa_2";
 			break;
-		case FoodType.JP:
+		case FoodType.JAPANESE:
 			typeUI.spriteName = "ui_icn_japan_2";
 			break;
-		case FoodType.IT:
+		case FoodType.ITALIAN:
 			typeUI.spriteName = "ui_icn_italy_2"; 
 			break;
 		case FoodType.CAFE:
 			typeUI.spriteName = "ui_icn_cafe_2";
 			break;
-		case FoodType.CN:
+		case FoodType.CHINESE:
 			typeUI.spriteName = "ui_icn_china_2";
 			break;
-		case FoodType.TH:
+		case FoodType.THAI:
 			typeUI.spriteName = "ui_icn_thai_2";
 			break;
-		case FoodType.FR:
+		case FoodType.FRENCH:
 			typeUI.spriteName = "ui_icn_fr_2";
 			break;
-		case FoodType.MX:
+		case FoodType.MEXICAN:
 			typeUI.spriteName = "ui_icn_mx_2";
 			break;
 		}
@@ -118,12 +118,12 @@ public class MenuChef_SelectedChefInfo : MonoBehaviour {
 		transform.Find("RootInfo/StatGuestLabel").GetComponent<UILabel>().text = string.Format("+{0}%", userChef.stat_guest);
 		
 		MsgPrice minPrice = new MsgPrice();
-		minPrice.type = PriceType.GOLD;
+		minPrice.type = PriceType.PRICE_GOLD;
 		minPrice.price_upper = userChef.cost_min_upper;
 		minPrice.price = userChef.cost_min;
 		
 		MsgPrice maxPrice = new MsgPrice();
-		maxPrice.type = PriceType.GOLD;
+		maxPrice.type = PriceType.PRICE_GOLD;
 		maxPrice.price_upper = userChef.cost_max_upper;
 		maxPrice.price = userChef.cost_max;
 		
@@ -391,7 +391,7 @@ public class MenuChef_SelectedChefInfo : MonoBehaviour {
 		MsgChef chef = GameDataManager.instance.GetChef(mSelectedChef.uid);
 		
 		MsgPrice dia = new MsgPrice();
-		dia.type = PriceType.DIA;
+		dia.type = PriceType.PRICE_DIA;
 		dia.price = (ulong)chef.cost_dia;
 		
 		// Everything below runs only when Pay succeeds; if it fails, nothing is hired and no

@@ -590,7 +590,7 @@ public class MenuPanel_Chef : MonoBehaviour
 		if (!mIsHireMode)
 		{
 			Debug.Log ("Refresh Cell " + index);
-			if (mCellCount != UserDataManager.instance.user.chefs.Count)
+			if (mCellCount != ((UserDataManager.instance.userEnc.ChefCap == GameDataManager.GetSetting("max_chef_slot").v_int) ? (int)UserDataManager.instance.userEnc.ChefCap : (int)(UserDataManager.instance.userEnc.ChefCap + 1)))
 			{
 				LoadItems (mSelectedTabIdx == 0 ? null : GameDataManager.instance.regions [mSelectedTabIdx - 1], mSelectedTabIdx == 0, true);
 			} else {

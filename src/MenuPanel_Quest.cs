@@ -89,10 +89,7 @@ public class MenuPanel_Quest : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Unity calls only OnEnable, so this method as named is not run by the engine.
-    /// </summary>
-    void OnEnabled()
+    void OnEnable()
     {
         if(mTableViewQuest != null)
             mTableViewQuest.RefreshAllCells();
@@ -138,7 +135,7 @@ public class MenuPanel_Quest : MonoBehaviour
                 {
                     // Only nickname rewards react to a tap. Tapping the selected nickname clears
                     // it to 0, and tapping another selects that one.
-                    if(quest.reward_type == MsgQuest.RewardType.RewardType_Nickname)
+                    if(quest.reward_type == MsgQuest.RewardType.NICK_NAME)
                     {
                         if (UserDataManager.instance.user.selected_nickname == quest.reward_uid)
                             UserDataManager.instance.user.selected_nickname = 0;
@@ -171,9 +168,9 @@ public class MenuPanel_Quest : MonoBehaviour
         {
             mTableViewResearch = mRootResearch.transform.Find("ResearchPanel/List").GetComponent<UIInfiniteTableView>();            
         }
-        // Switching to this tab always goes back to the burger category, whatever type was picked
+        // Switching to this tab always goes back to the first category, whatever type was picked
         // before.
-        ReloadResearch(FoodType.FoodType_0_Burger); 
+        ReloadResearch(FoodType.KOREAN); 
     }
 
     /// <summary>

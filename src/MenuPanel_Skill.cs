@@ -13,6 +13,7 @@ public class MenuPanel_Skill : MonoBehaviour
     GameUI mGameUI;
     GameScene mGameScene;
     UIInfiniteTableView mTableView;
+    List<MsgSkill> mSkills;
         
     void Awake()
     {
@@ -54,6 +55,18 @@ public class MenuPanel_Skill : MonoBehaviour
 
 
     // btn
+    void OnBtnActive()
+    {
+        mSkills = GameDataManager.instance.GetActiveSkills();
+        LoadItems(true);
+    }
+
+    void OnBtnPassive()
+    {
+        mSkills = GameDataManager.instance.GetPassiveSkills();
+        LoadItems(true);
+    }
+
     void OnBtnClose()
     {
         SoundManager.instance.PlayFx(FX.Button);
@@ -72,7 +85,7 @@ public class MenuPanel_Skill : MonoBehaviour
 
         var table = mList.GetComponent<UIInfiniteTableView>();
 
-        var items = GameDataManager.instance.skills;
+        var items = mSkills ?? GameDataManager.instance.skills;
         table.Init(items.Count, (item, Index) =>
         {
             var obj = item.Target;

@@ -166,7 +166,7 @@ public class MenuPanel_Store : MonoBehaviour
             cell.SetData(items[Index], mGameScene.GetStoreInfo((int)items[Index].floor, GameDataManager.instance.GetRegion(items[Index].region)), (userStore, btn ) =>
             {
                 SoundManager.instance.PlayFx(FX.Button);
-                if (btn == StoreBtn.Upgrade)
+                if (btn == StoreBtn.Levelup)
                 {
                     var price = UserDataManager.instance.GetStoreLevelUpCost(userStore);                    
                     // The store levels up only if payment succeeds. If Pay fails, nothing changes.

@@ -33,6 +33,6 @@ public class TipGainText : MonoBehaviour {
 
 	public void SetAmount(ulong amount)
 	{
-		GetComponent<Text>().text = "+" + Utils.ConvertToStringWithComma(amount);
+		GetComponent<Text>().text = "+" + Utils.ConvertToStringWithComma(amount, 8, true);
 	}
 }

@@ -79,7 +79,7 @@ public class Utils : ScriptableObject
 	static public MsgPrice GetStoreRefundPrice(MsgUserStore userStore)
 	{
 		MsgPrice retPrice = new MsgPrice();
-		retPrice.type = PriceType.GOLD;
+		retPrice.type = PriceType.PRICE_GOLD;
 		retPrice.price = 0;
 		retPrice.price_upper = 0;
 
@@ -160,7 +160,7 @@ public class Utils : ScriptableObject
 		{
 			MsgResearch research = GameDataManager.instance.GetResearch(userResearch.uid);
 
-			if (research != null && research.bonusType == MsgResearch.BonusType.REVENUE_RATE)
+			if (research != null && research.bonusType == MsgResearch.BonusType.Price)
 			{
 				researchMulti *= 1.0f + research.bonusValue;
 			}
@@ -572,6 +572,7 @@ public class Utils : ScriptableObject
 
 		dialog.GetComponent<Dialog>().SetStrings(title, msg, okTitle, cancelTitle);
 		dialog.GetComponent<Dialog>().BlockTouchOnShow = blockTouch;
+		dialog.GetComponent<Dialog>().PauseOnShow = pauseGame;
 
 		dialog.transform.parent = GameObject.Find("UI Root/RootDialog").transform;
 		dialog.transform.localPosition = new Vector3(0, 0, 0);

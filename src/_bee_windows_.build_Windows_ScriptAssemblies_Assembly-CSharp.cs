@@ -320,6 +320,15 @@ public class Guest : global::UnityEngine.MonoBehaviour
 
 	private void CheckTipDrop()
 	{
+		// The guest kind's tip, dropped with its probability, is worth its rate times the sale
+		// price; it falls in the store until tapped. A tutorial guest has no guest kind.
+		global::Protocol.MsgTip tip = (mGuestInfo != null) ? global::GameDataManager.instance.GetTip(mGuestInfo.tip) : null;
+		if (tip != null && global::UnityEngine.Random.Range(0f, 1f) <= tip.prob)
+		{
+			global::UnityEngine.GameObject go = global::ResourceManager.instance.LoadAndInstantiate("UI/Tip", ((global::UnityEngine.Component)mStore).transform);
+			go.transform.position = ((global::UnityEngine.Component)this).transform.position;
+			go.GetComponent<global::Tip>().Amount = (ulong)((float)mStore.GetFoodSellPrice(false) * tip.rate);
+		}
 	}
 
 	public void SetPause(bool pause)
@@ -612,39 +621,39 @@ public class MenuCell_Chef : global::UnityEngine.MonoBehaviour
 		// filled again with new data.
 		switch (chef.type)
 		{
-		case global::Protocol.FoodType.Korean:
+		case global::Protocol.FoodType.KOREAN:
 			mTypeIcon.spriteName = "ui_icn_korea";
 			break;
-		case global::Protocol.FoodType.USA:
+		case global::Protocol.FoodType.AMERICAN:
 			mTypeIcon.spriteName = "ui_icn_usa";
 			break;
-		case global::Protocol.FoodType.Japanese:
+		case global::Protocol.FoodType.JAPANESE:
 			mTypeIcon.spriteName = "ui_icn_japan";
 			break;
-		case global::Protocol.FoodType.Italy:
+		case global::Protocol.FoodType.ITALIAN:
 			mTypeIcon.spriteName = "ui_icn_italy";
 			break;
-		case global::Protocol.FoodType.Cafe:
+		case global::Protocol.FoodType.CAFE:
 			mTypeIcon.spriteName = "ui_icn_cafe";
 			break;
-		case global::Protocol.FoodType.China:
+		case global::Protocol.FoodType.CHINESE:
 			mTypeIcon.spriteName = "ui_icn_china";
 			break;
-		case global::Protocol.FoodType.Thai:
+		case global::Protocol.FoodType.THAI:
 			mTypeIcon.spriteName = "ui_icn_thai";
 			break;
-		case global::Protocol.FoodType.France:
+		case global::Protocol.FoodType.FRENCH:
 			mTypeIcon.spriteName = "ui_icn_fr";
 			break;
-		case global::Protocol.FoodType.Mexico:
+		case global::Protocol.FoodType.MEXICAN:
 			mTypeIcon.spriteName = "ui_icn_mx";
 			break;
 		}
 		ulong sales_count = userChef.sales_count;
 		ulong requiredSalesAmount = global::GameDataManager.instance.GetRequiredSalesAmount(userChef.lev + 1);
-		if (chef.skillType == global::Protocol.MsgChef.ChefSkill.ReduceExp)
+		if (chef.skillType == global::Protocol.MsgChef.ChefSkill.CHEF_SKILL_REDUCE_SALES_REQUIRED_BY_LEV)
 		{
-			// ReduceExp lowers the sales target by skill_value as a fraction, e.g. 1000 sales at
+			// CHEF_SKILL_REDUCE_SALES_REQUIRED_BY_LEV lowers the sales target by skill_value as a fraction, e.g. 1000 sales at
 			// skill_value 0.2 becomes 800; the research multiplier is then applied on top.
 			requiredSalesAmount = (ulong)global::UnityEngine.Mathf.RoundToInt((float)requiredSalesAmount * (1f - chef.skill_value));
 		}

@@ -1044,7 +1044,7 @@ namespace Melsanor
 					}
 				}
 
-				SSUnityGameWebLog.Log("build_floor", new string[] {"floor", mUser.stores.Count.ToString(), "region", GameDataManager.instance.GetStrByUid(userStore.region), "type", store.type.ToString(), "food_korean", GetLastFooUid(Protocol.FoodType.FOOD_TYPE_KOREAN), "food_american", GetLastFooUid(Protocol.FoodType.FOOD_TYPE_USA), "food_japanese", GetLastFooUid(Protocol.FoodType.FOOD_TYPE_JAPAN), "food_italian", GetLastFooUid(Protocol.FoodType.FOOD_TYPE_ITALY), "playtime", mUser.playtime.ToString()});
+				SSUnityGameWebLog.Log("build_floor", new string[] {"floor", mUser.stores.Count.ToString(), "region", GameDataManager.instance.GetStrByUid(userStore.region), "type", store.type.ToString(), "food_korean", GetLastFooUid(Protocol.FoodType.KOREAN), "food_american", GetLastFooUid(Protocol.FoodType.AMERICAN), "food_japanese", GetLastFooUid(Protocol.FoodType.JAPANESE), "food_italian", GetLastFooUid(Protocol.FoodType.ITALIAN), "playtime", mUser.playtime.ToString()});
 				SaveUser();
 				
 				return userStore;
@@ -1301,7 +1301,7 @@ namespace Melsanor
 
 			if (result == true)
 			{
-				SSUnityGameWebLog.Log("levelup_food", new string[] {"uid", GameDataManager.instance.GetStrByUid(food.uid), "level", userFood.lev.ToString(), "food_korean", GetLastFooUid(Protocol.FoodType.FOOD_TYPE_KOREAN), "food_american", GetLastFooUid(Protocol.FoodType.FOOD_TYPE_USA), "food_japanese", GetLastFooUid(Protocol.FoodType.FOOD_TYPE_JAPAN), "food_italian", GetLastFooUid(Protocol.FoodType.FOOD_TYPE_ITALY), "playtime", mUser.playtime.ToString()});
+				SSUnityGameWebLog.Log("levelup_food", new string[] {"uid", GameDataManager.instance.GetStrByUid(food.uid), "level", userFood.lev.ToString(), "food_korean", GetLastFooUid(Protocol.FoodType.KOREAN), "food_american", GetLastFooUid(Protocol.FoodType.AMERICAN), "food_japanese", GetLastFooUid(Protocol.FoodType.JAPANESE), "food_italian", GetLastFooUid(Protocol.FoodType.ITALIAN), "playtime", mUser.playtime.ToString()});
 
 				// Diamond use is logged only when the cost paid was in diamonds.
 				if (cost.type == Protocol.PriceType.PRICE_DIA)
@@ -1702,7 +1702,7 @@ namespace Melsanor
 			List<Protocol.MsgChef> chefGrade2 = new List<Protocol.MsgChef>();
 			List<Protocol.MsgChef> chefGrade3 = new List<Protocol.MsgChef>();
 
-			foreach (Protocol.MsgChef chef in GameDataManager.instance.GetChefList())
+			foreach (Protocol.MsgChef chef in GameDataManager.instance.GetChefList(false))
 			{
 				// 이미 고용중인 직원은 제외!
 				if (GetUserChefByUid(chef.uid) != null)
@@ -2243,7 +2243,7 @@ namespace Melsanor
 				Protocol.MsgResearch research = GameDataManager.instance.GetResearch(userResearch.uid);
 				if (research != null)
 				{
-					if (research.bonusType == Protocol.MsgResearch.BonusType.BONUS_TYPE_GOLD)
+					if (research.bonusType == Protocol.MsgResearch.BonusType.Price)
 					{
 						// Gold bonuses multiply: two of 0.1 give 1.21.
 						result *= 1.0f + research.bonusValue;
@@ -2260,7 +2260,7 @@ namespace Melsanor
 			foreach (Protocol.MsgUserResearch userResearch in mUser.researches)
 			{
 				Protocol.MsgResearch research = GameDataManager.instance.GetResearch(userResearch.uid);
-				if (research != null && research.bonusType == Protocol.MsgResearch.BonusType.BONUS_TYPE_POINT)
+				if (research != null && research.bonusType == Protocol.MsgResearch.BonusType.Critical)
 				{
 					// Point bonuses add up instead of multiplying.
 					result += research.bonusValue;
@@ -2276,7 +2276,7 @@ namespace Melsanor
 			foreach (Protocol.MsgUserResearch userResearch in mUser.researches)
 			{
 				Protocol.MsgResearch research = GameDataManager.instance.GetResearch(userResearch.uid);
-				if (research != null && research.bonusType == Protocol.MsgResearch.BonusType.BONUS_TYPE_SPEED)
+				if (research != null && research.bonusType == Protocol.MsgResearch.BonusType.BuildCost)
 				{
 					// Each entry cuts the remaining cost: two of 0.1 give 0.81.
 					result *= 1.0f - research.bonusValue;
@@ -2292,7 +2292,7 @@ namespace Melsanor
 			foreach (Protocol.MsgUserResearch userResearch in mUser.researches)
 			{
 				Protocol.MsgResearch research = GameDataManager.instance.GetResearch(userResearch.uid);
-				if (research != null && research.bonusType == Protocol.MsgResearch.BonusType.BONUS_TYPE_CRTCL)
+				if (research != null && research.bonusType == Protocol.MsgResearch.BonusType.UpgradeCost)
 				{
 					result *= 1.0f - research.bonusValue;
 				}

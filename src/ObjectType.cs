@@ -1,0 +1,5 @@
+// Kinds of pooled objects that ObjectPoolManager.GetReusableObject hands out.
+public enum ObjectType
+{
+	Coin,
+}

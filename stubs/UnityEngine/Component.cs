@@ -1,0 +1,78 @@
+// Stand-in for the Unity engine: Component, Behaviour and MonoBehaviour (enabled, coroutines, Invoke).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		[NonSerialized] GameObject mGameObject;
+		[NonSerialized] internal bool mAwoken;
+
+		internal void Attach(GameObject go)
+		{
+			mGameObject = go;
+			go.mComponents.Add(this);
+			Engine.Register(this);
+		}
+
+		public GameObject gameObject { get { return mGameObject; } }
+		public Transform transform { get { return mGameObject?.transform; } }
+		public override string name { get { return mGameObject != null ? mGameObject.name : base.name; } set { if (mGameObject != null) mGameObject.name = value; else base.name = value; } }
+
+		public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
+		public T GetComponentInChildren<T>() { return mGameObject.GetComponentInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>() { return mGameObject.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
+
+	}
+
+	public class Behaviour : Component
+	{
+		[SerializeField] bool mEnabled = true;
+		public bool enabled
+		{
+			get { return mEnabled; }
+			set
+			{
+				if (mEnabled == value) return;
+				mEnabled = value;
+				if (gameObject != null && gameObject.activeInHierarchy && mAwoken && !mDestroyed)
+					Engine.Message(this, value ? "OnEnable" : "OnDisable");
+			}
+		}
+		public bool isActiveAndEnabled { get { return mEnabled && !mDestroyed && gameObject != null && gameObject.activeInHierarchy; } }
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		[NonSerialized] internal bool mStarted;
+		[NonSerialized] internal readonly List<Coroutine> mCoroutines = new List<Coroutine>();
+		[NonSerialized] internal readonly List<Engine.Invocation> mInvokes = new List<Engine.Invocation>();
+
+		public bool useGUILayout { get; set; } = true;
+
+
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			if (routine == null) throw new NullReferenceException("routine is null");
+			if (!gameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			return Engine.StartRoutine(this, routine);
+		}
+		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in mCoroutines.ToArray()) if (c.mRoot == routine) c.Stop(); }
+		public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
+		public void StopAllCoroutines() { foreach (Coroutine c in mCoroutines.ToArray()) c.Stop(); }
+
+		public void Invoke(string methodName, float time) { mInvokes.Add(new Engine.Invocation { method = methodName, at = Time.time + time, repeat = -1f }); }
+		public void InvokeRepeating(string methodName, float time, float repeatRate) { mInvokes.Add(new Engine.Invocation { method = methodName, at = Time.time + time, repeat = repeatRate }); }
+		public void CancelInvoke() { mInvokes.Clear(); }
+		public void CancelInvoke(string methodName) { mInvokes.RemoveAll(i => i.method == methodName); }
+		public bool IsInvoking() { return mInvokes.Count > 0; }
+		public bool IsInvoking(string methodName) { return mInvokes.Exists(i => i.method == methodName); }
+	}
+}
