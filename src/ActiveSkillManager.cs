@@ -31,6 +31,7 @@ public class ActiveSkillManager : MonoBehaviour
 	// Skills GameScene was told are active.
 	private List<uint> mActiveSkills = new List<uint>();
 	private bool mAnyReady = false;
+	private GameScene mGameScene;
 
 	void Update()
 	{
@@ -149,7 +150,10 @@ public class ActiveSkillManager : MonoBehaviour
 	/// </summary>
 	private void CheckSkills()
 	{
-		GameScene gameScene = GameObject.Find("MainGameObject").GetComponent<GameScene>();
+		if (mGameScene == null)
+		{
+			mGameScene = GameObject.Find("MainGameObject").GetComponent<GameScene>();
+		}
 		bool anyReady = false;
 
 		foreach (MsgSkill skill in GameDataManager.instance.GetActiveSkills())
@@ -163,11 +167,11 @@ public class ActiveSkillManager : MonoBehaviour
 			if (active && !mActiveSkills.Contains(skill.uid))
 			{
 				mActiveSkills.Add(skill.uid);
-				gameScene.SkillActivated(skill.uid);
+				mGameScene.SkillActivated(skill.uid);
 			}
 			else if (!active && mActiveSkills.Remove(skill.uid))
 			{
-				gameScene.SkillDeactivated(skill.uid);
+				mGameScene.SkillDeactivated(skill.uid);
 			}
 			anyReady |= IsSkillReady(skill);
 		}

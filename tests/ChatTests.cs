@@ -170,7 +170,15 @@ public class ChatTests : IDisposable
 		Assert.False(IsMine(other));
 		Assert.Equal("other", other.UserName);
 		Assert.Equal(3, other.UserGrade);
-		Assert.Contains("other : hi from other", dlg.transform.Find("TxtChat").GetComponent<UILabel>().text);
+		UILabel lines = dlg.transform.Find("TxtChat").GetComponent<UILabel>();
+		Assert.Contains("other : hi from other", lines.text);
+
+		// Ignored from the dialog, the other player's next line reaches the dialog but is not shown.
+		Enter(dlg, "InputMsg", "other", "BtnIgnore");
+		Assert.Contains("other", UserDataManager.instance.IgnoreList);
+		mOther.EmitAsync("chat", new object[] { new { msg = "second from other", metadata = new { msgType = "user", msgId = "78", userGrade = "3" } } }).Wait();
+		Assert.NotNull(WaitForChat("second from other"));
+		Assert.DoesNotContain("second from other", lines.text);
 
 		// Moving to channel 5 from the dialog.
 		Enter(dlg, "InputChannel", "5", "BtnChannel");

@@ -93,7 +93,8 @@ namespace UnityEngine
 		internal static void Reset() { logMessageReceived = null; }
 
 		public static RuntimePlatform platform { get { return StubHost.Platform; } }
-		public static string persistentDataPath { get { return StubHost.PersistentDataPath; } }
+		// Like Unity, the folder exists once the game asks for it.
+		public static string persistentDataPath { get { System.IO.Directory.CreateDirectory(StubHost.PersistentDataPath); return StubHost.PersistentDataPath; } }
 		public static SystemLanguage systemLanguage { get { return StubHost.SystemLanguage; } }
 		public static string unityVersion { get { return "5.6.7f1"; } }
 		public static int targetFrameRate { get; set; } = -1;

@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Melsanor;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using Protocol;
+using SSUnityGameLib;
+using UnityEngine;
+using Xunit;
+
+// The platform services as the game calls them: the store, the player service, sign-in, the video ad
+// and achievements. On Android the calls go to the device stand-in, which answers nothing: unpaid, not
+// signed in; a test answers for the device itself where it needs to.
+[Collection("Engine")]
+public class ServicesTests : IDisposable
+{
+	RuntimePlatform mOldPlatform = StubHost.Platform;
+
+	public ServicesTests()
+	{
+		StubHost.Reset();
+	}
+
+	public void Dispose()
+	{
+		StubHost.Platform = mOldPlatform;
+		StubHost.Reset();
+	}
+
+	static string RepoDir([CallerFilePath] string file = null)
+	{
+		return Path.GetDirectoryName(Path.GetDirectoryName(file));
+	}
+
+	// Records what SSUnityGameIServiceAPI hands to its handler.
+	public class Recorder : DispatchProxy
+	{
+		public List<string> Calls = new List<string>();
+		protected override object Invoke(MethodInfo method, object[] args)
+		{
+			Calls.Add(method.Name + "(" + string.Join(",", args) + ")");
+			return null;
+		}
+	}
+
+	[Fact]
+	public void ShopPurchase_OnAndroid_StoreAnswersUnpaid_OnlyItsPaidAnswerIsReportedOnce()
+	{
+		StubHost.Platform = RuntimePlatform.Android;
+		SSUnityGameIAP iap = SSUnityGameIAP.Instance;
+		var reported = new List<string>();
+		iap.SetOnPurchaseProductResult = (pi, type) => reported.Add(pi.productId + " " + type);
+		iap.AddProductInfo(new SSUnityGameIAP.ProductInfo { productId = "gem_100", title = "100 gems", readablePrice = "$0.99", itemType = SSUnityGameIAP.ItemType.ItemTypeConsumable });
+		iap.RequestAllProductInfos();
+
+		// Bought as MenuPanel_Shop does; the store takes it and answers nothing.
+		SSUnityGameIAP.ProductInfo info = iap.GetProductInfo("gem_100");
+		iap.PurchaseItem(info.productId, info.title, info.readablePrice, info.itemType);
+		StubHost.Frame();
+		Assert.Contains("kr.co.zaldevik.SSGameIAP.purchaseItemInternal", StubHost.AndroidCalls);
+		Assert.Empty(reported);
+
+		// The store's answers, given by the test: a paid one is reported once, one for an unknown id is not.
+		iap.OnPurchaseProductResult("{\"productId\":\"gem_100\",\"purchaseType\":1}");
+		iap.OnPurchaseProductResult("{\"productId\":\"gem_999\",\"purchaseType\":1}");
+		Assert.Equal(new[] { "gem_100 PurchaseTypePurchased" }, reported);
+	}
+
+	[Fact]
+	public void RealmRegistration_ReachesTheHandler_AtOnceOffDevice_OnAndroidWithThePluginsAnswer()
+	{
+		SSUnityGameIServiceAPIHandler handler = DispatchProxy.Create<SSUnityGameIServiceAPIHandler, Recorder>();
+		List<string> calls = ((Recorder)(object)handler).Calls;
+		SSUnityGameIServiceAPI.Instance.SetHandler(handler);
+		SSUnityGameIServiceAPI.Instance.PlayerRegisterToRealm("game_melsanor");
+		Assert.Equal(new[] { "OnPlayerRegisterToRealm(True,False)" }, calls);
+
+		StubHost.Platform = RuntimePlatform.Android;
+		SSUnityGameIServiceAPI.Instance.PlayerRegisterToRealm("game_melsanor");
+		Assert.Contains("kr.co.zaldevik.ssgamelib.unity.SSUnityGameIServiceAPI.playerRegisterToRealm", StubHost.AndroidCalls);
+		Assert.Single(calls);
+		SSUnityGameIServiceAPI.Instance.OnPlayerRegisterToRealm("{\"isSucc\":false,\"isNew\":false}");
+		Assert.Equal("OnPlayerRegisterToRealm(False,False)", calls[1]);
+	}
+
+	[Fact]
+	public void Login_AnswersNotSignedIn_ThroughTheCallback_UnlessThePluginSignsIn()
+	{
+		var answers = new List<bool>();
+		SSUnityGameCenter.EnableSavedGame = true;
+		SSUnityGameCenter center = SSUnityGameCenter.Instance;
+		center.SetOnLoginResult = ok => answers.Add(ok);
+		center.Login();
+		StubHost.Platform = RuntimePlatform.Android;
+		center.Login();
+		Assert.Contains("kr.co.zaldevik.SSGameCenter.login", StubHost.AndroidCalls);
+		Assert.Equal(new[] { false, false }, answers);
+		Assert.False(center.DidGameCenterAuthenticationComplete());
+
+		// A plugin that starts the sign-in answers later through OnLoginResult.
+		StubHost.AndroidHandler = (call, args) => call.EndsWith(".login") ? (object)true : null;
+		center.Login();
+		Assert.Equal(2, answers.Count);
+		center.OnLoginResult("True");
+		Assert.True(answers[2]);
+		Assert.True(center.DidGameCenterAuthenticationComplete());
+	}
+
+	[Fact]
+	public void VideoAd_IsNeverReady_AndShowingItReportsNotFinished()
+	{
+		var results = new List<bool>();
+		VideoAdManager.instance.OnVideoResult = finished => results.Add(finished);
+		Assert.False(VideoAdManager.instance.IsVideoAdReady());
+		VideoAdManager.instance.ShowVideoAd();
+		Assert.Equal(new[] { false }, results);
+		Assert.False(VideoAdManager.instance.IsAdShowing());
+	}
+
+	[Fact]
+	public void StoreBuilt_ReportsAchievementProgress_OnAndroid()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "services-" + Guid.NewGuid().ToString("N"));
+		string oldResources = StubHost.ResourcesPath, oldPersistent = StubHost.PersistentDataPath;
+		StubHost.ResourcesPath = Path.Combine(dir, "Resources");
+		StubHost.PersistentDataPath = Path.Combine(dir, "save");
+		try
+		{
+			// The repository's Resources with its game data, as tools/MakeData turns it into protobuf.
+			string resources = Path.Combine(RepoDir(), "src", "Resources");
+			foreach (string file in Directory.GetFiles(resources, "*", SearchOption.AllDirectories))
+			{
+				string to = Path.Combine(StubHost.ResourcesPath, Path.GetRelativePath(resources, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(file, to);
+			}
+			var settings = new JsonSerializerSettings();
+			settings.Converters.Add(new StringEnumConverter());
+			MsgGameData data = JsonConvert.DeserializeObject<MsgGameData>(File.ReadAllText(Path.Combine(RepoDir(), "data", "gamedata.json")), settings);
+			Directory.CreateDirectory(StubHost.PersistentDataPath);
+			using (FileStream stream = File.Create(Path.Combine(StubHost.ResourcesPath, "CommonData", "gamedata.bytes")))
+				new Serializer().Serialize(stream, data);
+
+			// Fresh game data and a new user in this folder.
+			typeof(GameDataManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(UserDataManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(UserDataManager).GetField("_UserDataFullPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
+			typeof(UserDataManager).GetField("_OldUserDataFullPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
+			Constants.useDownloadData = false;
+			GameDataManager.instance.LoadGameData();
+			UserDataManager.instance.Init();
+
+			StubHost.Platform = RuntimePlatform.Android;
+			var reported = new List<string>();
+			StubHost.AndroidHandler = (call, args) => { if (call.EndsWith(".reportAchievementProgress")) reported.Add(args[0] + " " + args[1]); return null; };
+			UserDataManager.instance.userEnc.Gold = 10000;
+			UserDataManager.instance.BuildNewStore(GameDataManager.instance.GetStore(2101), GameDataManager.instance.regions[0]);
+
+			// The second of five floors, and the American store itself.
+			Assert.Equal(new[] { "achievement_five_floors 40", "achievement_american_store 100" }, reported);
+		}
+		finally
+		{
+			for (int i = 0; i < 200 && UserDataManager.instance.IsSaving; i++)
+				System.Threading.Thread.Sleep(10);
+			StubHost.ResourcesPath = oldResources;
+			StubHost.PersistentDataPath = oldPersistent;
+			try { Directory.Delete(dir, true); } catch (IOException) {}
+		}
+	}
+}
