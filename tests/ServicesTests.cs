@@ -87,7 +87,7 @@ public class ServicesTests : IDisposable
 	}
 
 	[Fact]
-	public void Login_AnswersNotSignedIn_ThroughTheCallback_UnlessThePluginSignsIn()
+	public void Login_AnswersNotSignedIn_ThroughTheCallbackOnTheNextFrame_UnlessThePluginSignsIn()
 	{
 		var answers = new List<bool>();
 		SSUnityGameCenter.EnableSavedGame = true;
@@ -96,6 +96,8 @@ public class ServicesTests : IDisposable
 		center.Login();
 		StubHost.Platform = RuntimePlatform.Android;
 		center.Login();
+		Assert.Empty(answers);
+		StubHost.Frame();
 		Assert.Contains("kr.co.zaldevik.SSGameCenter.login", StubHost.AndroidCalls);
 		Assert.Equal(new[] { false, false }, answers);
 		Assert.False(center.DidGameCenterAuthenticationComplete());
@@ -103,6 +105,7 @@ public class ServicesTests : IDisposable
 		// A plugin that starts the sign-in answers later through OnLoginResult.
 		StubHost.AndroidHandler = (call, args) => call.EndsWith(".login") ? (object)true : null;
 		center.Login();
+		StubHost.Frame();
 		Assert.Equal(2, answers.Count);
 		center.OnLoginResult("True");
 		Assert.True(answers[2]);

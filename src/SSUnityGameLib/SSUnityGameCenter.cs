@@ -1,6 +1,7 @@
 // Sign-in (Google Play Games / Game Center), leaderboard and achievements through the native plugin on
 // Android. Stand-in part: the sign-in service is not rebuilt, so off-device (and on Android when the plugin
-// cannot start a sign-in) Login answers "not signed in" through SetOnLoginResult, and the rest only logs.
+// cannot start a sign-in) Login answers "not signed in" through SetOnLoginResult on a later frame; off-device
+// the rest only logs.
 using UnityEngine;
 
 namespace SSUnityGameLib {
@@ -29,8 +30,8 @@ void Awake()
 	}
 }
 
-// The plugin answers later through OnLoginResult; when it cannot start a sign-in it returns false and
-// the answer is "not signed in" at once, as it is off-device.
+// The answer comes on a later frame, as a plugin's does (GameScene.LoginGameCenter sets its dark panel
+// after calling this): through OnLoginResult when the plugin starts a sign-in, else "not signed in".
 public void Login()
 {
 	if (Application.platform == RuntimePlatform.Android)
@@ -43,6 +44,11 @@ public void Login()
 			}
 		}
 	}
+	Invoke("NotSignedIn", 0f);
+}
+
+void NotSignedIn()
+{
 	OnLoginResult("False");
 }
 
