@@ -33,6 +33,8 @@ public static class Program
 		}, 30f);
 
 		Console.WriteLine(asked ? "scene asked for: " + StubHost.LoadedLevel : "the game asked for no scene in 30 s");
+		if (Melsanor.UserDataManager.instance.userEnc != null)
+			Console.WriteLine("user: gold {0}, gem {1}", Melsanor.UserDataManager.instance.userEnc.Gold, Melsanor.UserDataManager.instance.userEnc.Gem);
 		return asked ? 0 : 1;
 	}
 }

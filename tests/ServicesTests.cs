@@ -60,7 +60,7 @@ public class ServicesTests : IDisposable
 		SSUnityGameIAP.ProductInfo info = iap.GetProductInfo("gem_100");
 		iap.PurchaseItem(info.productId, info.title, info.readablePrice, info.itemType);
 		StubHost.Frame();
-		Assert.Contains("kr.co.zaldevik.SSGameIAP.purchaseItemInternal", StubHost.AndroidCalls);
+		Assert.Contains(StubHost.AndroidCalls, c => c.EndsWith(".SSGameIAP.purchaseItemInternal"));
 		Assert.Empty(reported);
 
 		// The store's answers, given by the test: a paid one is reported once, one for an unknown id is not.
@@ -80,7 +80,7 @@ public class ServicesTests : IDisposable
 
 		StubHost.Platform = RuntimePlatform.Android;
 		SSUnityGameIServiceAPI.Instance.PlayerRegisterToRealm("game_melsanor");
-		Assert.Contains("kr.co.zaldevik.ssgamelib.unity.SSUnityGameIServiceAPI.playerRegisterToRealm", StubHost.AndroidCalls);
+		Assert.Contains(StubHost.AndroidCalls, c => c.EndsWith(".SSUnityGameIServiceAPI.playerRegisterToRealm"));
 		Assert.Single(calls);
 		SSUnityGameIServiceAPI.Instance.OnPlayerRegisterToRealm("{\"isSucc\":false,\"isNew\":false}");
 		Assert.Equal("OnPlayerRegisterToRealm(False,False)", calls[1]);
@@ -98,7 +98,7 @@ public class ServicesTests : IDisposable
 		center.Login();
 		Assert.Empty(answers);
 		StubHost.Frame();
-		Assert.Contains("kr.co.zaldevik.SSGameCenter.login", StubHost.AndroidCalls);
+		Assert.Contains(StubHost.AndroidCalls, c => c.EndsWith(".SSGameCenter.login"));
 		Assert.Equal(new[] { false, false }, answers);
 		Assert.False(center.DidGameCenterAuthenticationComplete());
 

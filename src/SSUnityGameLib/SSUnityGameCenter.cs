@@ -7,7 +7,7 @@ using UnityEngine;
 namespace SSUnityGameLib {
 public class SSUnityGameCenter : SSUnitySingleton<SSUnityGameCenter> {
 
-static string CLASS_NAME = "kr.co.zaldevik.SSGameCenter";
+static string CLASS_NAME = "com.example.ssgamelib.SSGameCenter";
 static bool mEnableSavedGame = false;
 bool mSignedIn = false;
 
