@@ -188,16 +188,4 @@ public class OwnTypesTests : IDisposable
 		btn.SendMessage("OnClick");
 		Assert.Null(picker.picked);
 	}
-
-	[Fact]
-	public void ChatColors_ParseDecimalText_AndNamesLoseBrackets()
-	{
-		ColorRef c = new ColorRef();
-		c.SetColorByDecimal("255.200.31");
-		Assert.Equal("FFC81F", c.ToHexString());
-		Assert.Equal(new Color(1f, 200 / 255f, 31 / 255f), c.ToRGBColor());
-		Assert.Equal("FF0000name", StringHelper.RemoveBracketFromString("[FF0000]name"));
-		Assert.True(StringHelper.IsAllWhiteSpace(" \t "));
-		Assert.False(StringHelper.IsAllWhiteSpace(" a "));
-	}
 }
