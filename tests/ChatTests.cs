@@ -32,27 +32,8 @@ public class ChatTests : IDisposable
 	public ChatTests()
 	{
 		StubHost.Reset();
-		string repo = Path.Combine(Path.GetDirectoryName(Here()), "..");
-		StubHost.ResourcesPath = Path.Combine(mDir, "Resources");
-		StubHost.PersistentDataPath = Path.Combine(mDir, "save");
-		Directory.CreateDirectory(StubHost.PersistentDataPath);
-		foreach (string file in Directory.GetFiles(Path.Combine(repo, "src", "Resources"), "*", SearchOption.AllDirectories))
-		{
-			string copy = Path.Combine(StubHost.ResourcesPath, Path.GetRelativePath(Path.Combine(repo, "src", "Resources"), file));
-			Directory.CreateDirectory(Path.GetDirectoryName(copy));
-			File.Copy(file, copy);
-		}
-		JsonSerializerSettings settings = new JsonSerializerSettings();
-		settings.Converters.Add(new StringEnumConverter());
-		MsgGameData data = JsonConvert.DeserializeObject<MsgGameData>(File.ReadAllText(Path.Combine(repo, "data", "gamedata.json")), settings);
-		using (FileStream file = File.Create(Path.Combine(StubHost.ResourcesPath, "CommonData", "gamedata.bytes")))
-			new Serializer().Serialize(file, data);
-
-		// The singletons of earlier tests go, so the data, save and strings load from here.
-		foreach (var field in new[] { (typeof(GameDataManager), "mInstance"), (typeof(UserDataManager), "mInstance"), (typeof(UserDataManager), "_UserDataFullPath"), (typeof(UserDataManager), "_OldUserDataFullPath"), (typeof(StringTable), "mInstance") })
-			field.Item1.GetField(field.Item2, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, field.Item1 == typeof(UserDataManager) && field.Item2 != "mInstance" ? string.Empty : null);
-		GameDataManager.instance.LoadGameData();
-		UserDataManager.instance.Init();
+		string repo = GameProcess.Repo();
+		GameProcess.LoadRepositoryData(mDir);
 		UserDataManager.instance.user.name = "tester";	// as the nickname popup sets it
 
 		mServer = Process.Start(new ProcessStartInfo("node", "server.js 0") { WorkingDirectory = Path.Combine(repo, "stubs", "ChatServer"), RedirectStandardOutput = true, UseShellExecute = false });
@@ -79,8 +60,6 @@ public class ChatTests : IDisposable
 		StubHost.PersistentDataPath = mOldPersistent;
 		try { Directory.Delete(mDir, true); } catch (IOException) {}
 	}
-
-	static string Here([CallerFilePath] string path = "") { return path; }
 
 	// The chat as the game starts it: the manager (ChatMiniBar's first Instance call), the chat
 	// user from the save (GameUI.UpdateChat), the mini bar's handler (here a recorder) and the

@@ -103,8 +103,7 @@ Canvas/Panel/RootGround/G2 Image
 		}
 
 		// The singletons of earlier tests go, so this scene loads its own data, save and strings.
-		foreach (var field in new[] { (typeof(GameDataManager), "mInstance"), (typeof(UserDataManager), "mInstance"), (typeof(UserDataManager), "_UserDataFullPath"), (typeof(UserDataManager), "_OldUserDataFullPath"), (typeof(StringTable), "mInstance") })
-			field.Item1.GetField(field.Item2, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, field.Item1 == typeof(UserDataManager) && field.Item2 != "mInstance" ? string.Empty : null);
+		GameProcess.ClearStatics();
 		ObjectPoolManager.instance.Reset();
 
 		GameObject scene = UnityEngine.Object.Instantiate(Resources.Load("Scene")) as GameObject;

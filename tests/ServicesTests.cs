@@ -30,11 +30,6 @@ public class ServicesTests : IDisposable
 		StubHost.Reset();
 	}
 
-	static string RepoDir([CallerFilePath] string file = null)
-	{
-		return Path.GetDirectoryName(Path.GetDirectoryName(file));
-	}
-
 	// Records what SSUnityGameIServiceAPI hands to its handler.
 	public class Recorder : DispatchProxy
 	{
@@ -128,33 +123,9 @@ public class ServicesTests : IDisposable
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "services-" + Guid.NewGuid().ToString("N"));
 		string oldResources = StubHost.ResourcesPath, oldPersistent = StubHost.PersistentDataPath;
-		StubHost.ResourcesPath = Path.Combine(dir, "Resources");
-		StubHost.PersistentDataPath = Path.Combine(dir, "save");
 		try
 		{
-			// The repository's Resources with its game data, as tools/MakeData turns it into protobuf.
-			string resources = Path.Combine(RepoDir(), "src", "Resources");
-			foreach (string file in Directory.GetFiles(resources, "*", SearchOption.AllDirectories))
-			{
-				string to = Path.Combine(StubHost.ResourcesPath, Path.GetRelativePath(resources, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(to));
-				File.Copy(file, to);
-			}
-			var settings = new JsonSerializerSettings();
-			settings.Converters.Add(new StringEnumConverter());
-			MsgGameData data = JsonConvert.DeserializeObject<MsgGameData>(File.ReadAllText(Path.Combine(RepoDir(), "data", "gamedata.json")), settings);
-			Directory.CreateDirectory(StubHost.PersistentDataPath);
-			using (FileStream stream = File.Create(Path.Combine(StubHost.ResourcesPath, "CommonData", "gamedata.bytes")))
-				new Serializer().Serialize(stream, data);
-
-			// Fresh game data and a new user in this folder.
-			typeof(GameDataManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			typeof(UserDataManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			typeof(UserDataManager).GetField("_UserDataFullPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
-			typeof(UserDataManager).GetField("_OldUserDataFullPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
-			Constants.useDownloadData = false;
-			GameDataManager.instance.LoadGameData();
-			UserDataManager.instance.Init();
+			GameProcess.LoadRepositoryData(dir);
 
 			StubHost.Platform = RuntimePlatform.Android;
 			var reported = new List<string>();

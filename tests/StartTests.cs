@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using Melsanor;
 using SSUnityGameLib;
 using UnityEngine;
@@ -21,7 +19,7 @@ public class StartTests : IDisposable
 
 	public StartTests()
 	{
-		string repo = Repo();
+		string repo = GameProcess.Repo();
 		string patchDir = Path.Combine(mDir, "patch");
 		Directory.CreateDirectory(patchDir);
 		MakeData.Convert(Path.Combine(repo, "data", "gamedata.json"), Path.Combine(patchDir, "gamedata_v5.pb"));
@@ -39,24 +37,15 @@ public class StartTests : IDisposable
 	public void Dispose()
 	{
 		NewProcess();
-		Constants.useDownloadData = false;
 		mServer.Kill();
 		Directory.Delete(mDir, true);
-	}
-
-	static string Repo([CallerFilePath] string file = "")
-	{
-		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), ".."));
 	}
 
 	// A new run of the program: the engine's scene and the game's statics start empty.
 	void NewProcess()
 	{
 		StubHost.Reset();
-		typeof(LoginManager).GetField("mPatched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		typeof(GameDataManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(UserDataManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(UserDataManager).GetField("_UserDataFullPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
+		GameProcess.ClearStatics();
 		mShown.Clear();
 	}
 
