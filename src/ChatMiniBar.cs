@@ -64,7 +64,7 @@ public class ChatMiniBar : MonoBehaviour
 		_chatBtn = GameObject.Find("DlgChatControl/BtnChat").GetComponent<UIButton>();
 		
 		_miniChatIcon = GameObject.Find("DlgChatControl/MiniChatBar/IconProfile").GetComponent<UISprite>();
-		_wdgChatIcon = GameObject.Find("DlgChatControl/MiniChatBar/IconProfile").GetComponent<UIWidget>();
+		_wdgChatIcon = _miniChatIcon;
 		
 		SetDelegate();
 		ShowChatIcon(false);
