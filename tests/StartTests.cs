@@ -150,6 +150,7 @@ public class StartTests : IDisposable
 
 		PlayerPrefs.DeleteKey("__userv2");
 		UserDataManager.instance.LoadUser();
+		WaitForSave();
 		Assert.Equal(1000UL, UserDataManager.instance.userEnc.Gold);
 		Assert.Equal(3, UserDataManager.instance.user.applied_chefs.Count);
 	}
