@@ -55,6 +55,7 @@ public class StartTests : IDisposable
 		NewProcess();
 		GameObject prog = new GameObject("RootProg");
 		prog.transform.SetParent(new GameObject("UI Root").transform);
+		new GameObject("RootDialog").transform.SetParent(prog.transform.parent);
 		GameObject txt = new GameObject("Txt");
 		txt.transform.SetParent(prog.transform);
 		mLabel = txt.AddComponent<UILabel>();
@@ -121,6 +122,23 @@ public class StartTests : IDisposable
 		Assert.Equal("100 %", mShown[mShown.Count - 1]);
 		Assert.Null(UserDataManager.instance.user);
 		Assert.Null(StubHost.LoadedLevel);
+	}
+
+	[Fact]
+	public void WithNoPatchServerTheStartShowsTheErrorDialogAndItsOkQuits()
+	{
+		mServer.Kill();
+		mServer.WaitForExit();
+		StartIntro();
+
+		Assert.False(RunIntro(3f));
+		Transform dialog = GameObject.Find("UI Root/RootDialog").transform.GetChild(0);
+		Assert.Equal("Error", dialog.Find("Title").GetComponent<UILabel>().text);
+		Assert.Equal("An unexpected error has occurred.", dialog.Find("Msg").GetComponent<UILabel>().text);
+		Assert.Equal(0f, Time.timeScale);
+
+		dialog.Find("BtnOK").gameObject.SendMessage("OnClick");
+		Assert.True(StubHost.QuitRequested);
 	}
 
 	[Fact]
