@@ -32,11 +32,14 @@ public class ChatTests : IDisposable
 	public ChatTests()
 	{
 		StubHost.Reset();
-		string repo = GameProcess.Repo();
 		GameProcess.LoadRepositoryData(mDir);
 		UserDataManager.instance.user.name = "tester";	// as the nickname popup sets it
+	}
 
-		mServer = Process.Start(new ProcessStartInfo("node", "server.js 0") { WorkingDirectory = Path.Combine(repo, "stubs", "ChatServer"), RedirectStandardOutput = true, UseShellExecute = false });
+	// The server on a free port; its channel size is the game's (50) unless given.
+	void StartServer(string channelSize = "")
+	{
+		mServer = Process.Start(new ProcessStartInfo("node", "server.js 0 " + channelSize) { WorkingDirectory = Path.Combine(GameProcess.Repo(), "stubs", "ChatServer"), RedirectStandardOutput = true, UseShellExecute = false });
 		string line = mServer.StandardOutput.ReadLine();	// chat server listening on 127.0.0.1:<port>
 		Environment.SetEnvironmentVariable("CHAT_SERVER_URL", "http://" + line.Substring(line.LastIndexOf(' ') + 1));
 	}
@@ -51,8 +54,8 @@ public class ChatTests : IDisposable
 		}
 		finally
 		{
-			mServer.Kill();
-			mServer.WaitForExit();
+			mServer?.Kill();
+			mServer?.WaitForExit();
 		}
 		for (int i = 0; i < 200 && UserDataManager.instance.IsSaving; i++)
 			System.Threading.Thread.Sleep(10);
@@ -120,11 +123,12 @@ public class ChatTests : IDisposable
 	[Fact]
 	public void JoinsAChannelChatsAndMovesToAnother()
 	{
+		StartServer();
 		DialogChat dlg = StartChat();
 		HSChatManager chat = HSChatManager.Instance;
 
-		// Connecting starts the auto-join; the server picks channel 1, and the members answer
-		// brings the welcome line and enables the chat.
+		// The client raises "open" when it connects, which starts the auto-join; the server picks
+		// channel 1, and the members answer brings the welcome line and enables the chat.
 		Assert.True(StubHost.RunUntil(() => mDlg.Exists(e => e.type == DialogChat.ChatDlgMassageHandlerType.Enable), 10f));
 		Assert.Equal(1, chat.User.currChannel);
 		Assert.Equal("0001", ((JoinChatItem)mDlg.Find(e => e.item is JoinChatItem).item).Room);
@@ -168,6 +172,7 @@ public class ChatTests : IDisposable
 	[Fact]
 	public void ASystemMessageBeforeJoiningClosesTheLinkAndIsNotSent()
 	{
+		StartServer();
 		StartChat();
 		HSChatManager chat = HSChatManager.Instance;
 		Assert.True(StubHost.RunUntil(() => chat.IsStatOn(HSChatManager.STAT_JOINING), 10f));
@@ -184,15 +189,15 @@ public class ChatTests : IDisposable
 	}
 
 	[Fact]
-	public void AFullChannelIsRefused()
+	public void AnAutomaticJoinGoesToTheNextChannelWhenTheFirstIsFull()
 	{
+		StartServer("1");
 		OtherJoins("0001");
 		StartChat(maxUser: 1);
 		HSChatManager chat = HSChatManager.Instance;
 
-		Assert.True(StubHost.RunUntil(() => mMini.Contains(ChatMiniBar.MiniChatMassageHandlerType.PopupFailedJoin), 10f));
-		Assert.False(chat.IsAlive);
-		Assert.Equal(0, chat.User.currChannel);
-		Assert.DoesNotContain(mDlg, e => e.item is JoinChatItem);
+		Assert.True(StubHost.RunUntil(() => mDlg.Exists(e => e.type == DialogChat.ChatDlgMassageHandlerType.Enable), 10f));
+		Assert.Equal(2, chat.User.currChannel);
+		Assert.DoesNotContain(ChatMiniBar.MiniChatMassageHandlerType.PopupFailedJoin, mMini);
 	}
 }

@@ -28,7 +28,7 @@ public class SSChatCompo {
 
     public void Init() {
         url = Environment.GetEnvironmentVariable("CHAT_SERVER_URL") ?? "http://127.0.0.1:3000";
-        Connect();  // as the plugin's autoConnect: the server's "open" starts HSChatManager's auto-join
+        Connect();  // as the plugin's autoConnect: the "open" it raises starts HSChatManager's auto-join
     }
 
     public void Connect() {
@@ -36,6 +36,7 @@ public class SSChatCompo {
         _connected = true;
         SocketIOClient.SocketIO io = new SocketIOClient.SocketIO(new Uri(url));
         io.OnAny((name, ctx) => { Receive(io, name, ctx.RawText); return Task.CompletedTask; });
+        io.OnConnected += (s, e) => Receive(io, "open", null);    // raised by the client, as the plugin does
         io.OnDisconnected += (s, reason) => Receive(io, "close", null);
         io.OnError += (s, e) => Receive(io, "error", null);
         io.OnReconnectError += (s, e) => Receive(io, "error", null);

@@ -1,13 +1,15 @@
 // Stand-in for the game's chat server: a socket.io server with numbered chat rooms per app and
 // domain, speaking the events that HSChatManager (src/Melsanor/HSChatManager.cs) expects. Every
 // scalar is sent as a JSON string, since the client reads `.str`.
-// Usage: node server.js [port]   (or CHAT_SERVER_PORT; port 0 picks a free one). Listens on
-// 127.0.0.1 only and prints "chat server listening on 127.0.0.1:<port>" once ready.
+// Usage: node server.js [port] [channel size]   (or CHAT_SERVER_PORT, CHAT_CHANNEL_SIZE; port 0
+// picks a free one; the channel size is the game's chat_max_user_in_channel, 50, unless given).
+// Listens on 127.0.0.1 only and prints "chat server listening on 127.0.0.1:<port>" once ready.
+// "open" is not sent: the client raises it itself when its connection opens.
 const http = require("http");
 const { Server } = require("socket.io");
 
 const port = Number(process.argv[2] || process.env.CHAT_SERVER_PORT || 3000);
-const roomCapacity = 100;
+const roomCapacity = Number(process.argv[3] || process.env.CHAT_CHANNEL_SIZE || 50);
 const httpServer = http.createServer();
 const io = new Server(httpServer);
 
@@ -46,7 +48,6 @@ function leave(socket) {
 
 io.on("connection", (socket) => {
 	socket.data = { appName: "", domain: "", identifier: "", name: "", room: null };
-	socket.emit("open");
 
 	socket.on("join", (msg) => {
 		msg = msg || {};
