@@ -1,5 +1,6 @@
-// Stand-in for the game's Facebook wrapper: Facebook sign-in is not rebuilt, so Login answers
-// OnLoginResult(false) and no friends' photos are ever loaded (OnLoadPhotoFinished never fires).
+// Stand-in for the game's Facebook wrapper: Facebook sign-in and sharing are not rebuilt, so Login
+// answers OnLoginResult(false), Share answers OnShareResult(false) (not shared) and no friends'
+// photos are ever loaded (OnLoadPhotoFinished never fires).
 using UnityEngine;
 
 public class FacebookManager
@@ -8,8 +9,10 @@ public class FacebookManager
 
 	public delegate void deleOnLoginResult(bool succ);
 	public delegate void deleOnLoadPhotoFinished();
+	public delegate void deleOnShareResult(bool shared);
 	public deleOnLoginResult OnLoginResult;
 	public deleOnLoadPhotoFinished OnLoadPhotoFinished;
+	public deleOnShareResult OnShareResult;
 
 	public void Login()
 	{
@@ -17,6 +20,15 @@ public class FacebookManager
 		if (OnLoginResult != null)
 		{
 			OnLoginResult(false);
+		}
+	}
+
+	public void Share(string caption)
+	{
+		Debug.Log("FacebookManager.Share: Facebook sharing not available: " + caption);
+		if (OnShareResult != null)
+		{
+			OnShareResult(false);
 		}
 	}
 }

@@ -301,7 +301,7 @@ public class GameScene : MonoBehaviour, SSUnityGameIServiceAPIHandler
 				SSUnityGameLib.SSUnityGameIAP.ProductInfo product = new SSUnityGameLib.SSUnityGameIAP.ProductInfo();
 				#if UNITY_IPHONE                                
 				product.productId = item.product_id_appstore;
-				#else                                
+				#elif UNITY_ANDROID                                
 				product.productId = item.product_id_playstore; 
 				#endif                                                                  
 				product.title = string.Format(StringTable.Get(item.title), item.amount);

@@ -80,7 +80,8 @@ Canvas/Panel/RootGround/G2 Image
 		{ "UI/Tip", ". Tip\n. Image" },
 		{ "UI/TipGainText", ". TipGainText\n. Text" },
 		{ "UI/Dialog_Quest_Complete", ". Dialog_Quest_Complete\n. UIPanel\nTitle UILabel\nIcon UISprite\nMsg UILabel" },
-		{ "UI/Dialog_Share", ". Dialog_Share\n. UIPanel\nTitle UILabel\nMsg UILabel" },
+		{ "UI/Dialog_Share", ". Dialog_Share\n. UIPanel\nTitle UILabel\nMsg UILabel\nBtnOK UIButton" },
+		{ "UI/Dialog_Single", ". Dialog\n. UIPanel\nTitle UILabel\nMsg UILabel" },
 		{ "Effect/Fx_Coin", ". Fx_Coin\nFx" },
 		{ "Effect/Fx_Skill3", ". Animator" },
 	};
@@ -133,8 +134,8 @@ Canvas/Panel/RootGround/G2 Image
 
 	// The smallest data the jobs read: two regions, two Korean foods, one store with two levels,
 	// one guest kind with a sure tip, six grade-1 chefs (three are the tutorial applicants), the
-	// three active skills and a passive one, quests with a nickname reward, two resources and a
-	// research.
+	// three active skills and a passive one, quests with a nickname reward, two resources, a
+	// research and a gem shop item.
 	static MsgGameData MakeData()
 	{
 		var d = new MsgGameData();
@@ -210,6 +211,7 @@ Canvas/Panel/RootGround/G2 Image
 		d.resources.Add(new MsgResource { uid = 1301, prob = 0.5f });
 		d.resources.Add(new MsgResource { uid = 1302, prob = 0.5f });
 		d.researches.Add(new MsgResearch { uid = 1401, type = FoodType.KOREAN, bonusType = MsgResearch.BonusType.Price, bonusValue = 0.5f, required_resources = { 1301, 1302 } });
+		d.shopItems.Add(new MsgShopItem { uid = 1501, type = MsgShopItem.ShopItemType.Dia, title = "shop1", amount = 100, price = new MsgPrice { type = PriceType.PRICE_DOLLAR, priceString = "0.99" }, product_id_playstore = "gem_100", product_id_appstore = "ios.gem_100" });
 		return d;
 	}
 
@@ -496,7 +498,7 @@ Canvas/Panel/RootGround/G2 Image
 	}
 
 	[Fact]
-	public void Region_IsBought_WithGems_OnlyWhenTheyAreThere()
+	public void Region_IsBought_WithGems_OnlyWhenTheyAreThere_AndItsShareGivesGemsOnlyWhenShared()
 	{
 		MsgRegion second = GameDataManager.instance.regions[1];
 		User.userEnc.Gem = 40;
@@ -507,7 +509,38 @@ Canvas/Panel/RootGround/G2 Image
 		Assert.True(User.BuyRegion(second, true));
 		Assert.NotNull(User.GetUserRegionByUid(second.uid));
 		Assert.Equal(10ul, User.userEnc.Gem);
-		Assert.NotNull(mUI.transform.Find("RootDialog").GetComponentInChildren<Dialog_Share>());
+
+		// OK on the share offer shares; Facebook's stand-in answers not shared, so no gems. Only a
+		// shared answer, the test's own, gives them.
+		Dialog_Share share = mUI.transform.Find("RootDialog").GetComponentInChildren<Dialog_Share>();
+		StubHost.Frame();
+		share.transform.Find("BtnOK").gameObject.SendMessage("OnClick");
+		StubHost.Frame();
+		Assert.Equal(0, mUI.transform.Find("RootDialog").childCount);
+		Assert.Equal(10ul, User.userEnc.Gem);
+		FacebookManager.instance.OnShareResult(true);
+		Assert.Equal(15ul, User.userEnc.Gem);
+	}
+
+	[Fact]
+	public void Gems_BoughtInTheShop_AreUnpaidOffTheDevice_AndGrantedOnThePaidAnswerForTheirPlayStoreId()
+	{
+		// The shop's purchase handler and products, as GameScene sets them up once the patch is done.
+		typeof(GameScene).GetMethod("InitSSGameLib", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mScene, null);
+		GameObject loading = mUI.transform.Find("DarkPanel").gameObject;
+		ulong gems = User.userEnc.Gem;
+
+		// Bought as MenuPanel_Shop does: the loading cover up, then the product by its Play Store id.
+		loading.SetActive(true);
+		SSUnityGameIAP.ProductInfo info = SSUnityGameIAP.Instance.GetProductInfo("gem_100");
+		SSUnityGameIAP.Instance.PurchaseItem(info.productId, info.title, info.readablePrice, info.itemType);
+		Assert.Equal(gems, User.userEnc.Gem);
+		Assert.False(loading.activeSelf);
+		Assert.Equal("str.title.buy.gem.fail", mUI.transform.Find("RootDialog").GetComponentInChildren<UILabel>().text);
+
+		// A store's paid answer (the test's own) grants the item.
+		SSUnityGameIAP.Instance.OnPurchaseProductResult("{\"productId\":\"gem_100\",\"purchaseType\":1}");
+		Assert.Equal(gems + 100, User.userEnc.Gem);
 	}
 
 	[Fact]

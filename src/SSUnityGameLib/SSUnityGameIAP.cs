@@ -204,13 +204,13 @@ public class SSUnityGameIAP : SSUnitySingleton<SSUnityGameIAP>
         }
         else {// Unity Editor Test
             
-            // Outside the devices the purchase succeeds at once with no store involved. pi is null
-            // when the id was never added.
+            // Outside the devices there is no store to pay, so the purchase answers at once as not
+            // paid. pi is null when the id was never added.
             Debug.Log(string.Format("SSUnityGameLocalPush.PurchaseItem({0},{1},{2},{3}", productId, title, price, itemType));
 
             ProductInfo pi = GetProductInfo (productId);
             if (SetOnPurchaseProductResult != null) {
-                SetOnPurchaseProductResult ((ProductInfo)pi, PurchaseType.PurchaseTypePurchased);
+                SetOnPurchaseProductResult ((ProductInfo)pi, PurchaseType.PurchaseTypeFailed);
             }
         }
     }
