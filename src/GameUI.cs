@@ -51,6 +51,7 @@ public class GameUI : MonoBehaviour
 		private GameObject	mQuitDialog;
 
 		private	float		mTimeScaleOnTutorial;
+		private bool		mLastCommentTouched;
 
 		private bool		mShowQuestBadge		= false;
 
@@ -492,9 +493,12 @@ public class GameUI : MonoBehaviour
 								mTutorial.GoToStep (TUTORIAL_STEP.EXPLAIN_QUEST_MENU);
 						} else if (currentStep == TUTORIAL_STEP.EXPLAIN_QUEST_MENU) {
 								mTutorial.GoToStep (TUTORIAL_STEP.TAP_BALLON);		
-						} else if (currentStep == TUTORIAL_STEP.LAST_COMMENT) {
+						} else if (currentStep == TUTORIAL_STEP.LAST_COMMENT && mLastCommentTouched) {
 								FinishTutorial ();
 						}
+						// The balloon's touch shows the last comment when it begins, so its own
+						// release leaves the comment up and the next tap ends the tutorial.
+						mLastCommentTouched = currentStep == TUTORIAL_STEP.LAST_COMMENT;
 				}
 		}
 		

@@ -399,7 +399,7 @@ public class MenuPanel_Chef : MonoBehaviour
 										UserDataManager.instance.GradeUpChef( userChef );
 										// The store the chef works on is refreshed so its
 										// displayed chef stats match the new grade.
-										var info = gameScene.GetStoreInfo( (int)userChef.floor, GameDataManager.instance.GetRegion( userChef.region ));
+										var info = GameDataManager.instance.GetRegion( userChef.region ) != null ? gameScene.GetStoreInfo( (int)userChef.floor, GameDataManager.instance.GetRegion( userChef.region )) : null;
 										if (info != null)
 										{
 											info.RefreshChefInfo();

@@ -13,7 +13,8 @@ using Xunit;
 // Store look up (Resources "Scene"), whose GameScene.Awake loads the game data below from
 // Resources "CommonData/gamedata" and the user save, as it does without the download. GameScene
 // and GameUI are switched off after their Awake, so frames run the stores, guests and effects but
-// not the patch download and chat of their Start.
+// not the patch download and chat of their Start. Jobs that rest on the repository's data open the
+// scene again on data/gamedata.json.
 [Collection("Engine")]
 public class GameplayTests : IDisposable
 {
@@ -57,6 +58,30 @@ MainGameObject GameScene
 ""UI Root/DarkPanel/Bg/Txt"" UILabel
 ""UI Root/MenuPanel_Food"" GameObject active=false
 ""UI Root/MenuPanel_Chef"" GameObject active=false
+""UI Root/MenuPanel_Chef"" MenuPanel_Chef
+""UI Root/MenuPanel_Chef/Title"" UILabel
+""UI Root/MenuPanel_Chef/BtnHireMenu/Badge""
+""UI Root/MenuPanel_Chef/BtnListMenu/Badge""
+""UI Root/MenuPanel_Chef/RootHire/RootSearching"" MenuChef_Searching
+""UI Root/MenuPanel_Chef/RootHire/RootSearching/Progress"" UISprite
+""UI Root/MenuPanel_Chef/RootHire/RootSearching/SearchingLabel"" UILabel
+""UI Root/MenuPanel_Chef/RootHire/RootSearching/BtnQuick/Txt"" UILabel
+""UI Root/MenuPanel_Chef/RootHire/RootSearching/BtnQuick/Cost"" UILabel
+""UI Root/MenuPanel_Chef/RootHire/RootSearchFinish"" MenuChef_SearchFinish
+""UI Root/MenuPanel_Chef/RootHire/RootSearchFinish/Dimmer_Top""
+""UI Root/MenuPanel_Chef/RootHire/RootSearchFinish/Light"" UISprite
+""UI Root/MenuPanel_Chef/RootHire/RootSearchFinish/RootFull/FullLabel"" UILabel
+""UI Root/MenuPanel_Chef/RootHire/RootSelectedChefInfo"" MenuChef_SelectedChefInfo
+""UI Root/MenuPanel_Chef/RootHire/RootSelectedChefInfo/BtnNego"" UIButton
+""UI Root/MenuPanel_Chef/RootHire/RootSelectedChefInfo/BtnNego/Txt"" UILabel
+""UI Root/MenuPanel_Chef/RootHire/RootSelectedChefInfo/BtnBuy"" UIButton
+""UI Root/MenuPanel_Chef/RootHire/RootSelectedChefInfo/BtnBuy/Txt"" UILabel
+""UI Root/MenuPanel_Chef/RootHire/RootSelectedChefInfo/BtnBuy/DiaPrice"" UILabel
+""UI Root/MenuPanel_Chef/RootHire/RootSelectedChefInfo/RootInfo/TitlePrice"" UILabel
+""UI Root/MenuPanel_Chef/RootHire/RootSelectedChefInfo/RootInfo/TitleGuest"" UILabel
+""UI Root/MenuPanel_Chef/RootList/RootRegionBtn""
+""UI Root/MenuPanel_Chef/RootList/Panel/List"" UIInfiniteTableView CellHeight=100 LineCount=1
+""UI Root/MenuPanel_Chef/RootList/Panel/List"" UIPanel
 ""UI Root/MenuPanel_Skill"" GameObject active=false
 ""UI Root/MenuPanel_Store"" GameObject active=false
 ""UI Root/MenuPanel_Quest"" GameObject active=false
@@ -65,15 +90,16 @@ Canvas/Panel/ScrollRect ScrollRect
 Canvas/Panel/ScrollRect/RectTransform RectTransform
 Canvas/Panel/ScrollRect/RectTransform/RootExpand/BtnExpand Button
 Canvas/Panel/ScrollRect/RectTransform/RootRegion/R1/RootStore
+Canvas/Panel/ScrollRect/RectTransform/RootRegion/R1/BgImg
 Canvas/Panel/ScrollRect/RectTransform/RootRegion/R2/RootStore
+Canvas/Panel/ScrollRect/RectTransform/RootRegion/R2/BgImg
+Canvas/Panel/ScrollRect/RectTransform/Top
 Canvas/Panel/RootGround/G1 Image
 Canvas/Panel/RootGround/G2 Image
 ";
 
 	static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
 	{
-		{ "UI/Atlas_UI", ". UIAtlas spriteNames=q1,q2" },
-		{ "UI/Atlas_UI2", ". UIAtlas" },
 		{ "Guest/guest1", ". Guest\nImg Image\nImg Animator\nFx_Bubble Fx_Order\nFx_Bubble Animator\nFx_Bubble/Icon Image\nFx_Bubble/Gauge Image" },
 		{ "Chef/chef1", ". Chef\n. Animator\nRootPhoto/Photo Image\nBgInfo/Lv Text\nBgInfo/Star1\nBgInfo/Star2\nBgInfo/Star3" },
 		{ "Store/store1", ". Store\nRootGuest\nMoney Text\nRootInfo/Progress Image\nRootInfo/Floor Text\nRootInfo/Level Text\nRootLocate\nBtnLocate Image\nTxtBox/Txt Text\nRootSkill\nRootChef\nKitchen" },
@@ -83,7 +109,64 @@ Canvas/Panel/RootGround/G2 Image
 		{ "UI/Dialog_Share", ". Dialog_Share\n. UIPanel\nTitle UILabel\nMsg UILabel" },
 		{ "Effect/Fx_Coin", ". Fx_Coin\nFx" },
 		{ "Effect/Fx_Skill3", ". Animator" },
+		{ "UI/Tutorial", ". Tutorial\nTextBox/Txt UILabel\nArrow UISprite" },
+		{ "UI/Balloon", ". UISprite" },
+		{ "UI/Dialog_Tutorial_Scroll", ". UIPanel" },
+		{ "UI/Dialog", ". UIPanel\n. Dialog\nTitle UILabel\nMsg UILabel\nBtnOK UIButton\nBtnCancel UIButton" },
+		{ "UI/MenuCell_Chef", ChefCell },
+		{ "Effect/Fx_Skill2", ". Animator" },
+		{ "UI/Dialog_Build", ". Dialog_Build\n. UIPanel\nPanel/List UIInfiniteTableView CellHeight=100 LineCount=1\nPanel/List UIPanel" },
+		{ "UI/ListItem_Build", ". Dialog_Build_ListItem\nType UISprite\nImg UISprite\nBg UISprite\nName UILabel\nBtn UIButton\nBtn/Cost UILabel\nBtn/Txt UILabel\nRootCondition/Floor UILabel\nRootCondition/Store UILabel\nDim" },
 	};
+
+	// A cell of the chef list (the table view of MenuPanel_Chef's RootList).
+	const string ChefCell = @"
+. MenuCell_Chef
+Bg UISprite
+BgMatch UISprite
+Dim
+RootEmpty/EmptyTxt UILabel
+RootInfo/Icon UISprite
+RootInfo/IconFB UITexture
+RootInfo/Star UISprite
+RootInfo/IconType UISprite
+RootInfo/Progress UISprite
+RootInfo/Name UILabel
+RootInfo/SkillDesc UILabel
+RootInfo/ProressTxt UILabel
+RootInfo/StatPrice UILabel
+RootInfo/StatGuest UILabel
+RootInfo/Floor UILabel
+RootInfo/TitlePrice UILabel
+RootInfo/TitleGuest UILabel
+RootInfo/RootGaugePrice
+RootInfo/RootGaugeGuest
+BtnLocate UIButton
+BtnLocate/Txt UILabel
+BtnFire UIButton
+BtnFire/Txt UILabel
+BtnBuySlot UIButton
+BtnBuySlot/Txt UILabel
+BtnBuySlot/Cost UILabel
+BtnGradeUp UIButton
+";
+
+	// What the tutorial's steps use besides: the UI camera and the first two skill buttons.
+	static readonly string TutorialScene = @"
+""UI Root/Camera"" Camera
+""UI Root/Camera"" UICamera
+" + string.Format(SkillButton, 1, 0) + string.Format(SkillButton, 2, 1);
+
+	const string SkillButton = @"
+""UI Root/BottomMenu/RootSkillBtn/Btn{0}"" SkillButton Index={1}
+""UI Root/BottomMenu/RootSkillBtn/Btn{0}"" UIButton
+""UI Root/BottomMenu/RootSkillBtn/Btn{0}/RootDim/Dim"" UISprite
+""UI Root/BottomMenu/RootSkillBtn/Btn{0}/RootDim/Txt"" UILabel
+""UI Root/BottomMenu/RootSkillBtn/Btn{0}/RootDim/Cost"" UILabel
+""UI Root/BottomMenu/RootSkillBtn/Btn{0}/Lock""
+""UI Root/BottomMenu/RootSkillBtn/Btn{0}/Border"" UISprite
+""UI Root/BottomMenu/RootSkillBtn/Btn{0}/Desc"" UILabel
+";
 
 	public GameplayTests()
 	{
@@ -91,9 +174,8 @@ Canvas/Panel/RootGround/G2 Image
 		StubHost.ResourcesPath = Path.Combine(mDir, "Resources");
 		StubHost.PersistentDataPath = Path.Combine(mDir, "save");
 		Directory.CreateDirectory(StubHost.PersistentDataPath);
-		Write("Scene.prefab", ScenePrefab);
-		foreach (var prefab in Prefabs)
-			Write(prefab.Key + ".prefab", prefab.Value);
+		Write("UI/Atlas_UI.prefab", ". UIAtlas spriteNames=q1,q2");
+		Write("UI/Atlas_UI2.prefab", ". UIAtlas");
 		Write("Food/Src/f1.png", "png");
 		Write("Food/Src/f2.png", "png");
 		using (var stream = new MemoryStream())
@@ -104,6 +186,26 @@ Canvas/Panel/RootGround/G2 Image
 
 		// The singletons of earlier tests go, so this scene loads its own data, save and strings.
 		GameProcess.ClearStatics();
+		OpenScene();
+	}
+
+	// The scene again, on the repository's data and the game's Resources, loaded as the Intro scene
+	// leaves them to the Game scene.
+	void OpenSceneOnRepositoryData(string more = "")
+	{
+		StubHost.Reset();
+		GameProcess.LoadRepositoryData(Path.Combine(mDir, "repo"));
+		Constants.useDownloadData = true;
+		Write("BG/Src/bg_1.png", "png");
+		Write("BG/Src/bg_2.png", "png");
+		OpenScene(more);
+	}
+
+	void OpenScene(string more = "")
+	{
+		Write("Scene.prefab", ScenePrefab + more);
+		foreach (var prefab in Prefabs)
+			Write(prefab.Key + ".prefab", prefab.Value);
 		ObjectPoolManager.instance.Reset();
 
 		GameObject scene = UnityEngine.Object.Instantiate(Resources.Load("Scene")) as GameObject;
@@ -341,6 +443,138 @@ Canvas/Panel/RootGround/G2 Image
 		Assert.DoesNotContain(chef, User.user.chefs);
 		Assert.Null(store.WorkingChef);
 		Assert.Equal(1ul, User.GetProgressAmount(GameDataManager.instance.GetQuest(1104)));
+	}
+
+	// A chef in no store, graded up from the chef list: the gems paid, the grade raised, and the
+	// gem label and the list redrawn.
+	[Fact]
+	public void Chef_InNoStore_IsGradedUpFromTheChefList()
+	{
+		OpenSceneOnRepositoryData();
+		MsgUserChef chef = User.HireChef(User.GetAppliedChefList()[0], true, false);
+		HireManager.instance.StartSearching();
+		chef.lev = 3;	// its grade's max level
+		mUI.transform.Find("MenuPanel_Chef/RootList/Panel/List").GetComponent<UIInfiniteTableView>().TemplatePrefab = Resources.Load<GameObject>("UI/MenuCell_Chef");
+		mUI.transform.Find("BottomMenu/RootMenuBtn/BtnMenuChef").gameObject.SendMessage("OnClick");
+		StubHost.Frame();
+		mUI.transform.Find("MenuPanel_Chef/BtnListMenu").gameObject.SendMessage("OnClick");
+		Transform cell = mUI.transform.Find("MenuPanel_Chef").GetComponentInChildren<MenuCell_Chef>().transform;
+		cell.Find("BtnGradeUp").gameObject.SendMessage("OnClick");
+		StubHost.Frame();
+		mUI.transform.Find("RootDialog").GetComponentInChildren<Dialog>().transform.Find("BtnOK").gameObject.SendMessage("OnClick");
+
+		Assert.Equal(2u, chef.star);
+		Assert.Equal(40ul, User.userEnc.Gem);
+		Assert.Equal("40", mUI.transform.Find("TopBar/RootDia/DiaLabel").GetComponent<UILabel>().text);
+		Assert.Equal("ui_star32_2", cell.Find("RootInfo/Star").GetComponent<UISprite>().spriteName);
+	}
+
+	// The repository's data holds chefs enough that, with every slot bought and filled, a search
+	// still finds three applicants.
+	[Fact]
+	public void Chef_SearchFindsThreeApplicants_WithEverySlotFilled()
+	{
+		OpenSceneOnRepositoryData();
+		User.userEnc.ChefCap = (uint)GameDataManager.GetSetting("max_chef_slot").v_int;
+		while (User.user.chefs.Count < User.userEnc.ChefCap)
+		{
+			User.HireChef(User.GetAppliedChefList()[0], true, false);
+			HireManager.instance.StartSearching();
+			User.user.chef_appear_time = DateTime.Now.AddSeconds(-1).ToString();
+			HireManager.instance.CheckState();
+		}
+
+		Assert.Equal(3, User.GetAppliedChefList().Count);
+		Assert.All(User.GetAppliedChefList(), applicant => Assert.Null(User.GetUserChefByUid(applicant.uid)));
+	}
+
+	// The tutorial of a new user on the repository's data, each step taken where the game takes it:
+	// GameUI's touch-ups and buttons, the guest, the store and the build dialog. The menus' steps
+	// (their panels are not in this scene) are taken as the menus take them, with the tutorial's
+	// purchases.
+	[Fact]
+	public void Tutorial_RunsFromItsFirstStepToItsEnd_OnTheRepositoryData()
+	{
+		OpenSceneOnRepositoryData(TutorialScene);
+		Store store = ShowFirstStore();
+		Action tap = () => mUI.gameObject.SendMessage("OnTouchUp", new Gesture(), SendMessageOptions.RequireReceiver);
+		Action<string> click = path => mUI.transform.Find(path).gameObject.SendMessage("OnClick");
+		Func<string, MsgFood> food = name => GameDataManager.instance.GetFood(GameDataManager.instance.GetUidByString(name));
+
+		// GameUI's start for a user whose tutorial is not finished: the chat brought up (no chat
+		// server answers here) and the tutorial; the loading panel gone, as the sign-in's answer
+		// takes it. The first comment comes a second later.
+		_ = HSChatManager.Instance;
+		mUI.gameObject.SendMessage("StartTutorial");
+		mUI.transform.Find("DarkPanel").gameObject.SetActive(false);
+		Frames(1.1f);
+		Assert.Equal(TUTORIAL_STEP.FIRST_COMMENT, mUI.GetTutorialStep());
+		tap();
+		Frames(2.1f);
+		Assert.Equal(TUTORIAL_STEP.GUEST_ENTERED, mUI.GetTutorialStep());
+		tap();
+		Frames(1.6f);
+		Assert.Equal(TUTORIAL_STEP.TAP_BUBBLE, mUI.GetTutorialStep());
+		store.transform.Find("RootGuest").GetComponentInChildren<Guest>().OnTap();
+		Frames(5f);
+		Assert.Equal(TUTORIAL_STEP.TAP_COLLECT_BTN, mUI.GetTutorialStep());
+		click("BottomMenu/RootMoney/BtnCollect");
+		Frames(1f);
+		Assert.Equal(TUTORIAL_STEP.TAP_FOOD_MENU_1, mUI.GetTutorialStep());
+		Assert.Equal(1110ul, User.userEnc.Gold);
+
+		// The food, store and chef menus: food.korean.1 to level 5, the store's level 2,
+		// food.korean.1 to level 10, food.korean.2 learned, the second applicant hired.
+		mUI.StartTutorialStep(TUTORIAL_STEP.TAP_FOOD_UPGRADE);
+		while (User.GetUserFoodByUid(food("food.korean.1").uid).lev < 5)
+			Assert.True(User.UpgradeFood(food("food.korean.1")));
+		mUI.StartTutorialStep(TUTORIAL_STEP.TAP_STORE_UPGRADE);
+		Assert.True(User.Pay(User.GetStoreLevelUpCost(User.user.stores[0])));
+		User.LevelupStore(User.user.stores[0]);
+		mUI.StartTutorialStep(TUTORIAL_STEP.TAP_FOOD_UPGRADE2);
+		while (User.GetUserFoodByUid(food("food.korean.1").uid).lev < 10)
+			Assert.True(User.UpgradeFood(food("food.korean.1")));
+		mUI.StartTutorialStep(TUTORIAL_STEP.TAP_FOOD_LEARN);
+		Assert.True(User.UpgradeFood(food("food.korean.2")));
+		mUI.StartTutorialStep(TUTORIAL_STEP.TAP_CHEF_LOCATE_BTN);
+		mScene.SetChefLocateMode(User.HireChef(User.GetAppliedChefList()[1], true, false));
+		mUI.StartTutorialStep(TUTORIAL_STEP.TAP_STORE_TO_LOCATE);
+		store.OnBtnLocate();
+		Assert.Equal(TUTORIAL_STEP.TAP_BUILD_BTN, mUI.GetTutorialStep());
+		Assert.Equal(170ul, User.userEnc.Gold);
+
+		// The build button, then the store on floor 2 for 150 gold from the dialog's first entry.
+		Resources.Load<GameObject>("UI/Dialog_Build").transform.Find("Panel/List").GetComponent<UIInfiniteTableView>().TemplatePrefab = Resources.Load<GameObject>("UI/ListItem_Build");
+		mScene.OnBtnExpand();
+		Assert.Equal(TUTORIAL_STEP.TAP_BUILD_CONFIRM, mUI.GetTutorialStep());
+		StubHost.Frame();
+		Transform build = mUI.GetComponentInChildren<Dialog_Build_ListItem>().transform.Find("Btn");
+		Assert.True(build.GetComponent<UIButton>().isEnabled);
+		build.gameObject.SendMessage("OnClick");
+		StubHost.Frame();
+		Assert.Equal(TUTORIAL_STEP.TAP_SKILL_SWAP_BTN, mUI.GetTutorialStep());
+		Assert.Equal(2, User.user.stores.Count);
+		Assert.Equal(20ul, User.userEnc.Gold);
+
+		// The skill bar, its two skills, the menu bar, two comments and the balloon.
+		click("BottomMenu/BtnSwap");
+		click("BottomMenu/RootSkillBtn/Btn1");
+		click("BottomMenu/RootSkillBtn/Btn2");
+		click("BottomMenu/BtnSwap");
+		Assert.Equal(TUTORIAL_STEP.EXPLAIN_SKILL_MENU, mUI.GetTutorialStep());
+		tap();
+		tap();
+		Assert.Equal(TUTORIAL_STEP.TAP_BALLON, mUI.GetTutorialStep());
+
+		// The balloon's touch begins: GameScene.Update shows the last comment (the engine stand-in
+		// has no touches). Its release leaves the comment up; the next tap ends the tutorial.
+		mUI.StartTutorialStep(TUTORIAL_STEP.LAST_COMMENT);
+		tap();
+		Assert.True(mUI.isTutorialShowing());
+		Assert.Equal(TUTORIAL_STEP.LAST_COMMENT, mUI.GetTutorialStep());
+		tap();
+		Assert.False(mUI.isTutorialShowing());
+		Assert.True(User.user.tutorial_finished);
 	}
 
 	[Fact]

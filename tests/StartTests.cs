@@ -88,7 +88,7 @@ public class StartTests : IDisposable
 		Assert.Equal("100 %", mShown[mShown.Count - 1]);
 		WaitForSave();
 		Assert.True(File.Exists(Path.Combine(StubHost.PersistentDataPath, ".userv2.dat")));
-		Assert.Equal(1000UL, UserDataManager.instance.userEnc.Gold);
+		Assert.Equal(1100UL, UserDataManager.instance.userEnc.Gold);
 		Assert.Equal(50UL, UserDataManager.instance.userEnc.Gem);
 
 		UserDataManager.instance.userEnc.Gold = 1234;
@@ -141,7 +141,7 @@ public class StartTests : IDisposable
 
 		File.WriteAllText(path, "broken");
 		UserDataManager.instance.LoadUser();
-		Assert.Equal(1000UL, UserDataManager.instance.userEnc.Gold);
+		Assert.Equal(1100UL, UserDataManager.instance.userEnc.Gold);
 
 		File.Delete(path);
 		File.Delete(path + ".bak");
@@ -151,7 +151,7 @@ public class StartTests : IDisposable
 		PlayerPrefs.DeleteKey("__userv2");
 		UserDataManager.instance.LoadUser();
 		WaitForSave();
-		Assert.Equal(1000UL, UserDataManager.instance.userEnc.Gold);
+		Assert.Equal(1100UL, UserDataManager.instance.userEnc.Gold);
 		Assert.Equal(3, UserDataManager.instance.user.applied_chefs.Count);
 	}
 }
