@@ -197,8 +197,6 @@ BtnGradeUp UIButton
 		StubHost.Reset();
 		GameProcess.LoadRepositoryData(Path.Combine(mDir, "repo"));
 		Constants.useDownloadData = true;
-		Write("BG/Src/bg_1.png", "png");
-		Write("BG/Src/bg_2.png", "png");
 		OpenScene(more);
 	}
 
