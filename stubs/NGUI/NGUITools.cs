@@ -5,19 +5,11 @@ using UnityEngine;
 
 public static class NGUITools
 {
-	// A copy of prefab under parent, at the parent's origin with unit scale, keeping the prefab's name.
+	// A copy of prefab made a child of parent, keeping its local position and scale.
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		GameObject go = Object.Instantiate(prefab) as GameObject;
-		go.name = prefab.name;
-		if (parent != null)
-		{
-			go.transform.SetParent(parent.transform, false);
-			go.layer = parent.layer;
-		}
-		go.transform.localPosition = Vector3.zero;
-		go.transform.localRotation = Quaternion.identity;
-		go.transform.localScale = Vector3.one;
+		GameObject go = (GameObject)Object.Instantiate(prefab);
+		go.transform.SetParent(parent.transform, false);
 		return go;
 	}
 
@@ -29,17 +21,15 @@ public static class NGUITools
 
 	public static T[] FindActive<T>() where T : Component { return Object.FindObjectsOfType<T>(); }
 
-	// Renumbers the active panels 0, 1, 2... in depth order, equal depths staying equal.
+	// Gives each active panel the rank of its depth among the depths in use (0 for the lowest), so the order stays
+	// and the depths have no gaps.
 	public static void NormalizePanelDepths()
 	{
-		List<UIPanel> panels = new List<UIPanel>(FindActive<UIPanel>());
-		panels.Sort((a, b) => a.depth.CompareTo(b.depth));
-		int start = 0, current = panels.Count > 0 ? panels[0].depth : 0;
-		foreach (UIPanel p in panels)
-		{
-			if (p.depth != current) { current = p.depth; start++; }
-			p.depth = start;
-		}
+		UIPanel[] panels = FindActive<UIPanel>();
+		List<int> depths = new List<int>();
+		foreach (UIPanel p in panels) if (!depths.Contains(p.depth)) depths.Add(p.depth);
+		depths.Sort();
+		foreach (UIPanel p in panels) p.depth = depths.IndexOf(p.depth);
 	}
 }
 

@@ -1,40 +1,47 @@
 // Stand-in for NGUI's panels and scrolling (UIPanel, UIScrollView, UIDragScrollView, SpringPanel, UIGrid):
-// the clip region, its offset and the panel's position are plain state; nothing is drawn or clipped.
+// the clip region is plain state; a panel that scrolls moves its transform while its clip region stays where it
+// was on screen, so in the panel's own space the region moves the other way. Nothing is drawn or clipped.
+using System;
 using UnityEngine;
 
 public class UIPanel : MonoBehaviour
 {
 	public int depth;
-	public float alpha = 1f;
-	public Vector4 baseClipRegion;			// centre x, y and size z, w
-	public Vector2 clipOffset;
+	public Vector4 baseClipRegion;			// centre x, y and size z, w, as set
 	public Vector2 clipSoftness;
+	Vector2 mScrolled;						// how far the panel has scrolled since
 
 	public Vector4 clipRange { get { return baseClipRegion; } set { baseClipRegion = value; } }
-	public Vector4 finalClipRegion { get { return new Vector4(baseClipRegion.x + clipOffset.x, baseClipRegion.y + clipOffset.y, baseClipRegion.z, baseClipRegion.w); } }
 	public float width { get { return baseClipRegion.z; } }
 	public float height { get { return baseClipRegion.w; } }
 
-	// The offset that moves the rectangle min..max inside the clip region (as NGUIMath.ConstrainRect).
+	// the clip region's low (left, bottom) and high (right, top) corners in the panel's space now
+	internal Vector2 Low { get { return new Vector2(baseClipRegion.x - mScrolled.x - width / 2f, baseClipRegion.y - mScrolled.y - height / 2f); } }
+	internal Vector2 High { get { return new Vector2(baseClipRegion.x - mScrolled.x + width / 2f, baseClipRegion.y - mScrolled.y + height / 2f); } }
+
+	internal void Scroll(Vector3 by)
+	{
+		transform.localPosition += by;
+		mScrolled = new Vector2(mScrolled.x + by.x, mScrolled.y + by.y);
+	}
+
+	// The smallest move of the content min..max that puts it inside the clip region or, when the content is the
+	// larger, over all of the region.
 	public Vector3 CalculateConstrainOffset(Vector2 min, Vector2 max)
 	{
-		Vector4 cr = finalClipRegion;
-		Vector2 aMin = new Vector2(cr.x - cr.z * 0.5f, cr.y - cr.w * 0.5f), aMax = new Vector2(cr.x + cr.z * 0.5f, cr.y + cr.w * 0.5f);
-		float dx = (max.x - min.x) - (aMax.x - aMin.x), dy = (max.y - min.y) - (aMax.y - aMin.y);
-		if (dx > 0f) { aMin.x -= dx; aMax.x += dx; }
-		if (dy > 0f) { aMin.y -= dy; aMax.y += dy; }
-		Vector3 offset = Vector3.zero;
-		if (min.x < aMin.x) offset.x += aMin.x - min.x;
-		if (max.x > aMax.x) offset.x -= max.x - aMax.x;
-		if (min.y < aMin.y) offset.y += aMin.y - min.y;
-		if (max.y > aMax.y) offset.y -= max.y - aMax.y;
-		return offset;
+		return new Vector3(Fit(min.x, max.x, Low.x, High.x), Fit(min.y, max.y, Low.y, High.y), 0f);
+	}
+
+	static float Fit(float min, float max, float low, float high)
+	{
+		float lowEdges = low - min, highEdges = high - max;	// the moves that line up the low or the high edges
+		return Mathf.Clamp(0f, Mathf.Min(lowEdges, highEdges), Mathf.Max(lowEdges, highEdges));
 	}
 }
 
 public class UIScrollView : MonoBehaviour
 {
-	public enum Movement { Horizontal, Vertical, Unrestricted }
+	public enum Movement { Horizontal, Vertical }
 	public Movement movement = Movement.Horizontal;
 
 	protected Transform mTrans;
@@ -48,7 +55,7 @@ public class UIScrollView : MonoBehaviour
 	protected virtual void Awake() { mTrans = transform; mPanel = GetComponent<UIPanel>(); }
 	public virtual void Start() { }
 
-	// The bounds of the widgets under the view, in its local space.
+	// The bounds of the widgets under the view, in its local space (measured once, again after ResetPosition).
 	public virtual Bounds bounds
 	{
 		get
@@ -70,39 +77,26 @@ public class UIScrollView : MonoBehaviour
 		}
 	}
 
-	// As NGUI: x, y in 0..1 of the scrollable range; moves the view and shifts the clip offset.
+	// Scrolls along the view's movement to x (or y) from 0 to 1 of the content: at 0 the content's left (top) edge is
+	// at the clip region's, at 1 its right (bottom) edge. There are no scroll bars here to update.
 	public virtual void SetDragAmount(float x, float y, bool updateScrollbars)
 	{
 		Bounds b = bounds;
-		if (b.min.x == b.max.x || b.min.y == b.max.y) return;
-		Vector4 clip = panel.finalClipRegion;
-		float ox = Mathf.Lerp(b.min.x + clip.z * 0.5f, b.max.x - clip.z * 0.5f, x);
-		float oy = Mathf.Lerp(b.max.y - clip.w * 0.5f, b.min.y + clip.w * 0.5f, y);
-		bool h = movement != Movement.Vertical, v = movement != Movement.Horizontal;
-		if (!updateScrollbars)
-		{
-			Vector3 pos = transform.localPosition;
-			if (h) pos.x += clip.x - ox;
-			if (v) pos.y += clip.y - oy;
-			transform.localPosition = pos;
-		}
-		if (h) clip.x = ox;
-		if (v) clip.y = oy;
-		panel.clipOffset = new Vector2(clip.x - panel.baseClipRegion.x, clip.y - panel.baseClipRegion.y);
+		if (b.min.x == b.max.x || b.min.y == b.max.y) return;	// no content
+		if (movement == Movement.Horizontal)
+			panel.Scroll(new Vector3(Mathf.Lerp(panel.Low.x - b.min.x, panel.High.x - b.max.x, x), 0f, 0f));
+		else
+			panel.Scroll(new Vector3(0f, Mathf.Lerp(panel.High.y - b.max.y, panel.Low.y - b.min.y, y), 0f));
 	}
 
-	public virtual void MoveRelative(Vector3 relative)
-	{
-		transform.localPosition += relative;
-		panel.clipOffset -= new Vector2(relative.x, relative.y);
-	}
+	public virtual void MoveRelative(Vector3 relative) { panel.Scroll(relative); }
 
+	// Back to the start of the content, measured anew; a view that is not active stays where it is.
 	public void ResetPosition()
 	{
 		if (!isActiveAndEnabled) return;
 		mCalculatedBounds = false;
 		SetDragAmount(0f, 0f, false);
-		SetDragAmount(0f, 0f, true);
 	}
 }
 
@@ -111,20 +105,17 @@ public class UIDragScrollView : MonoBehaviour
 	public UIScrollView scrollView;
 }
 
-// Springs a panel to a position: the stand-in gets there on its next frame, then calls onFinished.
+// Springs a panel to a position: the stand-in gets there on its next frame (scrolling it), then calls onFinished.
 public class SpringPanel : MonoBehaviour
 {
-	public delegate void OnFinished();
-	public Vector3 target;
-	public float strength = 10f;
-	public OnFinished onFinished;
+	public Action onFinished;
+	Vector3 mTarget;
 
 	public static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
 	{
 		SpringPanel sp = go.GetComponent<SpringPanel>();
 		if (sp == null) sp = go.AddComponent<SpringPanel>();
-		sp.target = pos;
-		sp.strength = strength;
+		sp.mTarget = pos;
 		sp.onFinished = null;
 		sp.enabled = true;
 		return sp;
@@ -132,10 +123,7 @@ public class SpringPanel : MonoBehaviour
 
 	void Update()
 	{
-		Vector3 offset = target - transform.localPosition;
-		transform.localPosition = target;
-		UIPanel p = GetComponent<UIPanel>();
-		if (p != null) p.clipOffset -= new Vector2(offset.x, offset.y);
+		GetComponent<UIPanel>().Scroll(mTarget - transform.localPosition);
 		enabled = false;
 		if (onFinished != null) onFinished();
 	}
@@ -143,6 +131,5 @@ public class SpringPanel : MonoBehaviour
 
 public class UIGrid : MonoBehaviour
 {
-	public float cellWidth = 200f;
-	public float cellHeight = 200f;
+	public float cellWidth, cellHeight;
 }

@@ -6,9 +6,6 @@ namespace SocketIO
 		public string name;
 		public JSONObject data;
 
-		public SocketIOEvent(string name) : this(name, null) { }
 		public SocketIOEvent(string name, JSONObject data) { this.name = name; this.data = data; }
-
-		public override string ToString() { return string.Format("[SocketIOEvent: name={0}, data={1}]", name, data); }
 	}
 }

@@ -23,8 +23,8 @@ namespace UnityEngine
 		public byte[] bytes { get { return mBytes; } }
 	}
 
-	public enum TextureFormat { ARGB32 = 5 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+	public enum TextureFormat { ARGB32 }
+	public enum FilterMode { Bilinear }
 
 	public class Texture : Object
 	{
@@ -41,34 +41,13 @@ namespace UnityEngine
 			this.height = height;
 		}
 
-		// reads the size of a PNG or JPEG; the pixels are not decoded
+		// reads the size of a PNG (its IHDR width and height); the pixels are not decoded
 		public bool LoadImage(byte[] data)
 		{
-			if (data == null || data.Length < 24) return false;
-			if (data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
-			{
-				width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
-				height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
-				return true;
-			}
-			if (data[0] == 0xFF && data[1] == 0xD8)
-			{
-				for (int i = 2; i + 9 < data.Length;)
-				{
-					if (data[i] != 0xFF) { i++; continue; }
-					byte marker = data[i + 1];
-					int len = (data[i + 2] << 8) | data[i + 3];
-					if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-					{
-						height = (data[i + 5] << 8) | data[i + 6];
-						width = (data[i + 7] << 8) | data[i + 8];
-						return true;
-					}
-					i += 2 + len;
-				}
-				return true;
-			}
-			return false;
+			if (data == null || data.Length < 24 || data[0] != 0x89 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
+			width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+			height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+			return true;
 		}
 	}
 

@@ -25,7 +25,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() { return mGameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return mGameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
-
 	}
 
 	public class Behaviour : Component
@@ -38,8 +37,8 @@ namespace UnityEngine
 			{
 				if (mEnabled == value) return;
 				mEnabled = value;
-				if (gameObject != null && gameObject.activeInHierarchy && mAwoken && !mDestroyed)
-					Engine.Message(this, value ? "OnEnable" : "OnDisable");
+				if (value && gameObject != null && gameObject.activeInHierarchy && mAwoken && !mDestroyed)
+					Engine.Message(this, "OnEnable");
 			}
 		}
 		public bool isActiveAndEnabled { get { return mEnabled && !mDestroyed && gameObject != null && gameObject.activeInHierarchy; } }
@@ -53,26 +52,13 @@ namespace UnityEngine
 
 		public bool useGUILayout { get; set; } = true;
 
-
-		public Coroutine StartCoroutine(IEnumerator routine)
-		{
-			if (routine == null) throw new NullReferenceException("routine is null");
-			if (!gameObject.activeInHierarchy)
-			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
-				return null;
-			}
-			return Engine.StartRoutine(this, routine);
-		}
-		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in mCoroutines.ToArray()) if (c.mRoot == routine) c.Stop(); }
-		public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
+		// an inactive object runs no coroutine: none is started
+		public Coroutine StartCoroutine(IEnumerator routine) { return gameObject.activeInHierarchy ? Engine.StartRoutine(this, routine) : null; }
 		public void StopAllCoroutines() { foreach (Coroutine c in mCoroutines.ToArray()) c.Stop(); }
 
 		public void Invoke(string methodName, float time) { mInvokes.Add(new Engine.Invocation { method = methodName, at = Time.time + time, repeat = -1f }); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { mInvokes.Add(new Engine.Invocation { method = methodName, at = Time.time + time, repeat = repeatRate }); }
 		public void CancelInvoke() { mInvokes.Clear(); }
 		public void CancelInvoke(string methodName) { mInvokes.RemoveAll(i => i.method == methodName); }
-		public bool IsInvoking() { return mInvokes.Count > 0; }
-		public bool IsInvoking(string methodName) { return mInvokes.Exists(i => i.method == methodName); }
 	}
 }

@@ -31,17 +31,13 @@ namespace UnityEngine
 		{
 			return transform.position + new Vector3((v.x - 0.5f) * 2f * orthographicSize * Aspect, (v.y - 0.5f) * 2f * orthographicSize, v.z);
 		}
-		public Ray ScreenPointToRay(Vector3 s)
-		{
-			return new Ray(ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, 0f)), new Vector3(0f, 0f, 1f));
-		}
+		public Ray ScreenPointToRay(Vector3 s) { return new Ray(); }
 	}
 
 	public sealed class Animator : Behaviour
 	{
-		internal string mState = "";
 		public float speed { get; set; } = 1f;
-		public void Play(string stateName) { mState = stateName; }
+		public void Play(string stateName) { }
 	}
 
 	public sealed class AudioSource : Behaviour

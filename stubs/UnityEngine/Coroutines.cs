@@ -1,37 +1,25 @@
-// Stand-in for the Unity engine: coroutines and yield instructions (Coroutine, WaitForSeconds, WaitForEndOfFrame, AsyncOperation).
+// Stand-in for the Unity engine: coroutines and what they wait for (null: the next frame, WaitForSeconds on scaled
+// time, WaitForEndOfFrame, a WWW until its download ends, a nested IEnumerator run in place).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float mSeconds;
 		public WaitForSeconds(float seconds) { mSeconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForEndOfFrame { }
 
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public virtual void Reset() { }
-	}
+	// what LoadLevelAsync gives back; nothing here waits on it
+	public class AsyncOperation { }
 
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get { return true; } }
-	}
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal readonly MonoBehaviour mOwner;
-		internal readonly IEnumerator mRoot;
 		readonly Stack<IEnumerator> mStack = new Stack<IEnumerator>();
 		object mWait;
 		float mWaitUntil;
@@ -41,24 +29,17 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			mOwner = owner;
-			mRoot = routine;
 			mStack.Push(routine);
 		}
 
 		internal bool WaitsForEndOfFrame { get { return mWait is WaitForEndOfFrame; } }
 
+		// whether the routine may go on in this frame's coroutine pass
 		internal bool Ready()
 		{
-			if (mDone || Time.frameCount <= mYieldFrame) return false;
-			switch (mWait)
-			{
-				case WaitForSeconds _: return Time.time >= mWaitUntil;
-				case WaitForEndOfFrame _: return false;
-				case Coroutine other: return other.mDone;
-				case CustomYieldInstruction custom: return !custom.keepWaiting;
-				case AsyncOperation op: return op.isDone;
-				default: return true;
-			}
+			if (mDone || Time.frameCount <= mYieldFrame || mWait is WaitForEndOfFrame) return false;
+			if (mWait is WaitForSeconds) return Time.time >= mWaitUntil;
+			return !(mWait is WWW www) || www.isDone;
 		}
 
 		// runs the routine until its next yield
@@ -78,7 +59,7 @@ namespace UnityEngine
 					continue;
 				}
 				object y = top.Current;
-				if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { mStack.Push(nested); continue; }
+				if (y is IEnumerator nested) { mStack.Push(nested); continue; }
 				mWait = y;
 				mYieldFrame = Time.frameCount;
 				if (y is WaitForSeconds w) mWaitUntil = Time.time + w.mSeconds;

@@ -14,7 +14,6 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> sBehaviours = new List<MonoBehaviour>();
 		static readonly List<Coroutine> sRoutines = new List<Coroutine>();
 		static readonly List<Object> sDestroyQueue = new List<Object>();
-		static readonly List<KeyValuePair<Object, float>> sDelayed = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> sMethods = new Dictionary<(Type, string, int), MethodInfo>();
 
 		internal static void Register(GameObject go) { sObjects.Add(go); }
@@ -55,9 +54,9 @@ namespace UnityEngine
 			return null;
 		}
 
-		internal static bool Message(Component c, string name, object arg = null, bool withArg = false)
+		internal static bool Message(Component c, string name, object arg = null)
 		{
-			object r = Call(c, name, withArg ? arg : null, out bool found);
+			object r = Call(c, name, arg, out bool found);
 			if (found && r is IEnumerator e && c is MonoBehaviour mb && mb.gameObject.activeInHierarchy) StartRoutine(mb, e);
 			return found;
 		}
@@ -93,11 +92,7 @@ namespace UnityEngine
 				{
 					if (c.mDestroyed || go.activeInHierarchy != active) continue;
 					if (active) Activate(c);
-					else if (c is MonoBehaviour mb)
-					{
-						if (mb.enabled && mb.mAwoken) Message(mb, "OnDisable");
-						mb.StopAllCoroutines();
-					}
+					else if (c is MonoBehaviour mb) mb.StopAllCoroutines();
 				}
 			}
 			foreach (Transform child in go.transform.mChildren.ToArray()) RefreshActive(child.gameObject);
@@ -105,7 +100,6 @@ namespace UnityEngine
 
 		// --- destroy ---
 		internal static void DestroyAtEndOfFrame(Object obj) { if (!sDestroyQueue.Contains(obj)) sDestroyQueue.Add(obj); }
-		internal static void DestroyLater(Object obj, float at) { sDelayed.Add(new KeyValuePair<Object, float>(obj, at)); }
 
 		internal static void DestroyNow(Object obj)
 		{
@@ -116,10 +110,8 @@ namespace UnityEngine
 				DestroyTree(go);
 				go.transform.AttachTo(null);
 			}
-			else if (obj is Transform) Debug.LogError("Destroying the transform component is not allowed.");
 			else if (obj is Component c)
 			{
-				if (c is MonoBehaviour mb && mb.enabled && mb.mAwoken && c.gameObject.activeInHierarchy) Message(mb, "OnDisable");
 				DestroyComponent(c);
 				c.gameObject.mComponents.Remove(c);
 			}
@@ -159,13 +151,9 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in all) RunInvokes(mb);
 			foreach (Coroutine co in sRoutines.ToArray())
 				if (co.Ready() && !co.mOwner.mDestroyed) co.Step();
-			foreach (MonoBehaviour mb in all)
-				if (mb.mStarted && mb.isActiveAndEnabled) Message(mb, "LateUpdate");
 			foreach (Coroutine co in sRoutines.ToArray())
 				if (!co.mDone && co.WaitsForEndOfFrame && !co.mOwner.mDestroyed) co.Step();
 			sRoutines.RemoveAll(co => co.mDone);
-			foreach (var pair in sDelayed.ToArray())
-				if (Time.time >= pair.Value) { sDelayed.Remove(pair); DestroyAtEndOfFrame(pair.Key); }
 			while (sDestroyQueue.Count > 0)
 			{
 				Object o = sDestroyQueue[0];
@@ -183,8 +171,7 @@ namespace UnityEngine
 				if (Time.time < inv.at || !mb.mInvokes.Contains(inv)) continue;
 				if (inv.repeat > 0f) inv.at += inv.repeat;
 				else mb.mInvokes.Remove(inv);
-				Call(mb, inv.method, null, out bool found);
-				if (!found) Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + inv.method + " couldn't be called.");
+				Call(mb, inv.method, null, out _);
 				if (mb.mDestroyed) return;
 			}
 		}
@@ -196,7 +183,6 @@ namespace UnityEngine
 			sBehaviours.Clear();
 			sRoutines.Clear();
 			sDestroyQueue.Clear();
-			sDelayed.Clear();
 		}
 	}
 }

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
 	public sealed class GameObject : Object
 	{
 		[NonSerialized] internal readonly List<Component> mComponents = new List<Component>();
@@ -31,7 +29,6 @@ namespace UnityEngine
 		public Transform transform { get { return mTransform; } }
 		public GameObject gameObject { get { return this; } }
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 
 		public bool activeSelf { get { return mActiveSelf; } }
 		public bool activeInHierarchy
@@ -56,7 +53,7 @@ namespace UnityEngine
 				return mTransform;
 			}
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
+				if (GetComponent(req.mRequired) == null) AddComponent(req.mRequired);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.Attach(this);
 			if (activeInHierarchy) Engine.Activate(c);
@@ -116,23 +113,18 @@ namespace UnityEngine
 
 
 		// --- messages ---
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		// calls the method of that name (taking value, or nothing) on each script of an active object
+		public void SendMessage(string methodName, object value = null)
 		{
-			bool received = false;
 			foreach (Component c in mComponents.ToArray())
-				if (c is MonoBehaviour mb && !mb.mDestroyed && activeInHierarchy) received |= Engine.Message(mb, methodName, value, true);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+				if (c is MonoBehaviour mb && !mb.mDestroyed && activeInHierarchy) Engine.Message(mb, methodName, value);
 		}
+
 		// --- find ---
-		// Find returns an active object by name; a name with '/' is a path whose last parts must match (a leading '/' means from a root)
+		// Find returns an active object by name; a name with '/' is a path whose last parts must match
 		public static GameObject Find(string name)
 		{
-			if (string.IsNullOrEmpty(name)) return null;
-			bool rooted = name.StartsWith("/");
-			string[] parts = name.Trim('/').Split('/');
+			string[] parts = name.Split('/');
 			foreach (GameObject go in Engine.AllObjects())
 			{
 				if (!go.activeInHierarchy || go.name != parts[parts.Length - 1]) continue;
@@ -143,7 +135,7 @@ namespace UnityEngine
 					t = t.parent;
 					if (t == null || t.name != parts[i]) break;
 				}
-				if (i < 0 && (!rooted || t.parent == null)) return go;
+				if (i < 0) return go;
 			}
 			return null;
 		}

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { Escape }
 
-	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+	public enum TouchPhase { Began }
 
 	public struct Touch
 	{
@@ -24,6 +24,6 @@ namespace UnityEngine
 
 		public static bool GetKeyDown(KeyCode key) { return sDown.Contains(key); }
 		public static int touchCount { get { return 0; } }
-		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
+		public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException(nameof(index), "there are no touches"); }
 	}
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return mName; } set { mName = value ?? ""; } }
 		public HideFlags hideFlags { get; set; }
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && mDestroyed); }
 		public override int GetHashCode() { return mId; }
 
@@ -31,14 +30,7 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 
 		// --- Destroy ---
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t)
-		{
-			if (!Alive(obj)) return;
-			if (t > 0f) { Engine.DestroyLater(obj, Time.time + t); return; }
-			Engine.DestroyAtEndOfFrame(obj);
-		}
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
+		public static void Destroy(Object obj) { if (Alive(obj)) Engine.DestroyAtEndOfFrame(obj); }
 		public static void DontDestroyOnLoad(Object target) { }
 
 		// --- Find ---
@@ -54,7 +46,6 @@ namespace UnityEngine
 			foreach (GameObject go in Engine.AllObjects())
 			{
 				if (!go.activeInHierarchy) continue;
-				if (type.IsAssignableFrom(typeof(GameObject))) { list.Add(go); continue; }
 				foreach (Component c in go.mComponents)
 					if (type.IsInstanceOfType(c) && !c.mDestroyed) list.Add(c);
 			}
@@ -63,27 +54,18 @@ namespace UnityEngine
 		public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
 
 		// --- Instantiate ---
-		public static Object Instantiate(Object original) { return Clone(original); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-
-		static Object Clone(Object original)
+		// copies a GameObject (a prefab) with its children and their scripts' fields, references within the tree
+		// pointing into the copy
+		public static Object Instantiate(Object original)
 		{
-			if (!Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
-			if (srcGo == null)
-			{
-				Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-				CopyFields(original, copy, new Dictionary<object, object>());
-				copy.name = original.name + "(Clone)";
-				return copy;
-			}
+			var srcGo = (GameObject)original;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject clone = CloneTree(srcGo, map);
 			clone.name = srcGo.name + "(Clone)";
 			foreach (var pair in new List<KeyValuePair<object, object>>(map))
 				if (pair.Key is Component src && !(src is Transform)) CopyFields(src, pair.Value, map);
 			Engine.RefreshActive(clone);
-			return original is GameObject ? clone : (Object)map[original];
+			return clone;
 		}
 
 		static GameObject CloneTree(GameObject src, Dictionary<object, object> map)
@@ -92,7 +74,6 @@ namespace UnityEngine
 			map[src] = go;
 			go.mActiveSelf = src.mActiveSelf;
 			go.tag = src.tag;
-			go.layer = src.layer;
 			go.hideFlags = src.hideFlags;
 			if (src.transform is RectTransform) go.AddComponent(typeof(RectTransform));
 			Transform st = src.transform, dt = go.transform;

@@ -49,9 +49,7 @@ namespace UnityEngine
 		public static void SetFloat(string key, float value) { Prefs[key] = new[] { "f", value.ToString("R", CultureInfo.InvariantCulture) }; }
 		public static void SetString(string key, string value) { Prefs[key] = new[] { "s", value ?? "" }; }
 
-		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
 		public static void DeleteKey(string key) { Prefs.Remove(key); }
-		public static void DeleteAll() { Prefs.Clear(); }
 
 		public static void Save()
 		{

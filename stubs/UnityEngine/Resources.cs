@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: Resources, read from the folder StubHost.ResourcesPath.
-// {path}.prefab is a text file, one line per component: <childPath or .> <ComponentTypeName> [member=value ...]
-// (children made along the path; "GameObject" as the type sets active/tag/layer of that object; values may be "quoted";
-// lists and vectors are comma-separated; '#' starts a comment line).
+// {path}.png is a Texture2D (or a Sprite when one is asked for), .txt and .bytes a TextAsset, and {path}.prefab a text
+// file, one line per component: <childPath or .> [ComponentTypeName [member=value ...]] (children made along the
+// path; "GameObject" as the type sets active/tag of that object; a "quoted" token may hold spaces; a list is
+// comma-separated; '#' starts a comment line).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,10 +14,9 @@ namespace UnityEngine
 {
 	public static class Resources
 	{
-		static readonly string[] sExtensions = { ".prefab", ".png", ".jpg", ".txt", ".bytes", ".json", ".csv" };
+		static readonly string[] sExtensions = { ".prefab", ".png", ".txt", ".bytes" };
 		static readonly Dictionary<string, Object> sCache = new Dictionary<string, Object>();
-		static readonly Regex sToken = new Regex("(?:[^\\s\"]|\"(?:[^\"\\\\]|\\\\.)*\")+");
-		static readonly Regex sQuoted = new Regex("\"((?:[^\"\\\\]|\\\\.)*)\"");
+		static readonly Regex sToken = new Regex("\"([^\"]*)\"|(\\S+)");
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
@@ -31,7 +31,6 @@ namespace UnityEngine
 				if (!sCache.TryGetValue(key, out Object asset) || !asset)
 					sCache[key] = asset = Read(file, ext, sprite, Path.GetFileName(path));
 				if (systemTypeInstance.IsInstanceOfType(asset)) return asset;
-				if (asset is GameObject go && typeof(Component).IsAssignableFrom(systemTypeInstance)) return go.GetComponent(systemTypeInstance);
 			}
 			return null;
 		}
@@ -45,7 +44,6 @@ namespace UnityEngine
 			{
 				case ".prefab": asset = ReadPrefab(file); break;
 				case ".png":
-				case ".jpg":
 					var tex = new Texture2D(2, 2, TextureFormat.ARGB32, false) { name = name };
 					tex.LoadImage(File.ReadAllBytes(file));
 					asset = sprite ? Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f), 100f) : (Object)tex;
@@ -67,7 +65,7 @@ namespace UnityEngine
 				if (line.Length == 0 || line.StartsWith("#")) continue;
 				var tokens = new List<string>();
 				foreach (Match m in sToken.Matches(line))
-					tokens.Add(sQuoted.Replace(m.Value, q => Regex.Unescape(q.Groups[1].Value)));
+					tokens.Add(m.Groups[1].Success ? m.Groups[1].Value : m.Value);
 				GameObject go = ChildAlong(root, tokens[0]);
 				if (tokens.Count < 2) continue;
 				object target = go;
@@ -104,22 +102,18 @@ namespace UnityEngine
 			return go;
 		}
 
+		// the component class of that name (the game's, the engine's or a plugin's)
 		static Type FindType(string name)
 		{
-			Type found = null;
 			foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
 			{
 				Type[] types;
 				try { types = asm.GetTypes(); }
 				catch (ReflectionTypeLoadException e) { types = Array.FindAll(e.Types, t => t != null); }
 				foreach (Type t in types)
-				{
-					if (!typeof(Component).IsAssignableFrom(t)) continue;
-					if (t.FullName == name) return t;
-					if (t.Name == name && found == null) found = t;
-				}
+					if (t.Name == name && typeof(Component).IsAssignableFrom(t)) return t;
 			}
-			return found;
+			return null;
 		}
 
 		static void SetMember(object target, string member, string text, string where)
@@ -128,7 +122,6 @@ namespace UnityEngine
 			{
 				if (member == "active") go.mActiveSelf = bool.Parse(text);
 				else if (member == "tag") go.tag = text;
-				else if (member == "layer") go.layer = int.Parse(text, CultureInfo.InvariantCulture);
 				else throw new FormatException(where + ": GameObject has no member " + member);
 				return;
 			}
@@ -141,19 +134,11 @@ namespace UnityEngine
 			else p.SetValue(target, value);
 		}
 
+		// a list of names (comma-separated), or a number, a bool or a text
 		static object Parse(string text, Type type)
 		{
-			if (type == typeof(string)) return text;
-			if (type.IsEnum) return Enum.Parse(type, text, true);
-			if (type.IsPrimitive || type == typeof(decimal)) return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
-			string[] parts = text.Length == 0 ? new string[0] : text.Split(',');
-			if (type == typeof(string[])) return parts;
-			if (type == typeof(List<string>)) return new List<string>(parts);
-			float F(int i) { return i < parts.Length ? float.Parse(parts[i], CultureInfo.InvariantCulture) : 0f; }
-			if (type == typeof(Vector2)) return new Vector2(F(0), F(1));
-			if (type == typeof(Vector3)) return new Vector3(F(0), F(1), F(2));
-			if (type == typeof(Color)) return new Color(F(0), F(1), F(2), parts.Length > 3 ? F(3) : 1f);
-			throw new FormatException("cannot set a " + type.Name + " from text");
+			if (type == typeof(List<string>)) return new List<string>(text.Split(',', StringSplitOptions.RemoveEmptyEntries));
+			return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 	}
 }

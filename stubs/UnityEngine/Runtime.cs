@@ -7,42 +7,35 @@ namespace UnityEngine
 	public static class Time
 	{
 		static readonly Stopwatch sClock = Stopwatch.StartNew();
-		static float sTimeScale = 1f;
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static int frameCount { get; private set; }
+		internal static int frameCount { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)sClock.Elapsed.TotalSeconds; } }
-		public static float timeScale
-		{
-			get { return sTimeScale; }
-			set { if (value < 0f) throw new ArgumentException("Time.timeScale is out of range."); sTimeScale = value; }
-		}
+		public static float timeScale { get; set; } = 1f;
 
 		internal static void BeginFrame(float dt)
 		{
 			frameCount++;
 			unscaledDeltaTime = dt;
-			deltaTime = dt * sTimeScale;
+			deltaTime = dt * timeScale;
 			time += deltaTime;
 		}
 
 		internal static void Reset()
 		{
 			time = deltaTime = unscaledDeltaTime = 0f;
-			sTimeScale = 1f;
+			timeScale = 1f;
 		}
 	}
 
-	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+	public enum LogType { Error, Log, Exception }
 
 	public static class Debug
 	{
 		[ThreadStatic] static bool sInHandler;
 
 		public static void Log(object message) { Write(LogType.Log, message); }
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
-		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 		public static void LogException(Exception exception)
 		{
@@ -68,21 +61,11 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-		LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
-	}
+	// the platforms the game tells apart, and the desktop player that this host is
+	public enum RuntimePlatform { OSXEditor, IPhonePlayer, Android, LinuxPlayer }
 
-	public enum SystemLanguage
-	{
-		Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8,
-		Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15, Greek = 16, Hebrew = 17,
-		Hungarian = 18, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23, Latvian = 24, Lithuanian = 25,
-		Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33,
-		Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37, Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40,
-		ChineseTraditional = 41, Unknown = 42
-	}
+	// the languages the game tells apart
+	public enum SystemLanguage { English, Korean, ChineseSimplified }
 
 	public static class Application
 	{
@@ -99,7 +82,6 @@ namespace UnityEngine
 		public static string unityVersion { get { return "5.6.7f1"; } }
 		public static int targetFrameRate { get; set; } = -1;
 
-		public static void LoadLevel(string name) { StubHost.LoadedLevel = name; }
 		public static AsyncOperation LoadLevelAsync(string name) { StubHost.LoadedLevel = name; return new AsyncOperation(); }
 		public static void Quit() { PlayerPrefs.Save(); StubHost.QuitRequested = true; }
 		public static void OpenURL(string url) { }
@@ -109,13 +91,12 @@ namespace UnityEngine
 	{
 		public static int width { get { return 720; } }
 		public static int height { get { return 1280; } }
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+		public static int sleepTimeout { get; set; }
 	}
 
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	public static class SystemInfo
@@ -127,11 +108,11 @@ namespace UnityEngine
 		public static int processorCount { get { return Environment.ProcessorCount; } }
 		public static int systemMemorySize { get { return 4096; } }
 		public static int graphicsMemorySize { get { return 0; } }
-		public static string graphicsDeviceName { get { return "Null Device"; } }
+		public static string graphicsDeviceName { get { return "Stand-in GPU"; } }
 		public static string graphicsDeviceVendor { get { return "Stand-in"; } }
 		public static int graphicsDeviceVendorID { get { return 0; } }
 		public static int graphicsDeviceID { get { return 0; } }
-		public static string graphicsDeviceVersion { get { return "NULL 1.0 [1.0]"; } }
+		public static string graphicsDeviceVersion { get { return "Stand-in GPU 1.0"; } }
 		public static int graphicsShaderLevel { get { return 0; } }
 		public static int graphicsPixelFillrate { get { return -1; } }
 	}

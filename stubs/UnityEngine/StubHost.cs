@@ -43,7 +43,7 @@ namespace UnityEngine
 			return map;
 		}
 
-		// runs one frame: Start, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, then pending Destroy
+		// runs one frame: Start, Update, Invoke, coroutines, end-of-frame coroutines, then pending Destroy
 		public static void Frame(float dt = 1f / 30f) { Engine.Frame(dt); }
 
 		// runs frames (sleeping ~10 ms of real time between them) until done() or the real-time timeout; returns done()

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Transform and RectTransform (parent/children, local and world position, scale; rotation is kept, not applied).
+// Stand-in for the Unity engine: Transform and RectTransform (parent/children, local and world position, scale; no rotation).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,7 +17,6 @@ namespace UnityEngine
 		internal void CopyLocal(Transform t)
 		{
 			mLocalPosition = t.mLocalPosition;
-			localRotation = t.localRotation;
 			mLocalScale = t.mLocalScale;
 			if (this is RectTransform rt && t is RectTransform st) { rt.sizeDelta = st.sizeDelta; rt.pivot = st.pivot; }
 		}
@@ -64,7 +63,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 localPosition { get { return mLocalPosition; } set { mLocalPosition = value; } }
-		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get { return mLocalScale; } set { mLocalScale = value; } }
 
 		// world = parent's world position + parent's world scale * local position
@@ -76,20 +74,12 @@ namespace UnityEngine
 		Vector3 LossyScale { get { return mParent != null ? Vector3.Scale(mParent.LossyScale, mLocalScale) : mLocalScale; } }
 
 		public Vector3 TransformPoint(Vector3 p) { return position + Vector3.Scale(LossyScale, p); }
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 v = p - position, s = LossyScale;
 			return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
 		}
-		public Matrix4x4 worldToLocalMatrix
-		{
-			get
-			{
-				Vector3 o = InverseTransformPoint(Vector3.zero), s = LossyScale;
-				return new Matrix4x4 { m00 = Div(1f, s.x), m11 = Div(1f, s.y), m22 = Div(1f, s.z), m03 = o.x, m13 = o.y, m23 = o.z };
-			}
-		}
+		public Matrix4x4 worldToLocalMatrix { get { return new Matrix4x4(this); } }
 	}
 
 	public sealed class RectTransform : Transform

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public sealed class WWW : CustomYieldInstruction, IDisposable
+	public sealed class WWW
 	{
 		static readonly HttpClient sClient = new HttpClient();
 		volatile bool mDone;
@@ -26,7 +26,7 @@ namespace UnityEngine
 			{
 				var uri = new Uri(address);
 				if (StubHost.HostMap.TryGetValue(uri.Host, out string local)) uri = new Uri("http://" + local + uri.PathAndQuery);
-				else if (!uri.IsLoopback) throw new HttpRequestException("Cannot resolve destination host");
+				else if (!uri.IsLoopback) throw new HttpRequestException(uri.Host + " is not in UNITY_HOST_MAP");
 				using (HttpResponseMessage response = sClient.Send(new HttpRequestMessage(HttpMethod.Get, uri)))
 				{
 					mBytes = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
@@ -42,7 +42,5 @@ namespace UnityEngine
 		public string error { get { return mDone ? mError : null; } }
 		public byte[] bytes { get { return mDone ? mBytes : new byte[0]; } }
 		public string text { get { return mDone ? Encoding.UTF8.GetString(mBytes) : ""; } }
-		public override bool keepWaiting { get { return !mDone; } }
-		public void Dispose() { }
 	}
 }

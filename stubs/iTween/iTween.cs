@@ -1,9 +1,9 @@
-// Stand-in for the iTween tweening plugin (MoveTo, MoveBy, Stop). Nothing is animated: the end position
-// is set at once; a looping tween (it has no end) leaves the object where it is. A tween that does not
-// loop sends its "oncomplete" message (to "oncompletetarget", or the moved object, with
-// "oncompleteparams") once its time has passed (time, or distance / speed; default 1s), from the tween's
-// own Update, so a completion that starts a new tween does not recurse. Keys are read case-insensitively.
-// Stop removes the object's pending tweens.
+// Stand-in for the iTween tweening plugin (MoveTo, MoveBy, Stop). Nothing is animated: a tween with a looptype
+// never ends, so the object stays where it is; any other tween sets the end position at once ("position" for
+// MoveTo, the position plus "amount" for MoveBy; local with "islocal" for MoveTo) and, once its "time" has passed,
+// sends "oncomplete" (to "oncompletetarget", or the moved object, with "oncompleteparams") from the tween's own
+// Update, so a completion that starts a new tween does not recurse. Keys are read case-insensitively. Stop removes
+// the object's pending tweens.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -11,10 +11,9 @@ using UnityEngine;
 public class iTween : MonoBehaviour
 {
 	public enum EaseType { linear, spring, easeOutCubic }
-	public enum LoopType { none, loop, pingPong }
+	public enum LoopType { loop, pingPong }
 
 	float mTime, mElapsed;
-	bool mRealTime;
 	string mOnComplete;
 	GameObject mCompleteTarget;
 	object mCompleteParams;
@@ -31,18 +30,13 @@ public class iTween : MonoBehaviour
 	{
 		Hashtable args = new Hashtable();
 		foreach (DictionaryEntry e in raw) args[e.Key.ToString().ToLowerInvariant()] = e.Value;
+		if (args.Contains("looptype")) return;
 		Transform tr = target.transform;
-		bool local = !by && args["islocal"] is bool l && l;
-		Vector3 from = local ? tr.localPosition : tr.position;
-		Vector3 to = by ? from + (args["amount"] is Vector3 a ? a : Vector3.zero) : (args["position"] is Transform pt ? pt.position : args["position"] is Vector3 p ? p : from);
-		if (args.Contains("x")) to.x = (by ? from.x : 0f) + Convert.ToSingle(args["x"]);
-		if (args.Contains("y")) to.y = (by ? from.y : 0f) + Convert.ToSingle(args["y"]);
-		if (args.Contains("z")) to.z = (by ? from.z : 0f) + Convert.ToSingle(args["z"]);
-		if (args["looptype"] is LoopType loop && loop != LoopType.none) return;
-		if (local) tr.localPosition = to; else tr.position = to;
+		if (by) tr.position += (Vector3)args["amount"];
+		else if (args["islocal"] is bool local && local) tr.localPosition = (Vector3)args["position"];
+		else tr.position = (Vector3)args["position"];
 		iTween tw = target.AddComponent<iTween>();
-		tw.mTime = args.Contains("time") ? Convert.ToSingle(args["time"]) : args.Contains("speed") ? Vector3.Distance(from, to) / Convert.ToSingle(args["speed"]) : 1f;
-		tw.mRealTime = args["ignoretimescale"] is bool rt && rt;
+		tw.mTime = Convert.ToSingle(args["time"]);
 		tw.mOnComplete = args["oncomplete"] as string;
 		tw.mCompleteTarget = args["oncompletetarget"] as GameObject;
 		tw.mCompleteParams = args["oncompleteparams"];
@@ -50,13 +44,11 @@ public class iTween : MonoBehaviour
 
 	void Update()
 	{
-		mElapsed += mRealTime ? Time.unscaledDeltaTime : Time.deltaTime;
+		mElapsed += Time.deltaTime;
 		if (mElapsed < mTime) return;
 		enabled = false;
 		Destroy(this);
 		if (string.IsNullOrEmpty(mOnComplete)) return;
-		GameObject to = mCompleteTarget != null ? mCompleteTarget : gameObject;
-		if (mCompleteParams != null) to.SendMessage(mOnComplete, mCompleteParams, SendMessageOptions.DontRequireReceiver);
-		else to.SendMessage(mOnComplete, SendMessageOptions.DontRequireReceiver);
+		(mCompleteTarget != null ? mCompleteTarget : gameObject).SendMessage(mOnComplete, mCompleteParams);
 	}
 }

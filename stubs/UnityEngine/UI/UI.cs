@@ -4,7 +4,7 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public abstract class Graphic : MonoBehaviour
 	{
-		public virtual Color color { get; set; } = Color.white;
+		public Color color { get; set; } = Color.white;
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
 
@@ -27,9 +27,9 @@ namespace UnityEngine.UI
 
 	public class Button : Selectable { }
 
+	// nothing scrolls by itself here, so there is no movement to stop
 	public class ScrollRect : MonoBehaviour
 	{
-		public Vector2 velocity { get; set; }
-		public void StopMovement() { velocity = Vector2.zero; }
+		public void StopMovement() { }
 	}
 }
