@@ -1,5 +1,6 @@
-// Community board. Nothing in the game opens it, so only the close callback the game sets is kept;
-// no board is shown on any platform.
+// Stand-in for the game's community board wrapper: the board service is not rebuilt, so there is nothing to
+// show and no board opens on any platform. Nothing in the game opens it; only the close callback the game
+// sets (SetOnClosed) is kept.
 using UnityEngine;
 
 namespace SSUnityGameLib {
