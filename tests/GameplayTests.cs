@@ -497,7 +497,7 @@ BtnGradeUp UIButton
 	{
 		OpenSceneOnRepositoryData(TutorialScene);
 		Store store = ShowFirstStore();
-		Action tap = () => mUI.gameObject.SendMessage("OnTouchUp", new Gesture(), SendMessageOptions.RequireReceiver);
+		Action tap = () => mUI.gameObject.SendMessage("OnTouchUp", new Gesture());
 		Action<string> click = path => mUI.transform.Find(path).gameObject.SendMessage("OnClick");
 		Func<string, MsgFood> food = name => GameDataManager.instance.GetFood(GameDataManager.instance.GetUidByString(name));
 
