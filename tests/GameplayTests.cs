@@ -446,11 +446,13 @@ BtnGradeUp UIButton
 	}
 
 	// A chef in no store, graded up from the chef list: the gems paid, the grade raised, and the
-	// gem label and the list redrawn.
+	// gem label and the list redrawn, with no exception logged on the way.
 	[Fact]
 	public void Chef_InNoStore_IsGradedUpFromTheChefList()
 	{
 		OpenSceneOnRepositoryData();
+		var exceptions = new List<string>();
+		Application.logMessageReceived += (log, stack, type) => { if (type == LogType.Exception) exceptions.Add(log); };
 		MsgUserChef chef = User.HireChef(User.GetAppliedChefList()[0], true, false);
 		HireManager.instance.StartSearching();
 		chef.lev = 3;	// its grade's max level
@@ -467,6 +469,7 @@ BtnGradeUp UIButton
 		Assert.Equal(40ul, User.userEnc.Gem);
 		Assert.Equal("40", mUI.transform.Find("TopBar/RootDia/DiaLabel").GetComponent<UILabel>().text);
 		Assert.Equal("ui_star32_2", cell.Find("RootInfo/Star").GetComponent<UISprite>().spriteName);
+		Assert.Empty(exceptions);
 	}
 
 	// The repository's data holds chefs enough that, with every slot bought and filled, a search

@@ -81,21 +81,33 @@ namespace UnityEngine
 			if (c is Behaviour b && b.enabled && !c.mDestroyed && c.gameObject.activeInHierarchy) Message(c, "OnEnable");
 		}
 
+		// A hierarchy that becomes active is woken in two passes, both in hierarchy order: first Awake on each
+		// of its components not awake yet (a child that a parent's Awake switches off is not woken), then OnEnable.
 		internal static void RefreshActive(GameObject go)
+		{
+			var woken = new List<Component>();
+			Collect(go, woken);
+			foreach (Component c in woken)
+				if (!c.mAwoken && !c.mDestroyed && c.gameObject.activeInHierarchy) { c.mAwoken = true; Message(c, "Awake"); }
+			foreach (Component c in woken)
+				if (c.mAwoken && c is Behaviour b && b.enabled && !c.mDestroyed && c.gameObject.activeInHierarchy) Message(c, "OnEnable");
+		}
+
+		static void Collect(GameObject go, List<Component> woken)
 		{
 			if (go.mDestroyed) return;
 			bool active = go.activeInHierarchy;
 			if (active != go.mActiveCached)
 			{
 				go.mActiveCached = active;
-				foreach (Component c in go.mComponents.ToArray())
+				foreach (Component c in go.mComponents)
 				{
-					if (c.mDestroyed || go.activeInHierarchy != active) continue;
-					if (active) Activate(c);
+					if (c.mDestroyed) continue;
+					if (active) woken.Add(c);
 					else if (c is MonoBehaviour mb) mb.StopAllCoroutines();
 				}
 			}
-			foreach (Transform child in go.transform.mChildren.ToArray()) RefreshActive(child.gameObject);
+			foreach (Transform child in go.transform.mChildren) Collect(child.gameObject, woken);
 		}
 
 		// --- destroy ---
