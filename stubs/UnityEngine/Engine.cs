@@ -73,11 +73,21 @@ namespace UnityEngine
 		// --- activation ---
 		internal static void Activate(Component c)
 		{
+			Wake(c);
+			Enable(c);
+		}
+
+		static void Wake(Component c)
+		{
 			if (!c.mAwoken)
 			{
 				c.mAwoken = true;
 				Message(c, "Awake");
 			}
+		}
+
+		static void Enable(Component c)
+		{
 			if (c is Behaviour b && b.enabled && !c.mDestroyed && c.gameObject.activeInHierarchy) Message(c, "OnEnable");
 		}
 
@@ -88,9 +98,9 @@ namespace UnityEngine
 			var woken = new List<Component>();
 			Collect(go, woken);
 			foreach (Component c in woken)
-				if (!c.mAwoken && !c.mDestroyed && c.gameObject.activeInHierarchy) { c.mAwoken = true; Message(c, "Awake"); }
+				if (!c.mDestroyed && c.gameObject.activeInHierarchy) Wake(c);
 			foreach (Component c in woken)
-				if (c.mAwoken && c is Behaviour b && b.enabled && !c.mDestroyed && c.gameObject.activeInHierarchy) Message(c, "OnEnable");
+				if (c.mAwoken) Enable(c);
 		}
 
 		static void Collect(GameObject go, List<Component> woken)
