@@ -76,6 +76,10 @@ public class GameScene : MonoBehaviour, SSUnityGameIServiceAPIHandler
 		LoadRegions();
 	}
 
+	void OnDestroy () {
+		EasyTouch.On_SwipeEnd -= OnSwipeEnd;
+	}
+
 	public MsgUserChef SelectedChef {
 		set {
 			mSelectedChef = value;

@@ -615,15 +615,14 @@ public class Store : MonoBehaviour {
 				mFxSkill1 = ResourceManager.instance.LoadAndInstantiate ("Effect/Fx_Skill1", mRootSkillFx);
 				mFxSkill1.GetComponent<Animator> ().Play ("Start");
 
-				// show is always true inside this branch, so the speed is always set to 2. Turning
-				// the effect off destroys the effect object but leaves the chef's animator speed
-				// unchanged.
-				mChefObject.GetComponent<Animator> ().speed = show ? 2 : 1;
+				mChefObject.GetComponent<Animator> ().speed = 2;
 				mFxSkill1.SetActive (mIsVisible);
 				StartCook ();
 			} else {
 				Destroy (mFxSkill1);
-				
+				if (mChefObject != null) {
+					mChefObject.GetComponent<Animator> ().speed = 1;
+				}
 			}
 		} else if (string.Compare (skillStr, "skill.2") == 0) {
 			// 손님의 주문 음식 확인 시간 감소
@@ -656,10 +655,7 @@ public class Store : MonoBehaviour {
 
 	public void CollectMoney () {
 		if (mStoredMoney > 0) {
-			// Collected gold is added to total revenue, which the sale path also increases by each
-			// sale price.
-			mUserStore.total_sales_revenue += mStoredMoney;
-
+			// Total revenue is counted by the sale path, sale by sale, not again here.
 			mGameUI.GainMoney(mStoredMoney);
 
 			mStoredMoney = 0;
@@ -733,7 +729,7 @@ public class Store : MonoBehaviour {
 
 		// Forcing the call reapplies pause and effect visibility, which locate mode may have
 		// changed.
-		SetVisible (mIsVisible, false);
+		SetVisible (mIsVisible, true);
 	}
 
 	public void OnBtnTextBox(){
@@ -828,15 +824,12 @@ public class Store : MonoBehaviour {
 				var skill = GameDataManager.instance.GetSkill (Constants.PriceUpActiveSkillUid);
 				var userSkill = UserDataManager.instance.GetUserSkillByUid (skill.uid);
 				
-				// The cast to ulong drops any fraction in the skill value. Example: 1.5 becomes 1.
-				price *= (ulong)skill.upgrade_list[(int)userSkill.lev - 1].value;
+				price = (ulong)(price * skill.upgrade_list[(int)userSkill.lev - 1].value);
 
 				if(mWorkingChef != null){
 					
 					if(mChefInfo.skillType == MsgChef.ChefSkill.CHEF_SKILL_INCREASE_GUEST_VISIT){
-						// (ulong)(1 + skill_value) is 1 for any skill_value below 1, so this only
-						// raises the price once the skill value reaches 1.
-						price *=(ulong)(1f + mChefInfo.skill_value);
+						price = (ulong)(price * (1f + mChefInfo.skill_value));
 					}
 				}
 			}

@@ -159,7 +159,7 @@ public class Guest : global::UnityEngine.MonoBehaviour
 		// Walk speed is drawn at random around 0.5 so guests walk out of step; the animation rate
 		// follows it, e.g. walk speed 0.6 plays at 1.1 times speed.
 		mWalkSpeed = global::UnityEngine.Random.Range(0.4f, 0.6f) * mAnimSpeed;
-		mAnimator.speed = (1f + (mWalkSpeed - 0.5f)) * mAnimSpeed;
+		mAnimator.speed = (1f + (mWalkSpeed / mAnimSpeed - 0.5f)) * mAnimSpeed;
 		mAnimator.Play("Walk");
 		Walk();
 		mBubbleEffect.Reset();
@@ -262,10 +262,9 @@ public class Guest : global::UnityEngine.MonoBehaviour
 	{
 		iTween.Stop(base.gameObject);
 		((global::UnityEngine.Component)mImage).transform.localScale = new global::UnityEngine.Vector3(0.01f, 0.01f, 1f);
-		mAnimator.speed *= 2f;
 		global::System.Collections.Hashtable hashtable = new global::System.Collections.Hashtable();
 		hashtable.Add("position", new global::UnityEngine.Vector3(4.65f, 0f, 0f));
-		// Walking out runs at six times walk speed, and the animation is doubled to match.
+		// Walking out runs at six times walk speed; FoodComplete doubled the animation to match.
 		hashtable.Add("speed", mWalkSpeed * 6f);
 		hashtable.Add("easetype", global::iTween.EaseType.linear);
 		hashtable.Add("islocal", true);
@@ -315,6 +314,7 @@ public class Guest : global::UnityEngine.MonoBehaviour
 		{
 			mBubbleEffect.Fail();
 		}
+		mAnimator.speed *= 2f;
 		WalkOut();
 	}
 

@@ -673,6 +673,21 @@ BtnGradeUp UIButton
 		Assert.NotSame(left, ObjectPoolManager.instance.GetGuestObject(0));
 	}
 
+	// A chef's locate mode holds the guests of a shown store; the store's own step out of it (which
+	// GameScene runs for each store before it sets their visibility again) lets them walk on.
+	[Fact]
+	public void Guests_HeldByLocateMode_WalkOnWhenItIsLeft()
+	{
+		Store store = ShowFirstStore();
+		Frames(3.5f);
+		Guest guest = store.transform.Find("RootGuest").GetComponentInChildren<Guest>();
+		mScene.SetChefLocateMode(User.HireChef(User.GetAppliedChefList()[0], true, false));
+		Assert.False(guest.gameObject.activeSelf);
+
+		store.CancelChefLocateMode();
+		Assert.True(guest.gameObject.activeSelf);
+	}
+
 	[Fact]
 	public void Quest_CollectTaps_CompleteIt_AndGrantTheNickname()
 	{
