@@ -67,6 +67,12 @@ public class DepthSortRule : MonoBehaviour
 	{
 		foreach( Transform item in parent )
 		{
+			// DialogBase subtrees are skipped here too, as in RefreshInternal.
+			if( item.name == "DialogBase" )
+			{
+				continue;
+			}
+
 			UIWidget widget = item.GetComponent<UIWidget>();
 			if( widget != null && widget.material != null )
 			{

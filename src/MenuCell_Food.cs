@@ -273,7 +273,7 @@ public class MenuCell_Food : MonoBehaviour {
             uispIcon.transform.localPosition = new Vector3( -12, -54, 0 );
             mUpgradeCostLabel.transform.localPosition = new Vector3( 7, -54, 0 );
 
-            mButtonTxt.text = StringTable.Get("str.btn.food.max");
+            mButtonTxt.text = StringTable.Get("str.btn.food.levelup");
         }
         // Resizes the icon to its new sprite after the swap.
         uispIcon.MakePixelPerfect();

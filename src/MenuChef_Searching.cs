@@ -49,8 +49,12 @@ public class MenuChef_Searching : MonoBehaviour
 		
 		ulong cost = (ulong)GameDataManager.GetSetting("cost_quick_search").v_int;
 		
-		// Gem is unsigned; the button check above is what keeps this subtraction from going below
-		// zero.
+		// Gem is unsigned and the button is only checked on enable, so the gems are checked again
+		// here; without enough gems the tap does nothing.
+		if(UserDataManager.instance.userEnc.Gem < cost)
+		{
+			return;
+		}
 		UserDataManager.instance.userEnc.Gem -= cost;
 		UserDataManager.instance.SaveUser();
 		mGameUI.UpdateDiaLabel();

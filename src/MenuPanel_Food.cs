@@ -126,7 +126,7 @@ public class MenuPanel_Food : MonoBehaviour
 		
 		var pos = scrollView.transform.localPosition;
 
-		var dest = new Vector3 (pos.x, Mathf.Max (195, pos.y - 120), pos.z);
+		var dest = new Vector3 (pos.x, Mathf.Max (-195, pos.y - 120), pos.z);
 		SpringPanel.Begin (scrollView.gameObject, dest, 10);
 	}
 	
@@ -246,7 +246,7 @@ public class MenuPanel_Food : MonoBehaviour
 				               });
 		}, null);
 
-		if (mGameUI.isTutorialShowing() && mGameUI.GetTutorialStep() == TUTORIAL_STEP.TAP_FOOD_UPGRADE || mGameUI.GetTutorialStep() == TUTORIAL_STEP.TAP_FOOD_UPGRADE2) {
+		if (mGameUI.isTutorialShowing() && (mGameUI.GetTutorialStep() == TUTORIAL_STEP.TAP_FOOD_UPGRADE || mGameUI.GetTutorialStep() == TUTORIAL_STEP.TAP_FOOD_UPGRADE2)) {
 			var pos = mTableView.List [0].Target.transform.Find ("RootInfo/Btn").position;
 			mGameUI.SetTutorialArrowPos(pos);
 		}

@@ -245,7 +245,13 @@ public class UIInfiniteTableView : UIScrollView
             for (int i = 0; i < remove; ++i)
             {
                 // Shrinking removes from the end one entry at a time, then re-lays out the
-                // remaining cells.
+                // remaining cells. RemoveItem drops the height at the window tail's index, so the
+                // final entry's height is moved there first.
+                if (mIsUseDynamicCellHeight)
+                {
+                    mDicCellHeight.Insert(Tail.Index, mDicCellHeight[mDicCellHeight.Count - 1]);
+                    mDicCellHeight.RemoveAt(mDicCellHeight.Count - 1);
+                }
                 RemoveTailItem();
             }
 
@@ -713,9 +719,9 @@ public class UIInfiniteTableView : UIScrollView
         }
         else
         {
-            // With fixed heights the offset is index * CellHeight. Example: index 3 with height
-            // 100 gives 300. Zero or negative indices give 0.
-            totalHeight = index > 0 ? CellHeight * index : 0;
+            // With fixed heights the offset is the entry's row * CellHeight. Example: index 3 with
+            // height 100 gives 300 in one column and 100 in two. Zero or negative indices give 0.
+            totalHeight = index > 0 ? CellHeight * (index / maxCol) : 0;
         }
 
         return totalHeight;
@@ -911,6 +917,7 @@ public class UIInfiniteTableView : UIScrollView
 
         // 复位数据
         mIsUseDynamicCellHeight = false;
+        ItemCount = 0;
         mList.Clear();
         mDicCellHeight.Clear();
         mMaxCellHeight = float.MinValue;
@@ -1131,7 +1138,7 @@ public class UIInfiniteTableView : UIScrollView
         {
             // Horizontally, the target is centred by half the visible columns and then clamped the
             // same way.
-            posX = mTrans.localPosition.x - CellWidth * index + maxCol / 2 * CellWidth;
+            posX = -mTrans.localPosition.x - CellWidth * index + maxCol / 2 * CellWidth;
             if (mTrans.localPosition.x + posX > 0f)
             {
                 posX = -mTrans.localPosition.x;

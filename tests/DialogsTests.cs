@@ -52,21 +52,29 @@ public class DialogsTests : IDisposable
 		return dialogs.transform;
 	}
 
+	// A table view of cells 100 high in a clip region of the given size.
+	static UIInfiniteTableView TableView(UIInfiniteTableView.EArrangement arrangement, float cellWidth, float width, float height, int lineCount)
+	{
+		GameObject template = new GameObject("Cell");
+		template.AddComponent<UILabel>().SetDimensions((int)cellWidth, 100);
+
+		GameObject list = new GameObject("List");
+		list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, width, height);
+		UIInfiniteTableView view = list.AddComponent<UIInfiniteTableView>();
+		view.Arrangement = arrangement;
+		view.movement = arrangement == UIInfiniteTableView.EArrangement.Vertical ? UIScrollView.Movement.Vertical : UIScrollView.Movement.Horizontal;
+		view.CellWidth = cellWidth;
+		view.CellHeight = 100f;
+		view.LineCount = lineCount;
+		view.TemplatePrefab = template;
+		return view;
+	}
+
 	[Fact]
 	public void TableView_ShowsAWindowOfCells_RecyclesThemWhileScrolling_RefreshesAndResets()
 	{
-		GameObject template = new GameObject("Cell");
-		template.AddComponent<UILabel>().SetDimensions(400, 100);
-
-		GameObject list = new GameObject("List");
-		list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 400f, 500f);
-		UIInfiniteTableView view = list.AddComponent<UIInfiniteTableView>();
-		view.Arrangement = UIInfiniteTableView.EArrangement.Vertical;
-		view.movement = UIScrollView.Movement.Vertical;
-		view.CellWidth = 400f;
-		view.CellHeight = 100f;
-		view.LineCount = 1;
-		view.TemplatePrefab = template;
+		UIInfiniteTableView view = TableView(UIInfiniteTableView.EArrangement.Vertical, 400f, 400f, 500f, 1);
+		GameObject list = view.gameObject;
 
 		string prefix = "row ";
 		view.Init(20, (item, index) => item.Target.GetComponent<UILabel>().text = prefix + index);
@@ -90,6 +98,61 @@ public class DialogsTests : IDisposable
 		view.ResetPosition();
 		Assert.Equal(0f, list.transform.localPosition.y);
 		Assert.Equal("0=new 0@200,1=new 1@100,2=new 2@0,3=new 3@-100,4=new 4@-200,5=new 5@-300", shown());
+	}
+
+	// Two columns end at their tenth row, a row is scrolled to from where the view is, and a list
+	// of cells of their own heights that shrinks keeps the heights of the entries left.
+	[Fact]
+	public void TableView_EndsAtItsLastRow_ScrollsToAnEntry_AndShrinksFromItsEnd()
+	{
+		UIInfiniteTableView columns = TableView(UIInfiniteTableView.EArrangement.Vertical, 100f, 200f, 500f, 2);
+		columns.Init(20, (item, index) => {});
+		StubHost.Frame();
+		columns.ScrollToEnd();
+		Assert.Equal(500f, columns.transform.localPosition.y);
+
+		// Four columns show; entry 10 comes two columns in from the left edge.
+		UIInfiniteTableView row = TableView(UIInfiniteTableView.EArrangement.Horizontal, 100f, 400f, 100f, 1);
+		row.Init(20, (item, index) => {});
+		StubHost.Frame();
+		row.MoveRelative(new Vector3(-300f, 0f, 0f));
+		row.ScrollToNearByIndex(10);
+		Assert.Equal(-800f, row.transform.localPosition.x);
+
+		// Entry 16 is twice as high; the ten entries left are all 100 high.
+		UIInfiniteTableView chat = TableView(UIInfiniteTableView.EArrangement.Vertical, 400f, 400f, 500f, 1);
+		chat.InitOrRefresh(20, (item, index) => {}, index => index == 16 ? 200f : 100f);
+		chat.InitOrRefresh(10, (item, index) => {}, index => index == 16 ? 200f : 100f);
+		Assert.Equal("0@150,1@50,2@-50,3@-150,4@-250,5@-350,6@-450", string.Join(",", chat.List.ConvertAll(i => i.Index + "@" + i.Target.transform.localPosition.y)));
+	}
+
+	// The fonts are numbered above the art, except in a DialogBase, which keeps its own depths.
+	[Fact]
+	public void DepthSort_PutsFontsAboveTheArt_ButLeavesADialogBase()
+	{
+		Prefab("UI/Sorted", ". DepthSortRule\nBg UISprite\nTitle UILabel\nDialogBase/Txt UILabel depth=50\n");
+		GameObject dialog = UnityEngine.Object.Instantiate(Resources.Load("UI/Sorted")) as GameObject;
+		dialog.transform.Find("Bg").GetComponent<UIWidget>().material = new Material { name = "Atlas" };
+		foreach (string label in new[] { "Title", "DialogBase/Txt" })
+			dialog.transform.Find(label).GetComponent<UIWidget>().material = new Material { name = "Font Material" };
+
+		dialog.GetComponent<DepthSortRule>().Refresh(0);
+		Assert.Equal(2, dialog.transform.Find("Title").GetComponent<UILabel>().depth);
+		Assert.Equal(50, dialog.transform.Find("DialogBase/Txt").GetComponent<UILabel>().depth);
+	}
+
+	// The cuisine strip of the food menu moves down by 120 from where it is.
+	[Fact]
+	public void FoodMenu_DownButton_MovesTheCuisineStripDown()
+	{
+		new GameObject("UI Root");
+		new GameObject("MainGameObject");
+		Prefab("UI/MenuPanel_Food", ". MenuPanel_Food enabled=false\nTitle UILabel\nPanel/List\nTypeScrollView UIPanel\nBtnDown UIButton\n");
+		GameObject panel = UnityEngine.Object.Instantiate(Resources.Load("UI/MenuPanel_Food")) as GameObject;
+
+		Click(panel.transform.Find("BtnDown"));
+		StubHost.Frame();
+		Assert.Equal(-120f, panel.transform.Find("TypeScrollView").localPosition.y);
 	}
 
 	[Fact]

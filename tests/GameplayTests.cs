@@ -394,6 +394,43 @@ BtnGradeUp UIButton
 		Assert.Equal(600ul, User.userEnc.Gold);
 	}
 
+	// A cell of the food list for food.korean.2 at level 2, whose level 3 costs 5 gems.
+	[Fact]
+	public void FoodCell_WithAGemCost_ReadsLevelUp()
+	{
+		OpenSceneOnRepositoryData();
+		string prefab = ". MenuCell_Food\nRootInfo/Bg UISprite\nRootInfo/Icon UISprite\nRootInfo/Title UILabel\nRootInfo/Desc UILabel\nRootInfo/Price UILabel\nRootInfo/Level UILabel\nRootInfo/Condition UILabel\nRootInfo/Btn UIButton\nRootInfo/Btn/Txt UILabel\nRootInfo/Btn/Icon UISprite\nRootInfo/Btn/UpgradePrice UILabel\nRootInfo/RootLock/Dim UISprite\nRootInfo/RootLock/Lock UISprite\n";
+		for (int i = 0; i < 10; i++)
+			prefab += "RootInfo/RootLevel/" + i + " UISprite\n";
+		Write("UI/MenuCell_Food.prefab", prefab);
+		MsgFood food = GameDataManager.instance.GetFood(GameDataManager.instance.GetUidByString("food.korean.2"));
+		User.user.foods.Add(new MsgUserFood { uid = food.uid, lev = 2 });
+
+		Transform cell = (UnityEngine.Object.Instantiate(Resources.Load("UI/MenuCell_Food")) as GameObject).transform;
+		cell.GetComponent<MenuCell_Food>().SetData(food, 1, f => {});
+		Assert.Equal("ui_icn_dia", cell.Find("RootInfo/Btn/Icon").GetComponent<UISprite>().spriteName);
+		Assert.Equal("Level up", cell.Find("RootInfo/Btn/Txt").GetComponent<UILabel>().text);
+	}
+
+	// The quick search (5 gems) tapped after the gems ran out while the search screen was open.
+	[Fact]
+	public void Chef_QuickSearch_WithTooFewGems_TakesNoneAndKeepsSearching()
+	{
+		OpenSceneOnRepositoryData();
+		User.HireChef(User.GetAppliedChefList()[0], true, false);
+		HireManager.instance.StartSearching();
+		User.userEnc.Gem = 5;
+		mUI.transform.Find("BottomMenu/RootMenuBtn/BtnMenuChef").gameObject.SendMessage("OnClick");
+		StubHost.Frame();
+		Transform quick = mUI.transform.Find("MenuPanel_Chef/RootHire/RootSearching/BtnQuick");
+		Assert.True(quick.GetComponent<UIButton>().isEnabled);
+
+		User.userEnc.Gem = 0;
+		quick.gameObject.SendMessage("OnClick");
+		Assert.Equal(0ul, User.userEnc.Gem);
+		Assert.Equal(HIRE_STATE.SEARCHING, HireManager.instance.GetHireState());
+	}
+
 	[Fact]
 	public void Chef_SearchFinishes_ThenOneIsHiredPlacedGradedUpAndFired()
 	{
