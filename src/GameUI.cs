@@ -1124,16 +1124,16 @@ public class GameUI : MonoBehaviour
 						mRootMenuBtn.gameObject.SetActive (false);
 		
 						transform.Find ("BottomMenu/BtnSwap/Img").transform.localScale = new Vector3 (1f, -1f, 1f);
-						
-						if (mIsTutorialShowing && mTutorial.GetStep () == TUTORIAL_STEP.EXPLAIN_SKILL_MENU) {
-								Vector3 pos = transform.Find ("BottomMenu/RootMenuBtn/BtnMenuSkill").transform.position;
-								SetTutorialArrowPos (pos);
-						}
 				} else {
 						mRootSkillBtn.gameObject.SetActive (false);
 						mRootMenuBtn.gameObject.SetActive (true);
 		
 						transform.Find ("BottomMenu/BtnSwap/Img").transform.localScale = new Vector3 (1f, 1f, 1f);
+						
+						if (mIsTutorialShowing && mTutorial.GetStep () == TUTORIAL_STEP.EXPLAIN_SKILL_MENU) {
+								Vector3 pos = transform.Find ("BottomMenu/RootMenuBtn/BtnMenuSkill").transform.position;
+								SetTutorialArrowPos (pos);
+						}
 				}
 		}
 		
@@ -1403,7 +1403,7 @@ public class GameUI : MonoBehaviour
 								if (food.required_food != null) {
 										MsgUserFood prereqFood = UserDataManager.instance.GetUserFoodByUid (food.required_food.uid);
 										if (prereqFood == null) {
-												prereq_learned = true;
+												prereq_learned = false;
 										} else {
 												prereq_learned = prereqFood.lev >= food.required_food.lev;
 										}

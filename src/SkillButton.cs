@@ -50,9 +50,9 @@ public class SkillButton: MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // The ready state is not polled. After CheckState sets READY, the button stays that way
-        // until CheckState is called again.
-        if (mState != SKILL_STATE.READY)
+        // The ready and locked states are not polled. After CheckState sets READY or NOT_LEARNED,
+        // the button stays that way until CheckState is called again.
+        if (mState != SKILL_STATE.READY && mState != SKILL_STATE.NOT_LEARNED)
         {
             if (ActiveSkillManager.instance.IsSkillActive(mSkill))
             {
