@@ -102,8 +102,8 @@ public class LoginManager : Melsanor.MonoBehaviourSingleton<LoginManager>
 
     /// <summary>
     /// Stops at the first ".pb" file that is missing or has a mismatched hash. In that case
-    /// mPatched stays false and no completion callback is raised. Names with any other extension
-    /// are not checked.
+    /// mPatched stays false, no completion callback is raised and the logged exception shows the
+    /// error dialog. Names with any other extension are not checked.
     /// </summary>
     private System.Collections.IEnumerator _CheckDataFiles()
     {
@@ -117,6 +117,7 @@ public class LoginManager : Melsanor.MonoBehaviourSingleton<LoginManager>
             // The key always exists because both maps are filled together.
             if (string.IsNullOrEmpty(md5) || !md5.Equals(mNameToMD5[name]))
             {
+                UnityEngine.Debug.LogException(new Exception("Data file check failed: " + name));
                 yield break;
             }
         }
@@ -127,6 +128,10 @@ public class LoginManager : Melsanor.MonoBehaviourSingleton<LoginManager>
         if (Constants.useDownloadData)
         {
             GameDataManager.instance.LoadGameData();
+            // With no data file in the list, LoadGameData shows its network dialog, whose OK
+            // quits, and loads nothing; the start stops there.
+            if (string.IsNullOrEmpty(GetFileFullPath("gamedata_v5.pb")))
+                yield break;
             Melsanor.UserDataManager.instance.Init();
         }
 
@@ -283,9 +288,10 @@ public class LoginManager : Melsanor.MonoBehaviourSingleton<LoginManager>
                 {
                     ApplicationQuit();
                 };
-                // Freezes scaled time so gameplay stops behind the dialog.
+                // Freezes scaled time so gameplay stops behind the dialog; the quit three seconds
+                // later waits on real time, which the freeze does not stop.
                 UnityEngine.Time.timeScale = 0;
-                Invoke("ApplicationQuit", 3.0f);
+                StartCoroutine(_QuitAfterRealtime(3.0f));
             }
         }
     }
@@ -293,5 +299,13 @@ public class LoginManager : Melsanor.MonoBehaviourSingleton<LoginManager>
     private void ApplicationQuit()
     {
         UnityEngine.Application.Quit();
+    }
+
+    private System.Collections.IEnumerator _QuitAfterRealtime(float seconds)
+    {
+        float end = UnityEngine.Time.realtimeSinceStartup + seconds;
+        while (UnityEngine.Time.realtimeSinceStartup < end)
+            yield return null;
+        ApplicationQuit();
     }
 }

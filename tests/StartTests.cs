@@ -122,6 +122,54 @@ public class StartTests : IDisposable
 		Assert.Equal("100 %", mShown[mShown.Count - 1]);
 		Assert.Null(UserDataManager.instance.user);
 		Assert.Null(StubHost.LoadedLevel);
+		Assert.Equal("Error", GameObject.Find("UI Root/RootDialog").transform.GetChild(0).Find("Title").GetComponent<UILabel>().text);
+	}
+
+	// A later start whose download fails, or brings bytes other than the list's md5, keeps the
+	// file of the first start, which still matches the list, and goes on to "Game".
+	[Fact]
+	public void ADownloadThatFailsOrMissesItsMd5KeepsTheLastGoodFile()
+	{
+		StartIntro();
+		Assert.True(RunIntro(30f));
+		WaitForSave();
+		string file = LoginManager.Instance.GetFileFullPath("gamedata_v5.pb");
+		string served = Path.Combine(mDir, "patch", "gamedata_v5.pb");
+		byte[] good = File.ReadAllBytes(served);
+
+		foreach (Action change in new Action[] { () => File.AppendAllText(served, "changed"), () => File.Delete(served) })
+		{
+			StartIntro();
+			StubHost.Frame();
+			SSUnityGamePatcher patcher = SSUnitySingleton<SSUnityGamePatcher>.Instance;
+			SSUnityGamePatcher.deleCheckToBeUpdatedFileUnity filter = patcher.SetOnCheckToBeUpdatedFileUnity;
+			patcher.SetOnCheckToBeUpdatedFileUnity = (json) => { change(); return filter(json); };
+
+			Assert.True(RunIntro(30f));
+			WaitForSave();
+			Assert.Equal(good, File.ReadAllBytes(file));
+			File.WriteAllBytes(served, good);
+		}
+	}
+
+	// A list without the game data file: the network dialog, no data or user loaded and no
+	// exception on the way; its OK quits.
+	[Fact]
+	public void WithNoGameDataInTheListTheStartShowsTheNetworkDialogAndItsOkQuits()
+	{
+		File.Move(Path.Combine(mDir, "patch", "gamedata_v5.pb"), Path.Combine(mDir, "patch", "gamedata_v4.pb"));
+		StartIntro();
+		List<string> exceptions = new List<string>();
+		Application.logMessageReceived += (log, stack, type) => { if (type == LogType.Exception) exceptions.Add(log); };
+
+		Assert.False(RunIntro(3f));
+		Transform dialog = GameObject.Find("UI Root/RootDialog").transform.GetChild(0);
+		Assert.Equal("Notice", dialog.Find("Title").GetComponent<UILabel>().text);
+		Assert.Empty(exceptions);
+		Assert.Null(UserDataManager.instance.user);
+
+		dialog.Find("BtnOK").gameObject.SendMessage("OnClick");
+		Assert.True(StubHost.QuitRequested);
 	}
 
 	[Fact]

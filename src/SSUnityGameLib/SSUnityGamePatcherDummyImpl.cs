@@ -3,6 +3,7 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 
@@ -133,6 +134,15 @@ private IEnumerator DownloadProgress()
 	{
 		WWW w = new WWW(wf.url);
 		yield return w;
+		
+		// A failed download, or one whose md5 is not the list's checksum, is not saved; the patch
+		// ends there, as when the version or the list fails.
+		if (w.error != null || !string.Equals(BitConverter.ToString(MD5.Create().ComputeHash(w.bytes)).Replace("-", ""), wf.checksum, StringComparison.OrdinalIgnoreCase))
+		{
+			Debug.Log(string.Format("SimplePatcherState. CheckFileAndDownload failed. error({0}). url({1})", w.error, wf.url));
+			MoveNextState(SimplePatcherState.End);
+			yield break;
+		}
 		
 		string path = Application.persistentDataPath + "/" + convertUrlToLocalPath(w.url);
 		File.WriteAllBytes(path, w.bytes);
