@@ -491,6 +491,42 @@ BtnGradeUp UIButton
 		Assert.All(User.GetAppliedChefList(), applicant => Assert.Null(User.GetUserChefByUid(applicant.uid)));
 	}
 
+	// Data that offers two chefs: the search ends with those two.
+	[Fact]
+	public void Chef_SearchWithTwoChefsOnOffer_FindsThoseTwo()
+	{
+		OpenSceneOnRepositoryData();
+		List<MsgChef> chefs = GameDataManager.instance.GetChefList(false);
+		for (int i = 2; i < chefs.Count; i++)
+			chefs[i].isHidden = true;
+		HireManager.instance.StartSearching();
+		User.user.chef_appear_time = DateTime.Now.AddSeconds(-1).ToString();
+		HireManager.instance.CheckState();
+
+		List<MsgUserChef> applicants = User.GetAppliedChefList();
+		Assert.Equal(2, applicants.Count);
+		Assert.Contains(applicants, applicant => applicant.uid == chefs[0].uid);
+		Assert.Contains(applicants, applicant => applicant.uid == chefs[1].uid);
+	}
+
+	// A floor number is per region: a chef moved to floor 1 of the second region takes the place
+	// of that region's chef there, and the first region's chef on floor 1 stays.
+	[Fact]
+	public void Chef_MovedToAFloor_ReplacesOnlyThatRegionsChef()
+	{
+		OpenSceneOnRepositoryData();
+		MsgRegion second = GameDataManager.instance.regions[1];
+		List<MsgUserChef> chefs = new List<MsgUserChef>(User.GetAppliedChefList());
+		chefs.ForEach(chef => User.HireChef(chef, true, false));
+		User.MoveChefToFloor(chefs[0], 1, mRegion);
+		User.MoveChefToFloor(chefs[1], 1, second);
+		User.MoveChefToFloor(chefs[2], 1, second);
+
+		Assert.Same(chefs[0], User.GetUserChefAtFloor(1, mRegion));
+		Assert.Same(chefs[2], User.GetUserChefAtFloor(1, second));
+		Assert.Equal(0u, chefs[1].floor);
+	}
+
 	// The tutorial of a new user on the repository's data, each step taken where the game takes it:
 	// GameUI's touch-ups and buttons, the guest, the store and the build dialog. The menus' steps
 	// (their panels are not in this scene) are taken as the menus take them, with the tutorial's

@@ -15,7 +15,7 @@ namespace Melsanor
 	public class UserDataManager : ScriptableObject
 	{
 		/// <summary>
-		/// When set, SaveUserTask quits the application after its save finishes.
+		/// When set, SaveUserTask quits the application once the last running save finishes.
 		/// </summary>
 		public static bool IsScheduledToQuit = false;
 		
@@ -86,6 +86,8 @@ namespace Melsanor
 
 		private string mUserDataString = null;
 		public bool IsSaving = false;
+		private object mLockSaving = new object();
+		private int mSavesRunning = 0;
 		
 		public void Init()
 		{
@@ -326,6 +328,10 @@ namespace Melsanor
 					serializer.Serialize(mStream, mUser);
 
 					mEncryptionKey = SSUnityGameWebLog.GetDeviceID();
+					lock (mLockSaving)
+					{
+						mSavesRunning++;
+					}
 					SaveUserTask(mStream);
 					CheckUserPrefSave();
 				}
@@ -836,11 +842,15 @@ namespace Melsanor
 			}
 			
 			Utils.Log("@@@ Save File End @@@");
-			// IsSaving was set by SaveUser on the calling thread. A quit requested during the save
-			// waits until this point.
-			IsSaving = false;
+			// IsSaving was set by SaveUser on the calling thread and clears when the last running
+			// save ends. A quit requested during the saves waits until then.
+			lock (mLockSaving)
+			{
+				mSavesRunning--;
+				IsSaving = mSavesRunning > 0;
+			}
 
-			if (IsScheduledToQuit == true)
+			if (IsScheduledToQuit == true && IsSaving == false)
 			{
 				Application.Quit();
 			}
@@ -861,7 +871,11 @@ namespace Melsanor
 			}
 			
 			Utils.Log("######## Save User #########");
-			IsSaving = true;
+			lock (mLockSaving)
+			{
+				mSavesRunning++;
+				IsSaving = true;
+			}
 			
 			MemoryStream memStream = new MemoryStream();
 			Protocol.Serializer serializer = new Protocol.Serializer();
@@ -1242,14 +1256,14 @@ namespace Melsanor
 		}
 		
 		/// <summary>
-		/// The first chef whose floor equals the target is unassigned before this chef takes the
-		/// floor.
+		/// The first chef on the target floor of the same region is unassigned before this chef
+		/// takes the floor.
 		/// </summary>
 		public void MoveChefToFloor(Protocol.MsgUserChef userChef, uint floor, Protocol.MsgRegion region)
 		{
 			foreach (Protocol.MsgUserChef _userChef in mUser.chefs)
 			{
-				if (_userChef.floor == floor)
+				if (_userChef.floor == floor && _userChef.region == region.uid)
 				{
 					_userChef.floor = 0;
 					_userChef.region = 0;
@@ -1733,13 +1747,13 @@ namespace Melsanor
 				float randomValue = UnityEngine.Random.Range(0.0f, 1.0f);
 				float add = 0;
 				// Cumulative pick over chef_grade_probs, with grade = position + 1. With 0.7, 0.25
-				// and 0.05, a roll of 0.8 gives grade 2.
+				// and 0.05, a roll of 0.8 gives grade 2; a roll past the sum gives the last grade.
 				foreach (float prob in floorInfo.chef_grade_probs)
 				{
 					add += prob;
+					chefGradeResult++;
 					if (randomValue <= add)
 					{
-						chefGradeResult = floorInfo.chef_grade_probs.IndexOf(prob) + 1;
 						break;
 					}
 				}
@@ -1818,6 +1832,10 @@ namespace Melsanor
 				{
 					list = chefListByGrade;
 				}
+
+				// With no unhired chef left in any grade, the applicants found so far are all.
+				if (list.Count == 0)
+					break;
 
 				chefResult = list[UnityEngine.Random.Range(0, list.Count)];
 				// Removed from its list so the three applicants differ.
@@ -2365,7 +2383,10 @@ namespace Melsanor
 				mUser.regions.Add(userRegion);
 
 				SSUnityGameWebLog.Log("buy_region", new string[] {"uid", GameDataManager.instance.GetStrByUid(region.uid), "quick", quick.ToString(), "region_count", mUser.regions.Count.ToString(), "playtime", mUser.playtime.ToString()});
-				SSUnityGameWebLog.Log("use_diamond", new string[] {"type", "buy_region", "amount", cost.price.ToString()});
+				if (cost.type == Protocol.PriceType.PRICE_DIA)
+				{
+					SSUnityGameWebLog.Log("use_diamond", new string[] {"type", "buy_region", "amount", cost.price.ToString()});
+				}
 				
 				string msg = string.Format(StringTable.Get("str.msg.fb.share.region"), StringTable.Get(region.title), GameDataManager.GetSetting("reward_facebook_share").v_int);
 				string caption = string.Format(StringTable.Get("str.fb.caption.region"), StringTable.Get(region.title));
