@@ -135,11 +135,11 @@ public class ChatTests : IDisposable
 
 		// Own lines come back marked as own; a banned word is masked before it is sent.
 		Enter(dlg, "InputMsg", "hello one", "BtnSend");
-		UserChatItem first = WaitForChat(" hello one");
+		UserChatItem first = WaitForChat("hello one");
 		Assert.NotNull(first);
 		Assert.True(IsMine(first));
 		Enter(dlg, "InputMsg", "hello badword", "BtnSend");
-		UserChatItem second = WaitForChat(" hello *******");
+		UserChatItem second = WaitForChat("hello *******");
 		Assert.NotNull(second);
 		Assert.True(IsMine(second));
 		Assert.Equal("tester", second.UserName);

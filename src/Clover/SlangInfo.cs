@@ -66,6 +66,7 @@ namespace Clover
                     int key = item.Value[0].GetHashCode();
                     if (!_slangs.ContainsKey(key)) _slangs.Add(key, new List<string>());
                     _slangs[key].Add(item.Value);
+                    ret = true;
                 }                
             }
             return ret;

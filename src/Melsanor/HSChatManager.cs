@@ -422,6 +422,8 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
                         modMsg += ' ' + msgSplited[i];
                     }
                 }
+                // Every word above comes after a space; the one before the first word is dropped.
+                modMsg = modMsg.Substring(1);
             }
             else {
                 modMsg = msgFiltered;

@@ -162,8 +162,9 @@ public class SSUnityGameIServiceAPI : SSUnitySingleton<SSUnityGameIServiceAPI>
 
         }
         else if (Application.platform == RuntimePlatform.Android) {
-            // The instance from getAndroidInstance is never disposed here.
-            getAndroidInstance().Call("setUnityListener", new object[]{goName});
+            using (AndroidJavaObject instance = getAndroidInstance()) {
+                instance.Call("setUnityListener", new object[]{goName});
+            }
         }
     }
 
