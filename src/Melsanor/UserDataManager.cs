@@ -255,9 +255,9 @@ namespace Melsanor
 				{
 					try
 					{
-						byte[] userBytesEnc2 = System.IO.File.ReadAllBytes(OldUserDataFullPath + ".bak");
+						byte[] userBytesEnc = System.IO.File.ReadAllBytes(OldUserDataFullPath + ".bak");
 						Protocol.Serializer serializer = new Protocol.Serializer();
-						mUser = serializer.Deserialize(new MemoryStream(Decrypt(userBytesEnc2)), null, typeof(Protocol.MsgUser)) as Protocol.MsgUser;
+						mUser = serializer.Deserialize(new MemoryStream(Decrypt(userBytesEnc)), null, typeof(Protocol.MsgUser)) as Protocol.MsgUser;
 					}
 					catch (System.Exception e)
 					{
@@ -373,9 +373,9 @@ namespace Melsanor
 				{
 					try
 					{
-						byte[] userBytesEnc2 = System.IO.File.ReadAllBytes(UserDataFullPath + ".bak");
+						byte[] userBytesEnc = System.IO.File.ReadAllBytes(UserDataFullPath + ".bak");
 						Protocol.Serializer serializer = new Protocol.Serializer();
-						mUser = serializer.Deserialize(new MemoryStream(Decrypt(userBytesEnc2)), null, typeof(Protocol.MsgUser)) as Protocol.MsgUser;
+						mUser = serializer.Deserialize(new MemoryStream(Decrypt(userBytesEnc)), null, typeof(Protocol.MsgUser)) as Protocol.MsgUser;
 					}
 					catch (System.Exception e)
 					{
@@ -474,7 +474,7 @@ namespace Melsanor
 			
 			// True while salaries have not been recalculated on this install. The property is set
 			// right after the loop, so applied chefs are repriced only once.
-			bool chefSalaryUpadated = SSUnityGameProperty.Instance.GetBool("updated_chef_salary", false) == false;
+			bool updateChefSalary = SSUnityGameProperty.Instance.GetBool("updated_chef_salary", false) == false;
 			foreach (Protocol.MsgUserChef userChef in mUser.applied_chefs)
 			{
 				if (userChef.star == 0)
@@ -483,7 +483,7 @@ namespace Melsanor
 					userChef.star = GameDataManager.instance.GetGrade(chef);
 				}
 				
-				if (chefSalaryUpadated == true)
+				if (updateChefSalary == true)
 				{
 					// Salaries are based on the total store count across all regions.
 					SetChefSalary(userChef, (uint)mUser.stores.Count);
@@ -742,21 +742,21 @@ namespace Melsanor
 			Protocol.MsgChef chef = GameDataManager.instance.GetChef(userChef.uid);
 			Protocol.MsgFloor floorInfo = GameDataManager.instance.GetFloorInfo(floor);
 
-			Protocol.MsgPrice new_price = new Protocol.MsgPrice();
-			new_price.type = Protocol.PriceType.PRICE_GOLD;
-			new_price.price = chef.cost_min;
+			Protocol.MsgPrice minPrice = new Protocol.MsgPrice();
+			minPrice.type = Protocol.PriceType.PRICE_GOLD;
+			minPrice.price = chef.cost_min;
 
-			Protocol.MsgPrice new_price2 = new Protocol.MsgPrice();
-			new_price2.type = Protocol.PriceType.PRICE_GOLD;
-			new_price2.price = chef.cost_max;
+			Protocol.MsgPrice maxPrice = new Protocol.MsgPrice();
+			maxPrice.type = Protocol.PriceType.PRICE_GOLD;
+			maxPrice.price = chef.cost_max;
 
-			Protocol.MsgPrice cost = Utils.GetPriceConverted(new_price, 1.0f + floorInfo.weight_build_cost);
-			Protocol.MsgPrice cost2 = Utils.GetPriceConverted(new_price2, 1.0f + floorInfo.weight_build_cost);
+			Protocol.MsgPrice minCost = Utils.GetPriceConverted(minPrice, 1.0f + floorInfo.weight_build_cost);
+			Protocol.MsgPrice maxCost = Utils.GetPriceConverted(maxPrice, 1.0f + floorInfo.weight_build_cost);
 
-			userChef.cost_min = cost.price;
-			userChef.cost_min_upper = cost.price_upper;
-			userChef.cost_max = cost2.price;
-			userChef.cost_max_upper = cost2.price_upper;
+			userChef.cost_min = minCost.price;
+			userChef.cost_min_upper = minCost.price_upper;
+			userChef.cost_max = maxCost.price;
+			userChef.cost_max_upper = maxCost.price_upper;
 		}
 		
 		/// <summary>
@@ -1138,7 +1138,7 @@ namespace Melsanor
 			
 			// 확률로 세개의 스탯을 올린다.. 으... 복잡해~
 			uint speedUpCount = 0;
-			uint quickUpCount = 0;
+			uint guestUpCount = 0;
 			uint priceUpCount = 0;
 
 			// Each roll below prob_stat_price adds price, below prob_stat_price + prob_stat_guest
@@ -1153,7 +1153,7 @@ namespace Melsanor
 				}
 				else if (statResult >= stat.prob_stat_price && statResult < (stat.prob_stat_price + stat.prob_stat_guest))
 				{
-					quickUpCount++;
+					guestUpCount++;
 				}
 				else 
 				{
@@ -1162,7 +1162,7 @@ namespace Melsanor
 			}
 
 			userChef.stat_price += priceUpCount;
-			userChef.stat_guest += quickUpCount;
+			userChef.stat_guest += guestUpCount;
 			userChef.stat_speed += speedUpCount;
 
 			return userChef;
@@ -1851,27 +1851,27 @@ namespace Melsanor
 			// with probability prob_fb_friend_appear.
 			if (mUser.facebook_friends_saved == true && mUser.facebook_friends.Count > 0)
 			{
-				List<Protocol.MsgUserChef> aaChefList = new List<Protocol.MsgUserChef>();
+				List<Protocol.MsgUserChef> friendCandidates = new List<Protocol.MsgUserChef>();
 				
 				foreach (Protocol.MsgUserChef uc in mUser.applied_chefs)
 				{
 					uint grade = GameDataManager.instance.GetGrade(uc);
 					if (grade == 1 || grade == 2)
 					{
-						aaChefList.Add(uc);
+						friendCandidates.Add(uc);
 					}
 				}
 				
 				float fbProb = GameDataManager.GetSetting("prob_fb_friend_appear").v_float;
 				float randomValue = UnityEngine.Random.Range(0.0f, 1.0f);
-				if (aaChefList.Count > 0 && randomValue <= fbProb)
+				if (friendCandidates.Count > 0 && randomValue <= fbProb)
 				{
 					Protocol.MsgFacebookFriend ff = GetRandomFacebookFriend();
 					
 					if (ff != null)
 					{
-						int selectedChefIndex = UnityEngine.Random.Range(0, aaChefList.Count);
-						Protocol.MsgUserChef uc = aaChefList[selectedChefIndex];
+						int selectedChefIndex = UnityEngine.Random.Range(0, friendCandidates.Count);
+						Protocol.MsgUserChef uc = friendCandidates[selectedChefIndex];
 						uc.is_facebook_friend = true;
 						uc.facebook_uid = ff.uid;
 					}
@@ -1955,7 +1955,7 @@ namespace Melsanor
 			Protocol.MsgChefStat stat = GameDataManager.instance.GetChefStat(chef.stat_type);
 			
 			uint speedUpCount = 0;
-			uint quickUpCount = 0;
+			uint guestUpCount = 0;
 			uint priceUpCount = 0;
 			uint statUpCount = grade.initial_stat;
 			
@@ -1968,7 +1968,7 @@ namespace Melsanor
 				}
 				else if (statResult >= stat.prob_stat_price && statResult < (stat.prob_stat_price + stat.prob_stat_guest))
 				{
-					quickUpCount++;
+					guestUpCount++;
 				}
 				else 
 				{
@@ -1977,7 +1977,7 @@ namespace Melsanor
 			}
 			
 			userChef.stat_price = priceUpCount;
-			userChef.stat_guest = quickUpCount;
+			userChef.stat_guest = guestUpCount;
 			userChef.stat_speed = speedUpCount;
 
 			// 장르 보너스		
@@ -2080,9 +2080,9 @@ namespace Melsanor
 		/// </summary>
 		public string GetLastFooUid(Protocol.FoodType type)
 		{
-			List<Protocol.MsgFood> foodKoreanList = GameDataManager.instance.GetFoodListByType(type);
+			List<Protocol.MsgFood> foodList = GameDataManager.instance.GetFoodListByType(type);
 			Protocol.MsgFood lastFood = null;
-			foreach (Protocol.MsgFood food in foodKoreanList)
+			foreach (Protocol.MsgFood food in foodList)
 			{
 				if (GetUserFoodByUid(food.uid) != null)
 					lastFood = food;
