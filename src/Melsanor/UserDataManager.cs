@@ -1641,8 +1641,7 @@ namespace Melsanor
 			new_price.price = (ulong)((float)store.upgrade_list[(int)userStore.lev].cost.price * instance.GetBuildCostReduceByResearch());
 			new_price.price_upper = 0;
 
-			Protocol.MsgPrice cost = Utils.GetPriceConverted(new_price, 1.0f + floorInfo.weight_build_cost);
-			return cost;
+			return Utils.GetPriceConverted(new_price, 1.0f + floorInfo.weight_build_cost);
 		}
 
 		public bool IsSearchingChefs()
