@@ -435,10 +435,10 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
             // 메가데이타
             JSONObject metadata  = new JSONObject();
 
-            int       tempSeed = _rand.Next(int.MinValue, int.MaxValue);
+            int       msgId = _rand.Next(int.MinValue, int.MaxValue);
             metadata.AddField("userGrade",  _userInfo.userGrade.ToString());
             metadata.AddField("msgType",    "user");
-            metadata.AddField("msgId",      tempSeed.ToString());
+            metadata.AddField("msgId",      msgId.ToString());
 
             metadata.AddField("nickname", UserDataManager.instance.user.selected_nickname.ToString());
 
@@ -545,9 +545,9 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
     //-------------------------------------------------------------
     public void OnRecv(SocketIOEvent e) {
         ChatData data = new ChatData(e.data);
-        string tempEventName = e.name.ToLower();
-        if (_eventDelegates.ContainsKey(tempEventName) && _eventDelegates[tempEventName] != null) {
-            _eventDelegates[tempEventName](tempEventName, data);
+        string eventName = e.name.ToLower();
+        if (_eventDelegates.ContainsKey(eventName) && _eventDelegates[eventName] != null) {
+            _eventDelegates[eventName](eventName, data);
         }
     }
 
@@ -583,8 +583,8 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
             
             if (strType.Equals("system")) {
                 uint nicknameKey = 0;
-                JSONObject tempNicknameKey = data.Data.GetField("metadata").GetField("nickname");
-                if (tempNicknameKey != null) {
+                JSONObject nicknameField = data.Data.GetField("metadata").GetField("nickname");
+                if (nicknameField != null) {
                     uint.TryParse(data.Data.GetField("metadata").GetField("nickname").str,      out nicknameKey);
                 }
                 
@@ -601,8 +601,8 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
                 int userGrade = 0;
                 
                 uint nicknameKey = 0;
-                JSONObject tempNicknameKey = data.Data.GetField("metadata").GetField("nickname");
-                if (tempNicknameKey != null) {
+                JSONObject nicknameField = data.Data.GetField("metadata").GetField("nickname");
+                if (nicknameField != null) {
                     uint.TryParse(data.Data.GetField("metadata").GetField("nickname").str,      out nicknameKey);
                 }
 
@@ -621,8 +621,8 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
 
                 if (_msgQueue.Count > 0 && chatItem.Type == ChatItem.ChatItemType.UserChatItem && chatItem.UserName.Equals(_userInfo.userName)) {
                     JSONObject msg = _msgQueue.Peek();
-                    string tempId = msg.GetField("metadata").GetField("msgId").str;
-                    if (strId.Equals(tempId)) {
+                    string sentMsgId = msg.GetField("metadata").GetField("msgId").str;
+                    if (strId.Equals(sentMsgId)) {
                         isMyChat = true;
                         lock (_msgQueueLock) {
                             _msgQueue.Dequeue();
@@ -643,11 +643,11 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
 
     public void OnWSRoom(string message, ChatData data) {
         if (message.Equals("members")) {
-            List<JSONObject> _members = data.Data.GetField("members").list;
+            List<JSONObject> members = data.Data.GetField("members").list;
             if (IsStatOn(STAT_JOINING)) {
                 if (IsStatOn(STAT_AUTOJOIN)) {
                     _reqStart = System.DateTime.Now;
-                    if (_members.Count > _numMaxUser) {
+                    if (members.Count > _numMaxUser) {
                         if (IsStatOn(STAT_RECONNECT)) {
                             AddStat(STAT_REQ_REAUTOJOIN);
                         }
@@ -669,7 +669,7 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
                 }
                 else { // Join
                     _reqStart = System.DateTime.Now;
-                    if (_members.Count > _numMaxUser) {
+                    if (members.Count > _numMaxUser) {
                         RemoveStat(STAT_RECONNECT | STAT_JOINING);
 
                         _ssChatComp.Close();    // 즉각 접속 종료
@@ -696,8 +696,8 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
         else if (message.Equals("join")) {
             string[] strChannel = data.Data.GetField("room").str.Split(new []{"::"}, System.StringSplitOptions.None);
             int chLength        = strChannel.Length;
-            string temp         = strChannel[chLength-1];
-            int newJoinChannel  = int.Parse(temp);
+            string channelText  = strChannel[chLength-1];
+            int newJoinChannel  = int.Parse(channelText);
 
             if (newJoinChannel > _cntChannels) {
                 _ssChatComp.Close();
@@ -802,17 +802,17 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
         int length = input.Length;
         filtered = string.Empty;
         for(int i = 0 ; i < length ; ++ i) {
-            char temp = input[i];
-            if (temp > 0x2FFF) {
-                if (temp > 0x2FFF && temp <= 0xD7AF) {
-                    filtered += temp;
+            char c = input[i];
+            if (c > 0x2FFF) {
+                if (c > 0x2FFF && c <= 0xD7AF) {
+                    filtered += c;
                 }
-                else if (temp >= 0xf900 && temp <= 0xFFEF) {
-                    filtered += temp;
+                else if (c >= 0xf900 && c <= 0xFFEF) {
+                    filtered += c;
                 }
             }
             else {
-                filtered += temp;
+                filtered += c;
             }
         }
         
@@ -834,17 +834,17 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
         int length = input.Length;
         filtered = string.Empty;
         for(int i = 0 ; i < length ; ++ i) {
-            char temp = input[i];
-            if (temp > 0x2FFF) {
-                if (temp >= 0x3130 && temp <= 0x318F) {
+            char c = input[i];
+            if (c > 0x2FFF) {
+                if (c >= 0x3130 && c <= 0x318F) {
                     continue;
                 }
                 else {
-                    filtered += temp;
+                    filtered += c;
                 }                
             }
             else {
-                filtered += temp;
+                filtered += c;
             }
         }
         
@@ -866,27 +866,27 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
             return;
         }
         
-        string tempUser = _userInfo.userId.ToString();
-        string tempUserName = _userInfo.userName;
+        string userId = _userInfo.userId.ToString();
+        string userName = _userInfo.userName;
 
         // json 객체 생성
-        JSONObject obj      = new JSONObject();
+        JSONObject joinData = new JSONObject();
         if (joinChannel == 0) {            
-            obj.AddField("appName",     AppName);
-            obj.AddField("domain",      DomainName);
-            obj.AddField("identifier",  tempUser);
-            obj.AddField("name",        tempUserName);
+            joinData.AddField("appName",     AppName);
+            joinData.AddField("domain",      DomainName);
+            joinData.AddField("identifier",  userId);
+            joinData.AddField("name",        userName);
         }
         else {
             string strChannel = string.Format("{0:D4}", joinChannel);
-            obj.AddField("appName",     AppName);
-            obj.AddField("domain",      DomainName);
-            obj.AddField("room",        strChannel);
-            obj.AddField("identifier",  tempUser);
-            obj.AddField("name",        tempUserName);
+            joinData.AddField("appName",     AppName);
+            joinData.AddField("domain",      DomainName);
+            joinData.AddField("room",        strChannel);
+            joinData.AddField("identifier",  userId);
+            joinData.AddField("name",        userName);
         }
 
-        _ssChatComp.Emit("join", obj);
+        _ssChatComp.Emit("join", joinData);
         AddStat(STAT_JOINING);        
     }
 
@@ -939,14 +939,14 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
     
     public void ShowUserIgnoredMessage(string name, bool ignored) {
 
-        string temp = string.Empty;
+        string msg = string.Empty;
         if (ignored) {
-            temp = StringTable.Get("str.msg.ignored").Equals("str.msg.ignored") ? string.Format("Ignored [{0}]", name) : string.Format(StringTable.Get("str.msg.ignored"), name);
+            msg = StringTable.Get("str.msg.ignored").Equals("str.msg.ignored") ? string.Format("Ignored [{0}]", name) : string.Format(StringTable.Get("str.msg.ignored"), name);
         }
         else {
-            temp = StringTable.Get("str.msg.unignored").Equals("str.msg.unignored") ? string.Format("Unignored [{0}]", name) : string.Format(StringTable.Get("str.msg.unignored"), name);
+            msg = StringTable.Get("str.msg.unignored").Equals("str.msg.unignored") ? string.Format("Unignored [{0}]", name) : string.Format(StringTable.Get("str.msg.unignored"), name);
         }
-        NoticeChatItem ni = new NoticeChatItem(ChatItem.ChatItemType.NoticeChatItem, temp);
+        NoticeChatItem ni = new NoticeChatItem(ChatItem.ChatItemType.NoticeChatItem, msg);
         _chatList.Add(ni);
         
         if (ChatDlgHandler != null) {
@@ -955,9 +955,9 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
     }
     
     public void ShowBlockChatBySameMessage() {
-        string temp = StringTable.Get("str.msg.chat.block.1").Equals("str.msg.chat.block.1") ? "You sent same messages more than 3 times. Chat room is now blocked for 30 sec." : StringTable.Get("str.msg.chat.block.1");
+        string msg = StringTable.Get("str.msg.chat.block.1").Equals("str.msg.chat.block.1") ? "You sent same messages more than 3 times. Chat room is now blocked for 30 sec." : StringTable.Get("str.msg.chat.block.1");
         
-        NoticeChatItem ni = new NoticeChatItem(ChatItem.ChatItemType.NoticeChatItem, temp);
+        NoticeChatItem ni = new NoticeChatItem(ChatItem.ChatItemType.NoticeChatItem, msg);
         _chatList.Add(ni);
         
         if (ChatDlgHandler != null) {
@@ -966,9 +966,9 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
     }
     
     public void ShowBlockChatByFrequentMessage() {
-        string temp = StringTable.Get("str.msg.chat.block.2").Equals("str.msg.chat.block.2")? "You can't send too much message in short time. Chat room is available in {0}." : StringTable.Get("str.msg.chat.block.2");
+        string msg = StringTable.Get("str.msg.chat.block.2").Equals("str.msg.chat.block.2")? "You can't send too much message in short time. Chat room is available in {0}." : StringTable.Get("str.msg.chat.block.2");
         
-        NoticeChatItem ni = new NoticeChatItem(ChatItem.ChatItemType.NoticeChatItem, temp);
+        NoticeChatItem ni = new NoticeChatItem(ChatItem.ChatItemType.NoticeChatItem, msg);
         _chatList.Add(ni);
         
         if (ChatDlgHandler != null) {
@@ -977,10 +977,10 @@ public class HSChatManager : MonoBehaviourSingleton<HSChatManager> {
     }
     
     public void ShowChatBlockedMessage(int remainingSec) {
-        string temp = string.Empty;
-        temp = StringTable.Get("str.msg.blocked").Equals("str.msg.blocked") ? string.Format("Chat room is available in {0}", remainingSec ) : string.Format(StringTable.Get("str.msg.blocked"), remainingSec);
+        string msg = string.Empty;
+        msg = StringTable.Get("str.msg.blocked").Equals("str.msg.blocked") ? string.Format("Chat room is available in {0}", remainingSec ) : string.Format(StringTable.Get("str.msg.blocked"), remainingSec);
         
-        NoticeChatItem ni = new NoticeChatItem(ChatItem.ChatItemType.NoticeChatItem, temp);
+        NoticeChatItem ni = new NoticeChatItem(ChatItem.ChatItemType.NoticeChatItem, msg);
         _chatList.Add(ni);
         if (ChatDlgHandler != null) {
             ChatDlgHandler(DialogChat.ChatDlgMassageHandlerType.SetMessage, ni);
