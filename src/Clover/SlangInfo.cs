@@ -100,7 +100,7 @@ namespace Clover
         /// </summary>
         public bool FindSlang(string word, ref List<Pair<int, int>> posSlangs, ref int cntFilter)
         {
-            int i, pos, err, key;
+            int i, pos, lastCovered, key;
             int cnt = 0;
             if (_slangs != null)
             {
@@ -128,17 +128,17 @@ namespace Clover
                         }
                         if (bFilter)
                         {
-                            err = 0;
+                            lastCovered = 0;
                             for (pos = startPos; pos < cnt; pos++)
                             {
-                                // err is the last index covered by the longest match starting at
-                                // i. Matches "ab" and "abcd" at index 3 give Seconds 5 and 7, so
-                                // err is 6 and the loop's increment resumes at 7, skipping matches
-                                // that start inside.
-                                err = Math.Max(err, posSlangs[pos].Second - 1);
+                                // lastCovered is the last index covered by the longest match starting
+                                // at i. Matches "ab" and "abcd" at index 3 give Seconds 5 and 7, so
+                                // lastCovered is 6 and the loop's increment resumes at 7, skipping
+                                // matches that start inside.
+                                lastCovered = Math.Max(lastCovered, posSlangs[pos].Second - 1);
                             }
 
-                            i = err;
+                            i = lastCovered;
                         }
                     }
                 }
