@@ -293,7 +293,7 @@ public class ChatMiniBar : MonoBehaviour
 	{
 		if(_chatBtn != null && _chatBtn.isEnabled != bEnable)
 		{
-			(_chatBtn as UIButton).isEnabled = bEnable;
+			_chatBtn.isEnabled = bEnable;
 		}
 	}
 	

@@ -656,7 +656,7 @@ public class GameUI : MonoBehaviour
 		/// </summary>
 		public void GainDia (ulong amount)
 		{
-				UserDataManager.instance.userEnc.Gem += (ulong)amount;
+				UserDataManager.instance.userEnc.Gem += amount;
 				UpdateDiaLabel ();
 				UserDataManager.instance.SaveUser ();
 		}

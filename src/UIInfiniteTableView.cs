@@ -836,7 +836,7 @@ public class UIInfiniteTableView : UIScrollView
 
         // Each following cell takes the index of the cell before it and is refreshed, shifting
         // content up by one.
-        UIInfiniteTableCellItem it = item.Next as UIInfiniteTableCellItem;
+        UIInfiniteTableCellItem it = item.Next;
         int originalIndex = item.Index;
         while (it != null)
         {
@@ -845,7 +845,7 @@ public class UIInfiniteTableView : UIScrollView
             mCallback(it, it.Index);
 
             originalIndex = curIndex;
-            it = it.Next as UIInfiniteTableCellItem;
+            it = it.Next;
         }
 
         if (mIsUseDynamicCellHeight)
