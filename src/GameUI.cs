@@ -1184,7 +1184,7 @@ public class GameUI : MonoBehaviour
 		
 				for (int i = 0; i < coinCount; i++) {
 						GameObject coin = ObjectPoolManager.instance.GetReusableObject (ObjectType.Coin);
-						float sign = ((i) % 2 == 0) ? 1f : -1f;
+						float sign = (i % 2 == 0) ? 1f : -1f;
 						coin.transform.parent = mRootCoin;
 						coin.transform.localPosition = new Vector3 (sign * UnityEngine.Random.Range (0f, 360f), UnityEngine.Random.Range (-228f, 654f), 0f);
 						coin.transform.localScale = new Vector3 (1f, 1f, 1f);
