@@ -461,18 +461,18 @@ public class UIInfiniteTableView : UIScrollView
 
             if (mIsUseDynamicCellHeight && mDicCellHeight.Count > 0)
             {
-                UIWidget mFirstTemplateWidget = mFirstTemplate.GetComponent<UIWidget>();
-                if (mFirstTemplateWidget != null)
+                UIWidget firstTemplateWidget = mFirstTemplate.GetComponent<UIWidget>();
+                if (firstTemplateWidget != null)
                 {
                     // The templates take the first and last entry heights so that the bounds edges
                     // match those cells.
-                    mFirstTemplateWidget.SetDimensions(mFirstTemplateWidget.width, (int)mDicCellHeight[0]);
+                    firstTemplateWidget.SetDimensions(firstTemplateWidget.width, (int)mDicCellHeight[0]);
                 }
 
-                UIWidget mLastTemplateWidget = mLastTemplate.GetComponent<UIWidget>();
-                if (mLastTemplateWidget != null)
+                UIWidget lastTemplateWidget = mLastTemplate.GetComponent<UIWidget>();
+                if (lastTemplateWidget != null)
                 {
-                    mLastTemplateWidget.SetDimensions(mLastTemplateWidget.width, (int)mDicCellHeight[mDicCellHeight.Count - 1]);
+                    lastTemplateWidget.SetDimensions(lastTemplateWidget.width, (int)mDicCellHeight[mDicCellHeight.Count - 1]);
                 }
             }
         }
@@ -563,14 +563,14 @@ public class UIInfiniteTableView : UIScrollView
         else
         {
             bool bIsLeft = (changePosition.x < mPrevPosition.x) ? true : false;
-            int row1 = maxRow;
+            int rowCount = maxRow;
             if (bIsLeft)
             {
                 int col = (int)(changePosition.x / CellWidth);
-                int headIndex = col * row1;
+                int headIndex = col * rowCount;
                 // headIndex is clamped so that at least one full column of entries stays ahead of
                 // the head.
-                headIndex = Mathf.Clamp(headIndex, 0, ItemCount - row1);
+                headIndex = Mathf.Clamp(headIndex, 0, ItemCount - rowCount);
                 if (Head != null)
                 {
                     if (Head.Index != headIndex
@@ -587,7 +587,7 @@ public class UIInfiniteTableView : UIScrollView
                 // The right visible edge is scroll offset plus clip width. Columns are rounded up
                 // and converted to the last index of that column.
                 int col = Mathf.CeilToInt((changePosition.x + panel.clipRange.z) / CellWidth);
-                int tailIndex = col * row1 - 1;
+                int tailIndex = col * rowCount - 1;
                 tailIndex = Mathf.Clamp(tailIndex, 0, ItemCount - 1);
                 if (Tail != null)
                 {
