@@ -42,7 +42,7 @@ public class UIInfiniteTableView : UIScrollView
     private float mMinCellHeight = float.MaxValue;
     private float mMaxCellHeight = float.MinValue;
 
-    private System.Collections.Generic.List<float> mDicCellHeight = new System.Collections.Generic.List<float>();
+    private System.Collections.Generic.List<float> mCellHeights = new System.Collections.Generic.List<float>();
     private bool mIsUseDynamicCellHeight = false;
     private bool mIsChangeHeight = false;
     public int CellCount
@@ -76,7 +76,7 @@ public class UIInfiniteTableView : UIScrollView
     {
        // Heights are stored only when a height callback was given. Otherwise the list is empty and
        // any index throws.
-       return mDicCellHeight[index];
+       return mCellHeights[index];
     }
     
     private UIInfiniteTableCellItem Head
@@ -249,8 +249,8 @@ public class UIInfiniteTableView : UIScrollView
                 // final entry's height is moved there first.
                 if (mIsUseDynamicCellHeight)
                 {
-                    mDicCellHeight.Insert(Tail.Index, mDicCellHeight[mDicCellHeight.Count - 1]);
-                    mDicCellHeight.RemoveAt(mDicCellHeight.Count - 1);
+                    mCellHeights.Insert(Tail.Index, mCellHeights[mCellHeights.Count - 1]);
+                    mCellHeights.RemoveAt(mCellHeights.Count - 1);
                 }
                 RemoveTailItem();
             }
@@ -272,17 +272,17 @@ public class UIInfiniteTableView : UIScrollView
             mIsUseDynamicCellHeight = true;
             mCellHeightCallback = cellHeightCallback;
 
-            if (mDicCellHeight != null && mDicCellHeight.Count > 0)
+            if (mCellHeights != null && mCellHeights.Count > 0)
             {
-                CloverLog.LogError("Init - count-{0}", mDicCellHeight.Count);
+                CloverLog.LogError("Init - count-{0}", mCellHeights.Count);
             }
             // Every entry's height is asked for up front, so min and max are known before the
             // display count is computed.
             for (int i = 0; i < count; i++)
             {
-                mDicCellHeight.Add(cellHeightCallback(i));
-                mMinCellHeight = Mathf.Min(mMinCellHeight, mDicCellHeight[i]);
-                mMaxCellHeight = Mathf.Max(mMaxCellHeight, mDicCellHeight[i]);
+                mCellHeights.Add(cellHeightCallback(i));
+                mMinCellHeight = Mathf.Min(mMinCellHeight, mCellHeights[i]);
+                mMaxCellHeight = Mathf.Max(mMaxCellHeight, mCellHeights[i]);
             }
         }
 
@@ -459,20 +459,20 @@ public class UIInfiniteTableView : UIScrollView
             // sets the far end of the bounds.
             mLastTemplate.localPosition = new Vector3(cellX + (LineCount - 1) * CellWidth, cellY - GetCellPositionY(count - 1), 0);
 
-            if (mIsUseDynamicCellHeight && mDicCellHeight.Count > 0)
+            if (mIsUseDynamicCellHeight && mCellHeights.Count > 0)
             {
                 UIWidget firstTemplateWidget = mFirstTemplate.GetComponent<UIWidget>();
                 if (firstTemplateWidget != null)
                 {
                     // The templates take the first and last entry heights so that the bounds edges
                     // match those cells.
-                    firstTemplateWidget.SetDimensions(firstTemplateWidget.width, (int)mDicCellHeight[0]);
+                    firstTemplateWidget.SetDimensions(firstTemplateWidget.width, (int)mCellHeights[0]);
                 }
 
                 UIWidget lastTemplateWidget = mLastTemplate.GetComponent<UIWidget>();
                 if (lastTemplateWidget != null)
                 {
-                    lastTemplateWidget.SetDimensions(lastTemplateWidget.width, (int)mDicCellHeight[mDicCellHeight.Count - 1]);
+                    lastTemplateWidget.SetDimensions(lastTemplateWidget.width, (int)mCellHeights[mCellHeights.Count - 1]);
                 }
             }
         }
@@ -706,11 +706,11 @@ public class UIInfiniteTableView : UIScrollView
         {
             // The index is clamped to the stored heights, so asking for ItemCount returns the
             // offset of the last entry.
-            index = Mathf.Clamp(index, 0, mDicCellHeight.Count - 1);
+            index = Mathf.Clamp(index, 0, mCellHeights.Count - 1);
             for (int i = 1; i <= index; ++i)
             {
-                preHeight = mDicCellHeight[i - 1];
-                currentHeight = mDicCellHeight[i];
+                preHeight = mCellHeights[i - 1];
+                currentHeight = mCellHeights[i];
                 // This sums the distances between cell centres: half of the previous height plus
                 // half of the current one. Example: heights 100, 60 and 80 give index 2 = (50 +
                 // 30) + (30 + 40) = 150.
@@ -852,7 +852,7 @@ public class UIInfiniteTableView : UIScrollView
         {
             // The stored height is removed at the original index, so this must run before the item
             // is given a new index below.
-            mDicCellHeight.RemoveAt(item.Index);
+            mCellHeights.RemoveAt(item.Index);
         }
 
         UIInfiniteTableCellItem tail = Tail;
@@ -919,7 +919,7 @@ public class UIInfiniteTableView : UIScrollView
         mIsUseDynamicCellHeight = false;
         ItemCount = 0;
         mList.Clear();
-        mDicCellHeight.Clear();
+        mCellHeights.Clear();
         mMaxCellHeight = float.MinValue;
         mMinCellHeight = float.MaxValue;
     }
@@ -928,13 +928,13 @@ public class UIInfiniteTableView : UIScrollView
     {
         if (mIsUseDynamicCellHeight)
         {
-            if (mDicCellHeight.Count <= 0)
+            if (mCellHeights.Count <= 0)
             {
                 return;
             }
             // Only the first stored height and the count change here. Cell indices are left as
             // they are.
-            mDicCellHeight.RemoveAt(0);
+            mCellHeights.RemoveAt(0);
             UpdateItemCount(-1);
             UpdatePosition();
         }
@@ -953,13 +953,13 @@ public class UIInfiniteTableView : UIScrollView
             // included.
             mMinCellHeight = float.MaxValue;
             mMaxCellHeight = float.MinValue;
-            // The new height is requested for index mDicCellHeight.Count, which is the entry being
+            // The new height is requested for index mCellHeights.Count, which is the entry being
             // appended.
-            mDicCellHeight.Add(mCellHeightCallback(mDicCellHeight.Count));
-            for (int i = 0; i < mDicCellHeight.Count; ++i)
+            mCellHeights.Add(mCellHeightCallback(mCellHeights.Count));
+            for (int i = 0; i < mCellHeights.Count; ++i)
             {
-                mMinCellHeight = Mathf.Min(mMinCellHeight, mDicCellHeight[i]);
-                mMaxCellHeight = Mathf.Max(mMaxCellHeight, mDicCellHeight[i]);
+                mMinCellHeight = Mathf.Min(mMinCellHeight, mCellHeights[i]);
+                mMaxCellHeight = Mathf.Max(mMaxCellHeight, mCellHeights[i]);
             }
         }
 
