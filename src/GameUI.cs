@@ -2050,13 +2050,13 @@ public class GameUI : MonoBehaviour
 				}
 				
 				// Grade settings 1 to 6 fill color slots 3 to 8.
-				int i = 1;
-				for (int Grade = 3; Grade < 9; Grade++) {
-						string grade_str = i.ToString ();
+				int grade = 1;
+				for (int colorSlot = 3; colorSlot < 9; colorSlot++) {
+						string grade_str = grade.ToString ();
 						MsgSetting chatColorSetting = GameDataManager.GetSetting ("chat_message_color_rgb_grade" + grade_str);
 						string chatColorStr = chatColorSetting != null ? chatColorSetting.v_string : "255.255.255";
-						HSChatManager.Instance.ChatColor [Grade].SetColorByDecimal (chatColorStr);
-						i++;
+						HSChatManager.Instance.ChatColor [colorSlot].SetColorByDecimal (chatColorStr);
+						grade++;
 				}
 				
 				HSChatManager.Instance.MaxUser = max_user_in_channel;
