@@ -43,12 +43,12 @@ public class Tutorial : MonoBehaviour {
 
 	void Proceed()
 	{
-		// Time is frozen by default for every step; stopTimeScale set to true actually lets it run
+		// Time is frozen by default for every step; a step that sets resumeTime lets it run
 		// again.
 		Time.timeScale = 0;
 		mArrow.gameObject.SetActive(false);
 
-		bool stopTimeScale = false;
+		bool resumeTime = false;
 		bool showText = true;
 		bool showArrow = true;
 		bool alignTop = true;
@@ -66,7 +66,7 @@ public class Tutorial : MonoBehaviour {
 		}
 		else if (mStep == TUTORIAL_STEP.WAIT_FOR_GUEST)
 		{
-			stopTimeScale = true;
+			resumeTime = true;
 			showText = false;
 			showArrow = false;
 
@@ -80,7 +80,7 @@ public class Tutorial : MonoBehaviour {
 		}
 		else if (mStep == TUTORIAL_STEP.WAIT_FOR_BUBBLE)
 		{
-			stopTimeScale = true;
+			resumeTime = true;
 			showText = false;
 			showArrow = false;
 		}
@@ -97,7 +97,7 @@ public class Tutorial : MonoBehaviour {
 		}
 		else if (mStep == TUTORIAL_STEP.WAIT_FOR_GO_OUT)
 		{
-			stopTimeScale = true;
+			resumeTime = true;
 			showText = false;
 			showArrow = false;
         }
@@ -114,14 +114,14 @@ public class Tutorial : MonoBehaviour {
 		}
 		else if (mStep == TUTORIAL_STEP.TAP_FOOD_MENU_1)
 		{
-			stopTimeScale = true;
+			resumeTime = true;
 			showArrow = true;
             mString = StringTable.Get("str.tutorial.5");
 			mArrow.transform.position = GameObject.Find("UI Root/BottomMenu/RootMenuBtn/BtnMenuFood").transform.position;
 		}
 		else if (mStep == TUTORIAL_STEP.TAP_FOOD_UPGRADE)
 		{
-			stopTimeScale = true;
+			resumeTime = true;
 			alignTop = false;
 			mString = StringTable.Get("str.tutorial.6");
 			rotateArrow = true;
@@ -230,39 +230,39 @@ public class Tutorial : MonoBehaviour {
 		else if (mStep == TUTORIAL_STEP.TAP_SKILL_USE_BTN1)
 		{
 			mString = StringTable.Get("str.tutorial.23");
-			stopTimeScale = true;
+			resumeTime = true;
 			rotateArrow = true;
 		}
 		else if (mStep == TUTORIAL_STEP.TAP_SKILL_USE_BTN2)
 		{
             mString = StringTable.Get("str.tutorial.24");
-			stopTimeScale = true;
+			resumeTime = true;
 			mArrow.transform.position = GameObject.Find("UI Root/BottomMenu/RootSkillBtn/Btn2").transform.position;
 			rotateArrow = true;
         }
 		else if (mStep == TUTORIAL_STEP.TAP_SKILL_SWAP_BTN2)
 		{
             mString = StringTable.Get("str.tutorial.25");
-			stopTimeScale = true;
+			resumeTime = true;
 			mArrow.transform.position = GameObject.Find("UI Root/BottomMenu/BtnSwap").transform.position;
 			rotateArrow = true;
         }
 		else if (mStep == TUTORIAL_STEP.EXPLAIN_SKILL_MENU)
 		{
             mString = StringTable.Get("str.tutorial.26");
-			stopTimeScale = true;
+			resumeTime = true;
 		}
 		else if (mStep == TUTORIAL_STEP.EXPLAIN_QUEST_MENU)
 		{
             mString = StringTable.Get("str.tutorial.27");
-			stopTimeScale = true;
+			resumeTime = true;
 			mArrow.transform.position = GameObject.Find("UI Root/BottomMenu/RootMenuBtn/BtnMenuQuest").transform.position;
 		}
 		else if (mStep == TUTORIAL_STEP.TAP_BALLON)
 		{
 			mGameScene.SpawnBallon();
 			mString = StringTable.Get("str.tutorial.28");
-			stopTimeScale = true;
+			resumeTime = true;
 
 			Transform oven = mGameScene.GetStoreInfo(1, GameDataManager.instance.regions[0]).transform.Find("Kitchen").GetChild(0);
 			Vector3 viewportPos = Camera.main.WorldToViewportPoint(oven.position);
@@ -273,11 +273,11 @@ public class Tutorial : MonoBehaviour {
 		else if (mStep == TUTORIAL_STEP.LAST_COMMENT)
 		{
             mString = StringTable.Get("str.tutorial.29");
-			stopTimeScale = true;
+			resumeTime = true;
 			showArrow = false;
         }
 
-		if (stopTimeScale)
+		if (resumeTime)
 		{
 			Time.timeScale = 1;
 		}
