@@ -89,15 +89,15 @@ public class LoginManager : Melsanor.MonoBehaviourSingleton<LoginManager>
             return string.Empty;
         }
 
-        byte[] array = File.ReadAllBytes(path);
-        MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-        byte[] array2 = mD5CryptoServiceProvider.ComputeHash(array);
-        string text = string.Empty;
-        for (int i = 0; i < array2.Length; i++)
+        byte[] bytes = File.ReadAllBytes(path);
+        MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+        byte[] hash = md5.ComputeHash(bytes);
+        string hex = string.Empty;
+        for (int i = 0; i < hash.Length; i++)
         {
-            text += Convert.ToString(array2[i], 16).PadLeft(2, '0');
+            hex += Convert.ToString(hash[i], 16).PadLeft(2, '0');
         }
-        return text.PadLeft(32, '0');
+        return hex.PadLeft(32, '0');
     }
 
     /// <summary>
@@ -169,12 +169,12 @@ public class LoginManager : Melsanor.MonoBehaviourSingleton<LoginManager>
                 int size = jo["size"].Value<int>();
                 int version = jo["version"].Value<int>();
 
-                JObject z = new JObject();
-                z["checksum"] = md5;
-                z["url"] = url;
-                z["localpath"] = name;
+                JObject entry = new JObject();
+                entry["checksum"] = md5;
+                entry["url"] = url;
+                entry["localpath"] = name;
 
-                result.Add(z);
+                result.Add(entry);
             }
 
             return result.ToString();
