@@ -25,7 +25,7 @@ public class LoginManager : Melsanor.MonoBehaviourSingleton<LoginManager>
     public LoginManager.deleLoginCompleted SetOnLoginCompleted = delegate(bool ok) { };
 
     public delegate void delePatchCompleted(bool ok);
-    public LoginManager.deleLoginCompleted SetOnPatchCompleted = delegate(bool ok) { };
+    public LoginManager.delePatchCompleted SetOnPatchCompleted = delegate(bool ok) { };
 
     public delegate void delePatchProgress(float f);
     public LoginManager.delePatchProgress SetOnPatchProgress = delegate(float f) { };
