@@ -22,29 +22,25 @@ public class LoginManager : Melsanor.MonoBehaviourSingleton<LoginManager>
     }
 
     public delegate void deleLoginCompleted(bool ok);
-    public LoginManager.deleLoginCompleted SetOnLoginCompleted = delegate(bool ok) { };
+    public deleLoginCompleted SetOnLoginCompleted = delegate(bool ok) { };
 
     public delegate void delePatchCompleted(bool ok);
-    public LoginManager.delePatchCompleted SetOnPatchCompleted = delegate(bool ok) { };
+    public delePatchCompleted SetOnPatchCompleted = delegate(bool ok) { };
 
     public delegate void delePatchProgress(float f);
-    public LoginManager.delePatchProgress SetOnPatchProgress = delegate(float f) { };
+    public delePatchProgress SetOnPatchProgress = delegate(float f) { };
 
     public delegate void deleDownloadProgress(float f1, float f2, string msg);
-    public LoginManager.deleDownloadProgress SetOnDownloadProgress = delegate(float f1, float f2, string msg) { };
+    public deleDownloadProgress SetOnDownloadProgress = delegate(float f1, float f2, string msg) { };
 
-    private LoginManager.ServerType selectedServerType = LoginManager.ServerType.Dev;
+    private ServerType selectedServerType = ServerType.Dev;
 
     private int mException;
 
-    public LoginManager()
-    {
-    }
-
     private void Awake()
     {
-        base.gameObject.AddComponent<SSUnityGamePatcher>();
-        base.gameObject.AddComponent<SSUnityGamePatcherDummyImpl>();
+        gameObject.AddComponent<SSUnityGamePatcher>();
+        gameObject.AddComponent<SSUnityGamePatcherDummyImpl>();
         UnityEngine.Application.logMessageReceived += HandleLog;
     }
 
