@@ -475,9 +475,9 @@ public class GameDataManager : ScriptableObject
 
     public MsgRegion GetRegion(uint uid)
     {
-        MsgRegion resource = null;
-        mRegionMap.TryGetValue(uid, out resource);
-        return resource;
+        MsgRegion region = null;
+        mRegionMap.TryGetValue(uid, out region);
+        return region;
     }
 
     /// <summary>
@@ -664,8 +664,8 @@ public class GameDataManager : ScriptableObject
         if (list.Count == 0) return false;
         
         string path = string.Format("Food/Src/{0}", food.icon_small);
-        Sprite texture = Resources.Load(path, typeof(Sprite)) as Sprite;
-        if (texture != null) { texture = null; return true; }
+        Sprite sprite = Resources.Load(path, typeof(Sprite)) as Sprite;
+        if (sprite != null) { sprite = null; return true; }
             
         Debug.Log(string.Format("Resource not exist : {0}", StringTable.Get(food.name)));
         return false;
