@@ -349,8 +349,7 @@ public class SSUnityGameIServiceAPI : SSUnitySingleton<SSUnityGameIServiceAPI>
         }
         else if (Application.platform == RuntimePlatform.Android) {
             using (var pluginClass = new AndroidJavaClass(CLASS_NAME)) {
-                string val = pluginClass.CallStatic<string>("playerGetLocalMetaByKey", new object[]{key});
-                return val;
+                return pluginClass.CallStatic<string>("playerGetLocalMetaByKey", new object[]{key});
             }
         }
         return "";
