@@ -62,8 +62,8 @@ public void OnSSPatcherPatchComplete()
 public void OnSSPatcherDownloadStatus(string percent)
 {
 	if (SetOnDownloadStatus == null) return;
-	float iPercent = float.Parse(percent);
-	SetOnDownloadStatus(iPercent);
+	float fPercent = float.Parse(percent);
+	SetOnDownloadStatus(fPercent);
 }
 
 public void OnSSPatcherFirstTimeAppInstall()
