@@ -22,29 +22,25 @@ public class LoginManager : Melsanor.MonoBehaviourSingleton<LoginManager>
     }
 
     public delegate void deleLoginCompleted(bool ok);
-    public LoginManager.deleLoginCompleted SetOnLoginCompleted = delegate(bool ok) { };
+    public deleLoginCompleted SetOnLoginCompleted = delegate(bool ok) { };
 
     public delegate void delePatchCompleted(bool ok);
-    public LoginManager.deleLoginCompleted SetOnPatchCompleted = delegate(bool ok) { };
+    public delePatchCompleted SetOnPatchCompleted = delegate(bool ok) { };
 
     public delegate void delePatchProgress(float f);
-    public LoginManager.delePatchProgress SetOnPatchProgress = delegate(float f) { };
+    public delePatchProgress SetOnPatchProgress = delegate(float f) { };
 
     public delegate void deleDownloadProgress(float f1, float f2, string msg);
-    public LoginManager.deleDownloadProgress SetOnDownloadProgress = delegate(float f1, float f2, string msg) { };
+    public deleDownloadProgress SetOnDownloadProgress = delegate(float f1, float f2, string msg) { };
 
-    private LoginManager.ServerType selectedServerType = LoginManager.ServerType.Dev;
+    private ServerType selectedServerType = ServerType.Dev;
 
     private int mException;
 
-    public LoginManager()
-    {
-    }
-
     private void Awake()
     {
-        base.gameObject.AddComponent<SSUnityGamePatcher>();
-        base.gameObject.AddComponent<SSUnityGamePatcherDummyImpl>();
+        gameObject.AddComponent<SSUnityGamePatcher>();
+        gameObject.AddComponent<SSUnityGamePatcherDummyImpl>();
         UnityEngine.Application.logMessageReceived += HandleLog;
     }
 
@@ -89,15 +85,15 @@ public class LoginManager : Melsanor.MonoBehaviourSingleton<LoginManager>
             return string.Empty;
         }
 
-        byte[] array = File.ReadAllBytes(path);
-        MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-        byte[] array2 = mD5CryptoServiceProvider.ComputeHash(array);
-        string text = string.Empty;
-        for (int i = 0; i < array2.Length; i++)
+        byte[] bytes = File.ReadAllBytes(path);
+        MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+        byte[] hash = md5.ComputeHash(bytes);
+        string hex = string.Empty;
+        for (int i = 0; i < hash.Length; i++)
         {
-            text += Convert.ToString(array2[i], 16).PadLeft(2, '0');
+            hex += Convert.ToString(hash[i], 16).PadLeft(2, '0');
         }
-        return text.PadLeft(32, '0');
+        return hex.PadLeft(32, '0');
     }
 
     /// <summary>
@@ -169,12 +165,12 @@ public class LoginManager : Melsanor.MonoBehaviourSingleton<LoginManager>
                 int size = jo["size"].Value<int>();
                 int version = jo["version"].Value<int>();
 
-                JObject z = new JObject();
-                z["checksum"] = md5;
-                z["url"] = url;
-                z["localpath"] = name;
+                JObject entry = new JObject();
+                entry["checksum"] = md5;
+                entry["url"] = url;
+                entry["localpath"] = name;
 
-                result.Add(z);
+                result.Add(entry);
             }
 
             return result.ToString();
