@@ -6,8 +6,8 @@ using Melsanor;
 
 public class MenuCell_Skill : MonoBehaviour 
 {
-	public delegate void MenuCell_Marketing_OnTouch(MsgSkill m);
-	MenuCell_Marketing_OnTouch mDeleOnTouch = null;
+	public delegate void MenuCell_Skill_OnTouch(MsgSkill m);
+	MenuCell_Skill_OnTouch mDeleOnTouch = null;
 	
 	MsgSkill mSkill = null;
 	
@@ -46,7 +46,7 @@ public class MenuCell_Skill : MonoBehaviour
 	/// idx only picks the alternating background; the button is enabled only when the price can be
 	/// paid and the skill is not at max.
 	/// </summary>
-	public void SetData(MsgSkill skill, int idx, MenuCell_Skill.MenuCell_Marketing_OnTouch dele)
+	public void SetData(MsgSkill skill, int idx, MenuCell_Skill.MenuCell_Skill_OnTouch dele)
 	{
 		mDeleOnTouch = dele;
 		mSkill = skill;
