@@ -185,12 +185,12 @@ public class MenuPanel_Quest : MonoBehaviour
 
     void ReloadResearch(FoodType type)
     {        
-        var quests = GameDataManager.instance.GetResearchListByType(type);
-        mTableViewResearch.Init(quests.Count, (item, index) =>
+        var researches = GameDataManager.instance.GetResearchListByType(type);
+        mTableViewResearch.Init(researches.Count, (item, index) =>
         {
             var obj = item.Target;
             var cell = obj.GetComponent<MenuCell_Research>();
-            cell.SetData(quests[index], index, research =>
+            cell.SetData(researches[index], index, research =>
                 {
                     // The panel hides while the research dialog is up. OnBack shows it again and
                     // redraws, so progress made in the dialog appears.
