@@ -257,7 +257,7 @@ public class MenuChef_SelectedChefInfo : MonoBehaviour {
 		
 		UILabel nameLabel = dialog.transform.Find("Name").GetComponent<UILabel>();
 		UITexture fbImg = dialog.transform.Find("FBImage").GetComponent<UITexture>();
-		UISprite naureTypeImg = dialog.transform.Find("ChefImage").GetComponent<UISprite>();
+		UISprite chefImg = dialog.transform.Find("ChefImage").GetComponent<UISprite>();
 		
 		if (userChef.is_facebook_friend) {
 			MsgFacebookFriend fbFriend = UserDataManager.instance.GetFacebookFriend(userChef.facebook_uid);
@@ -283,32 +283,32 @@ public class MenuChef_SelectedChefInfo : MonoBehaviour {
 						
 						fbImg.mainTexture = (Texture)tex;
 						fbImg.gameObject.SetActive(true);
-						naureTypeImg.gameObject.SetActive(false);
+						chefImg.gameObject.SetActive(false);
 					}
 					else
 					{
 						fbImg.gameObject.SetActive(false);
-						naureTypeImg.gameObject.SetActive(true);
+						chefImg.gameObject.SetActive(true);
 					}
 				}
 				catch
 				{
 					fbImg.gameObject.SetActive(false);
-					naureTypeImg.gameObject.SetActive(true);
+					chefImg.gameObject.SetActive(true);
 				}
 			}
 			else
 			{
 				fbImg.gameObject.SetActive(false);
-				naureTypeImg.gameObject.SetActive(true);
+				chefImg.gameObject.SetActive(true);
 			}
 		} else {
 			nameLabel.text = StringTable.Get(chef.name);
 			fbImg.gameObject.SetActive(false);
-			naureTypeImg.gameObject.SetActive(true);
+			chefImg.gameObject.SetActive(true);
 		}
 		
-		naureTypeImg.spriteName = chef.icon;
+		chefImg.spriteName = chef.icon;
 		
 		dialog.transform.Find("Title").GetComponent<UILabel>().text = StringTable.Get(isSucc ? "str.nego.succ" : "str.nego.fail");
 		dialog.transform.Find("Comment").GetComponent<UILabel>().text = StringTable.Get(isSucc ? chef.dialog_success : chef.dialog_fail);
