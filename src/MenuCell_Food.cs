@@ -89,13 +89,13 @@ public class MenuCell_Food : MonoBehaviour {
 
         // The gauge counts owned levels only, so a dish not owned lights no segment even though
         // the label reads 1.
-        int setFlg = (uf == null)? 0 : (int)uf.lev;
+        int ownedLevel = (uf == null)? 0 : (int)uf.lev;
         // Assumes RootLevel has at least ten children; a dish level above 10 still lights only
         // ten.
         for( int idx = 0; idx < 10; ++idx )
         {
-            UISprite uis = mRootGauge.GetChild( idx ).GetComponent<UISprite>();
-            uis.gameObject.SetActive( ( idx+1 <= setFlg ) );
+            UISprite segment = mRootGauge.GetChild( idx ).GetComponent<UISprite>();
+            segment.gameObject.SetActive( ( idx+1 <= ownedLevel ) );
         }
 
         bool hasCost = false;
@@ -129,9 +129,9 @@ public class MenuCell_Food : MonoBehaviour {
             else
             {
                 // Other rows open only once the required dish has reached the required level.
-                MsgUidAndLevel uload = food.required_food;
-                MsgUserFood ufload = UserDataManager.instance.GetUserFoodByUid( uload.uid );
-                if (ufload != null && ufload.lev >= uload.lev)
+                MsgUidAndLevel requiredFood = food.required_food;
+                MsgUserFood requiredUserFood = UserDataManager.instance.GetUserFoodByUid( requiredFood.uid );
+                if (requiredUserFood != null && requiredUserFood.lev >= requiredFood.lev)
                 {
                     // Raising the widgets above the dimmer keeps the button visible even though
                     // the dim and lock images stay on.
