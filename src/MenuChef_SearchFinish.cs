@@ -148,14 +148,14 @@ public class MenuChef_SearchFinish : MonoBehaviour
 			
 			// Stats are divided by 20 into gauge units, one child per unit. For example, a stat of
 			// 50 gives 2.5: two full pips and one half-filled.
-			float gaugeFill1 = (float)userChef.stat_price / 20.0f;
-			float gaugeFill2 = (float)userChef.stat_guest / 20.0f;
+			float priceFill = (float)userChef.stat_price / 20.0f;
+			float guestFill = (float)userChef.stat_guest / 20.0f;
 			
 			Transform gaugePrice = chef.Find("RootGaugePrice");
 			Transform gaugeGuest = chef.Find("RootGaugeGuest");
 			
-			FillGauge(gaugePrice, gaugeFill1);
-			FillGauge(gaugeGuest, gaugeFill2);
+			FillGauge(gaugePrice, priceFill);
+			FillGauge(gaugeGuest, guestFill);
 		}
 
         if (mGameUI.isTutorialShowing())
@@ -177,17 +177,17 @@ public class MenuChef_SearchFinish : MonoBehaviour
 		for(int i=0; i<parent.childCount; ++i)
 		{
 			UISprite img = parent.GetChild(i).GetComponent<UISprite>();
-			float tmpVal = 0.0f;
+			float fill = 0.0f;
 			if(i+1 <= val)
 			{
-				tmpVal = 1.0f;
+				fill = 1.0f;
 			}
 			else
 			{
-				tmpVal = Mathf.Max(0, val - i);
+				fill = Mathf.Max(0, val - i);
 			}
 			
-			img.fillAmount = tmpVal;
+			img.fillAmount = fill;
 		}
 	}
 	
@@ -230,8 +230,8 @@ public class MenuChef_SearchFinish : MonoBehaviour
 				chef.localScale = new Vector3(1.25f, 1.25f, 1.25f);
 				StartAnimate(obj, i);
 				
-				UIWidget[] temp = rootChef_i.GetComponentsInChildren<UIWidget>();
-				foreach(UIWidget wt in temp)
+				UIWidget[] widgets = rootChef_i.GetComponentsInChildren<UIWidget>();
+				foreach(UIWidget wt in widgets)
 				{
 					if(wt.depth < depth)
 						wt.depth += depth;
@@ -242,8 +242,8 @@ public class MenuChef_SearchFinish : MonoBehaviour
 				chef.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 				StopAnimate(chef.gameObject);
 				
-				UIWidget[] temp = rootChef_i.GetComponentsInChildren<UIWidget>();
-				foreach(UIWidget wt in temp)
+				UIWidget[] widgets = rootChef_i.GetComponentsInChildren<UIWidget>();
+				foreach(UIWidget wt in widgets)
 				{
 					if(wt.depth > depth)
 						wt.depth -= depth;
@@ -319,8 +319,8 @@ public class MenuChef_SearchFinish : MonoBehaviour
 				chef.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 				StopAnimate(chef.gameObject);
 				
-				UIWidget[] temp = rootChef_i.GetComponentsInChildren<UIWidget>();
-				foreach(UIWidget wt in temp)
+				UIWidget[] widgets = rootChef_i.GetComponentsInChildren<UIWidget>();
+				foreach(UIWidget wt in widgets)
 				{
 					if(wt.depth > depth)
 						wt.depth -= depth;
