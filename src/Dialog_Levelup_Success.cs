@@ -160,13 +160,13 @@ public class Dialog_Levelup_Success : MonoBehaviour {
 	private void FillGauge(Transform parent,float val){
 		for(int i=0;i<parent.childCount;i++){
 			UISprite gauge = parent.GetChild(i).GetComponent<UISprite>();
-			float filpercent = 0.0f;
+			float fill = 0.0f;
 			if(i+1 <= val){
-				filpercent = 1.0f;
+				fill = 1.0f;
 			}else{
-				filpercent = Mathf.Max(0.0f,val - i);
+				fill = Mathf.Max(0.0f,val - i);
 			}
-			gauge.fillAmount = filpercent;
+			gauge.fillAmount = fill;
 		}
 	}
 	
