@@ -45,21 +45,21 @@ public class Dialog_BuyRegion : MonoBehaviour
 		string revStr = string.Format(Melsanor.StringTable.Get("str.msg.region.condition2"),Utils.ConvertToStringWithComma(region.required_revenue, 4, true));
 		// The player must own the required region and have at least the required number of stores
 		// in it.
-		bool conf1 = Melsanor.UserDataManager.instance.GetUserRegionByUid(reqReg.uid) != null && Melsanor.UserDataManager.instance.GetStoreCountAtRegion(reqReg) >= region.required_region.amount;
-		bool conf2 =  Utils.CalcualteRevenuePerSec(Melsanor.UserDataManager.instance.user) >= region.required_revenue;
-		if(!conf1){
+		bool hasRequiredStores = Melsanor.UserDataManager.instance.GetUserRegionByUid(reqReg.uid) != null && Melsanor.UserDataManager.instance.GetStoreCountAtRegion(reqReg) >= region.required_region.amount;
+		bool hasRequiredRevenue =  Utils.CalcualteRevenuePerSec(Melsanor.UserDataManager.instance.user) >= region.required_revenue;
+		if(!hasRequiredStores){
 			// An unmet condition is tinted red with NGUI colour markup; "[-]" restores the
 			// previous colour.
 			recStr = string.Format("[ff0000]{0}[-]",recStr);
 		}
-		if(!conf2){
+		if(!hasRequiredRevenue){
 			revStr = string.Format("[ff0000]{0}[-]",revStr);
 		}
 		transform.Find("Msg").GetComponent<UILabel>().text = string.Format("{0}\n{1}",recStr,revStr);
 		UIButton btn = transform.Find("BtnBuy").GetComponent<UIButton>();
 		UIButton btnQuick = transform.Find("BtnQuick").GetComponent<UIButton>();
 		// Normal buy needs both conditions plus enough funds for the normal cost.
-		btn.isEnabled = conf1 && conf2 && Melsanor.UserDataManager.instance.CanPay(region.cost);
+		btn.isEnabled = hasRequiredStores && hasRequiredRevenue && Melsanor.UserDataManager.instance.CanPay(region.cost);
 		// Quick buy skips both conditions and only checks funds for the quick cost.
 		btnQuick.isEnabled = Melsanor.UserDataManager.instance.CanPay(region.cost_quick);
 	}
