@@ -132,8 +132,8 @@ public class MenuPanel_Store : MonoBehaviour
 
             var width = selected ? selectedWidth : normalWidth;
 
-            var sprites = obj.GetComponentsInChildren<UIWidget>();
-            foreach (var widget in sprites)
+            var widgets = obj.GetComponentsInChildren<UIWidget>();
+            foreach (var widget in widgets)
             {
                 // Every widget in the tab is resized, the label included.
                 widget.width = width;
@@ -172,9 +172,9 @@ public class MenuPanel_Store : MonoBehaviour
                     // The store levels up only if payment succeeds. If Pay fails, nothing changes.
                     if (UserDataManager.instance.Pay(price))
                     {
-                        var y = UserDataManager.instance.LevelupStore(userStore);
+                        var levelledStore = UserDataManager.instance.LevelupStore(userStore);
                         var store = mGameScene.GetStoreInfo((int) userStore.floor, GameDataManager.instance.GetRegion(userStore.region));
-                        store.SetStoreInfo(y);
+                        store.SetStoreInfo(levelledStore);
                         store.UpdateStoreLevelLabel();
                         mGameScene.CalculateRevenuePerSecond();
                         mTableView.RefreshAllCells();
