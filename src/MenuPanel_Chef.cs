@@ -144,9 +144,9 @@ public class MenuPanel_Chef : MonoBehaviour
 		var rootGrid = transform.Find("RootList/RootRegionBtn");
 		for (int i = 0; i < rootGrid.childCount; i++)
 		{
-			var btn2 = rootGrid.GetChild(i);
+			var tab = rootGrid.GetChild(i);
 
-			if (btn.transform.parent == btn2)
+			if (btn.transform.parent == tab)
 			{
 				SelectRegion(i);
 				break;
