@@ -105,7 +105,7 @@ public class Dialog_Nego : MonoBehaviour
 		mIsLevelup = isLevelup;
 
 		MsgChef chef = GameDataManager.instance.GetChef(mUserChef.uid);
-		MsgUserChef userChefM = UserDataManager.instance.GetUserChefByUid(chef.uid);
+		MsgUserChef hiredChef = UserDataManager.instance.GetUserChefByUid(chef.uid);
 
 		minCost = new MsgPrice();
 		minCost.type = PriceType.PRICE_GOLD;
@@ -202,7 +202,7 @@ public class Dialog_Nego : MonoBehaviour
 		sprChef.spriteName = chef.icon;
 
 		// The format has only {0}, so the level argument never appears.
-		transform.Find("Name").GetComponent<UILabel>().text = string.Format("{0}", chefName, userChefM == null ? 1 : userChefM.lev);
+		transform.Find("Name").GetComponent<UILabel>().text = string.Format("{0}", chefName, hiredChef == null ? 1 : hiredChef.lev);
 		transform.Find("Salary").GetComponent<UILabel>().text = StringTable.Get("str.salary.want");
 		transform.Find("NegoAmount").GetComponent<UILabel>().text = StringTable.Get("str.salary.offer");
 		string min = minCost.price_upper > 0 ? Utils.ConvertToStringWithUpperGold(minCost) : Utils.ConvertToStringWithComma(minCost.price, 4);
