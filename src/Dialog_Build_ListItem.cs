@@ -123,17 +123,17 @@ public class Dialog_Build_ListItem : MonoBehaviour
 
         MsgPrice price = Utils.GetPriceConverted(unitPrice, 1.0f + floorInfo.weight_build_cost);
 
-        bool can = Melsanor.UserDataManager.instance.CanPay(price);
+        bool canPay = Melsanor.UserDataManager.instance.CanPay(price);
         Transform rootCon = transform.Find("RootCondition");
         bool isPassCond = true;
         // With min_floor 0, this holds for any maxFloor of 0 or more.
         bool canByFloor = maxFloor >= store.min_floor;
         if (store.min_floor > 0)
         {
-            Transform conL = rootCon.GetChild(0);
-            conL.gameObject.SetActive(true);
-            conL.GetComponent<UILabel>().text = string.Format(StringTable.Get("str.msg.min.floor"), store.min_floor);
-            conL.GetComponent<UILabel>().color = canByFloor ? new Color(1.0f, 1.0f, 1.0f) : new Color(1.0f, 0.0f, 0.0f);
+            Transform floorCondition = rootCon.GetChild(0);
+            floorCondition.gameObject.SetActive(true);
+            floorCondition.GetComponent<UILabel>().text = string.Format(StringTable.Get("str.msg.min.floor"), store.min_floor);
+            floorCondition.GetComponent<UILabel>().color = canByFloor ? new Color(1.0f, 1.0f, 1.0f) : new Color(1.0f, 0.0f, 0.0f);
         }
 
         int cnt = 0;
@@ -186,7 +186,7 @@ public class Dialog_Build_ListItem : MonoBehaviour
         // Above the range of price alone, price_upper is set and the upper-gold format is used.
         mCostLabel.text = (price.price_upper > 0)?Utils.ConvertToStringWithUpperGold(price):Utils.ConvertToStringWithComma(price.price, 4, true);
         // Building needs gold, all shop-level conditions and the floor requirement.
-        mBtn.isEnabled = (can && isPassCond && canByFloor);
+        mBtn.isEnabled = (canPay && isPassCond && canByFloor);
 
     }
 
