@@ -32,7 +32,7 @@ public class MenuCell_FoodTypeBtn : MonoBehaviour {
         mType = type;
         mDeleOnTouch = dele;
 
-        UISprite so = transform.Find("Icon").GetComponent<UISprite>();
+        UISprite icon = transform.Find("Icon").GetComponent<UISprite>();
         string spriteName = string.Empty;
         switch( type )
         {
@@ -64,9 +64,9 @@ public class MenuCell_FoodTypeBtn : MonoBehaviour {
                 spriteName = "ui_icn_usa_2";
                 break;
         }
-        so.spriteName = spriteName;
+        icon.spriteName = spriteName;
 
-        so.GetComponent<UIWidget>().depth = depth;
+        icon.GetComponent<UIWidget>().depth = depth;
         mBtn.GetComponent<UIWidget>().depth = depth-1;
     }
 
