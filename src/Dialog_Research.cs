@@ -102,7 +102,7 @@ public class Dialog_Research : MonoBehaviour
 			int idx = GameDataManager.instance.resources.IndexOf(resource);
 			
 			item.transform.parent = mRootGrid;
-			item.transform.localPosition = new Vector3(xPos + (idx%6)*(cellWidth+xGap), yPos - (int)(idx/6)*(cellHeight+yGap), 0 );
+			item.transform.localPosition = new Vector3(xPos + (idx%6)*(cellWidth+xGap), yPos - (idx/6)*(cellHeight+yGap), 0 );
 			item.transform.localScale = new Vector3(1,1,1);
 			
 			item.GetComponent<MenuCell_Resource>().SetData(resource, 

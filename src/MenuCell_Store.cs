@@ -85,8 +85,8 @@ public class MenuCell_Store : MonoBehaviour
 		
 		// During the tutorial both counts are forced to 1 so the sales bar shows full and the gate
 		// passes.
-		var req_sales_count = (ulong)((mGameUI.isTutorialShowing()) ? 1 : store.upgrade_list[(int)userStore.lev - 1].required_sales);
-		var cur_sales_count = (ulong)((mGameUI.isTutorialShowing()) ? 1 : userStore.total_sales_count);
+		var req_sales_count = (mGameUI.isTutorialShowing()) ? 1 : store.upgrade_list[(int)userStore.lev - 1].required_sales;
+		var cur_sales_count = (mGameUI.isTutorialShowing()) ? 1 : userStore.total_sales_count;
 
 		// The count is clamped so the bar never goes past 1 and the label never shows more than
 		// the goal, such as 150/100.

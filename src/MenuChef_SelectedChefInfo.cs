@@ -281,7 +281,7 @@ public class MenuChef_SelectedChefInfo : MonoBehaviour {
 						tex.filterMode = FilterMode.Bilinear;
 						tex.LoadImage(imageData);
 						
-						fbImg.mainTexture = (Texture)tex;
+						fbImg.mainTexture = tex;
 						fbImg.gameObject.SetActive(true);
 						chefImg.gameObject.SetActive(false);
 					}

@@ -367,7 +367,7 @@ public class MenuPanel_Chef : MonoBehaviour
 			var go = item.Target;
 			var cell = go.GetComponent<MenuCell_Chef>();
 
-			int idx = (int)index;
+			int idx = index;
 
 			// Cell role by index: below list.Count it is a chef, below ChefCap it is an empty
 			// slot, and from ChefCap on it is a buy-slot cell. In a region view, padding cells

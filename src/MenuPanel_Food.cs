@@ -74,7 +74,7 @@ public class MenuPanel_Food : MonoBehaviour
 		float xGap = 0 , yGap = 0;
 		
 		float xPos = 0f;
-		float yPos = ((UIPanel)scrollView.GetComponent<UIPanel> ()).height / 2f - cellWidth/2;
+		float yPos = scrollView.GetComponent<UIPanel> ().height / 2f - cellWidth/2;
 
 		foreach (var type in GameDataManager.instance.GetFoodTypeList())
 		{
@@ -178,7 +178,7 @@ public class MenuPanel_Food : MonoBehaviour
 		                {
 			var target = item.Target;
 			var cell = target.GetComponent<MenuCell_Food>();
-			cell.SetData(list[index], (int)index,food => {
+			cell.SetData(list[index], index,food => {
 					               // Click Cb
 					               if (mGameUI.isTutorialShowing())
 					               {
