@@ -352,7 +352,7 @@ public class Dialog_Research : MonoBehaviour
 
 		// Confirm is enabled only when every required slot holds a known resource and the gem
 		// balance covers the research cost.
-		mConfirmBtn.isEnabled = count == mResearch.required_resources.Count && !( UserDataManager.instance.userEnc.Gem < (ulong)GameDataManager.GetSetting("cost_research").v_int);
+		mConfirmBtn.isEnabled = count == mResearch.required_resources.Count && UserDataManager.instance.userEnc.Gem >= (ulong)GameDataManager.GetSetting("cost_research").v_int;
 	
 	}
 	

@@ -154,7 +154,7 @@ public class MenuChef_SelectedChefInfo : MonoBehaviour {
 		mBtnNego.isEnabled = true;
 		// Instant hire stays disabled during the tutorial and when the player's gems are below the
 		// chef's diamond cost; OnBtnBuy also refuses while a tutorial is showing.
-		mBtnBuy.isEnabled  = !mGameUI.isTutorialShowing() && !(UserDataManager.instance.userEnc.Gem < chef.cost_dia);
+		mBtnBuy.isEnabled  = !mGameUI.isTutorialShowing() && UserDataManager.instance.userEnc.Gem >= chef.cost_dia;
 	}
 	
 	/// <summary>
