@@ -47,7 +47,6 @@ public class MenuPanel_Quest : MonoBehaviour
         var width = 68;
         var height = 50;
         var space = 40;
-        var thresh = 3;
         // Left edge of the type row: half the panel width back from centre, 10 in, plus half a
         // button. With a 600-wide panel: 10 - 300 + 34 = -256.
         var baseX = 10 - scrollView.GetComponent<UIPanel>().width / 2 + width / 2;
