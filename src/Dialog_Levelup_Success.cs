@@ -107,7 +107,7 @@ public class Dialog_Levelup_Success : MonoBehaviour {
 		transform.Find("TitlePrice").GetComponent<UILabel>().text = Melsanor.StringTable.Get("str.stat.price");
 		transform.Find("TitleGuest").GetComponent<UILabel>().text = Melsanor.StringTable.Get("str.stat.guest");
 		
-		UISprite typeIcon = transform.Find("TypeIcon").GetComponent<UISprite>();;
+		UISprite typeIcon = transform.Find("TypeIcon").GetComponent<UISprite>();
 		switch(chef.type){
 		case Protocol.FoodType.KOREAN:		typeIcon.spriteName = "ui_icn_korea";break;
 		case Protocol.FoodType.AMERICAN:		typeIcon.spriteName = "ui_icn_usa";break;
