@@ -107,7 +107,7 @@ public class Dialog_Levelup_Success : MonoBehaviour {
 		transform.Find("TitlePrice").GetComponent<UILabel>().text = Melsanor.StringTable.Get("str.stat.price");
 		transform.Find("TitleGuest").GetComponent<UILabel>().text = Melsanor.StringTable.Get("str.stat.guest");
 		
-		UISprite typeIcon = transform.Find("TypeIcon").GetComponent<UISprite>();;
+		UISprite typeIcon = transform.Find("TypeIcon").GetComponent<UISprite>();
 		switch(chef.type){
 		case Protocol.FoodType.KOREAN:		typeIcon.spriteName = "ui_icn_korea";break;
 		case Protocol.FoodType.AMERICAN:		typeIcon.spriteName = "ui_icn_usa";break;
@@ -160,13 +160,13 @@ public class Dialog_Levelup_Success : MonoBehaviour {
 	private void FillGauge(Transform parent,float val){
 		for(int i=0;i<parent.childCount;i++){
 			UISprite gauge = parent.GetChild(i).GetComponent<UISprite>();
-			float filpercent = 0.0f;
+			float fill = 0.0f;
 			if(i+1 <= val){
-				filpercent = 1.0f;
+				fill = 1.0f;
 			}else{
-				filpercent = Mathf.Max(0.0f,val - i);
+				fill = Mathf.Max(0.0f,val - i);
 			}
-			gauge.fillAmount = filpercent;
+			gauge.fillAmount = fill;
 		}
 	}
 	

@@ -154,7 +154,7 @@ public class MenuChef_SelectedChefInfo : MonoBehaviour {
 		mBtnNego.isEnabled = true;
 		// Instant hire stays disabled during the tutorial and when the player's gems are below the
 		// chef's diamond cost; OnBtnBuy also refuses while a tutorial is showing.
-		mBtnBuy.isEnabled  = !mGameUI.isTutorialShowing() && !(UserDataManager.instance.userEnc.Gem < chef.cost_dia);
+		mBtnBuy.isEnabled  = !mGameUI.isTutorialShowing() && UserDataManager.instance.userEnc.Gem >= chef.cost_dia;
 	}
 	
 	/// <summary>
@@ -257,7 +257,7 @@ public class MenuChef_SelectedChefInfo : MonoBehaviour {
 		
 		UILabel nameLabel = dialog.transform.Find("Name").GetComponent<UILabel>();
 		UITexture fbImg = dialog.transform.Find("FBImage").GetComponent<UITexture>();
-		UISprite naureTypeImg = dialog.transform.Find("ChefImage").GetComponent<UISprite>();
+		UISprite chefImg = dialog.transform.Find("ChefImage").GetComponent<UISprite>();
 		
 		if (userChef.is_facebook_friend) {
 			MsgFacebookFriend fbFriend = UserDataManager.instance.GetFacebookFriend(userChef.facebook_uid);
@@ -281,34 +281,34 @@ public class MenuChef_SelectedChefInfo : MonoBehaviour {
 						tex.filterMode = FilterMode.Bilinear;
 						tex.LoadImage(imageData);
 						
-						fbImg.mainTexture = (Texture)tex;
+						fbImg.mainTexture = tex;
 						fbImg.gameObject.SetActive(true);
-						naureTypeImg.gameObject.SetActive(false);
+						chefImg.gameObject.SetActive(false);
 					}
 					else
 					{
 						fbImg.gameObject.SetActive(false);
-						naureTypeImg.gameObject.SetActive(true);
+						chefImg.gameObject.SetActive(true);
 					}
 				}
 				catch
 				{
 					fbImg.gameObject.SetActive(false);
-					naureTypeImg.gameObject.SetActive(true);
+					chefImg.gameObject.SetActive(true);
 				}
 			}
 			else
 			{
 				fbImg.gameObject.SetActive(false);
-				naureTypeImg.gameObject.SetActive(true);
+				chefImg.gameObject.SetActive(true);
 			}
 		} else {
 			nameLabel.text = StringTable.Get(chef.name);
 			fbImg.gameObject.SetActive(false);
-			naureTypeImg.gameObject.SetActive(true);
+			chefImg.gameObject.SetActive(true);
 		}
 		
-		naureTypeImg.spriteName = chef.icon;
+		chefImg.spriteName = chef.icon;
 		
 		dialog.transform.Find("Title").GetComponent<UILabel>().text = StringTable.Get(isSucc ? "str.nego.succ" : "str.nego.fail");
 		dialog.transform.Find("Comment").GetComponent<UILabel>().text = StringTable.Get(isSucc ? chef.dialog_success : chef.dialog_fail);

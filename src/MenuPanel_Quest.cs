@@ -47,7 +47,6 @@ public class MenuPanel_Quest : MonoBehaviour
         var width = 68;
         var height = 50;
         var space = 40;
-        var thresh = 3;
         // Left edge of the type row: half the panel width back from centre, 10 in, plus half a
         // button. With a 600-wide panel: 10 - 300 + 34 = -256.
         var baseX = 10 - scrollView.GetComponent<UIPanel>().width / 2 + width / 2;
@@ -185,12 +184,12 @@ public class MenuPanel_Quest : MonoBehaviour
 
     void ReloadResearch(FoodType type)
     {        
-        var quests = GameDataManager.instance.GetResearchListByType(type);
-        mTableViewResearch.Init(quests.Count, (item, index) =>
+        var researches = GameDataManager.instance.GetResearchListByType(type);
+        mTableViewResearch.Init(researches.Count, (item, index) =>
         {
             var obj = item.Target;
             var cell = obj.GetComponent<MenuCell_Research>();
-            cell.SetData(quests[index], index, research =>
+            cell.SetData(researches[index], index, research =>
                 {
                     // The panel hides while the research dialog is up. OnBack shows it again and
                     // redraws, so progress made in the dialog appears.
