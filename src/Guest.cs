@@ -1,10 +1,14 @@
+using UnityEngine;
+using UnityEngine.UI;
 using System.Collections;
+using Melsanor;
+using Protocol;
 
 /// <summary>
 /// A walking guest. It wanders for two seconds, shows an order bubble, and after being tapped waits
 /// for the food, then walks out and returns itself to a pool.
 /// </summary>
-public class Guest : global::UnityEngine.MonoBehaviour
+public class Guest : MonoBehaviour
 {
 	private float mWalkSpeed = 0.5f;
 
@@ -12,21 +16,21 @@ public class Guest : global::UnityEngine.MonoBehaviour
 
 	private float mElapsed;
 
-	private global::UnityEngine.Animator mAnimator;
+	private Animator mAnimator;
 
-	private global::Store mStore;
+	private Store mStore;
 
 	private bool mIsComplete;
 
 	private bool mIsWaiting;
 
-	private global::Protocol.MsgGuest mGuestInfo;
+	private MsgGuest mGuestInfo;
 
-	private global::UnityEngine.UI.Image mImage;
+	private Image mImage;
 
-	private global::Fx_Order mBubbleEffect;
+	private Fx_Order mBubbleEffect;
 
-	private global::Protocol.MsgFood mFoodToOrder;
+	private MsgFood mFoodToOrder;
 
 	private uint mFloor;
 
@@ -36,7 +40,7 @@ public class Guest : global::UnityEngine.MonoBehaviour
 
 	public bool IsTutorial;
 
-	private global::GameUI mGameUI;
+	private GameUI mGameUI;
 
 	private bool mIsFoodMaxLevel;
 
@@ -68,7 +72,7 @@ public class Guest : global::UnityEngine.MonoBehaviour
 		}
 	}
 
-	public global::Store Store
+	public Store Store
 	{
 		set
 		{
@@ -92,7 +96,7 @@ public class Guest : global::UnityEngine.MonoBehaviour
 		}
 	}
 
-	public global::Protocol.MsgGuest GuestInfo
+	public MsgGuest GuestInfo
 	{
 		set
 		{
@@ -100,7 +104,7 @@ public class Guest : global::UnityEngine.MonoBehaviour
 		}
 	}
 
-	public global::Protocol.MsgFood Food
+	public MsgFood Food
 	{
 		set
 		{
@@ -122,11 +126,11 @@ public class Guest : global::UnityEngine.MonoBehaviour
 
 	private void Awake()
 	{
-		mImage = ((global::UnityEngine.Component)((global::UnityEngine.Component)this).transform.Find("Img")).GetComponent<global::UnityEngine.UI.Image>();
-		mAnimator = ((global::UnityEngine.Component)mImage).GetComponent<global::UnityEngine.Animator>();
-		mBubbleEffect = ((global::UnityEngine.Component)((global::UnityEngine.Component)this).transform.Find("Fx_Bubble")).GetComponent<global::Fx_Order>();
-		mBubbleEffect.Parent = GetComponent<global::Guest>();
-		mGameUI = global::UnityEngine.GameObject.Find("UI Root").GetComponent<global::GameUI>();
+		mImage = ((Component)((Component)this).transform.Find("Img")).GetComponent<Image>();
+		mAnimator = ((Component)mImage).GetComponent<Animator>();
+		mBubbleEffect = ((Component)((Component)this).transform.Find("Fx_Bubble")).GetComponent<Fx_Order>();
+		mBubbleEffect.Parent = GetComponent<Guest>();
+		mGameUI = GameObject.Find("UI Root").GetComponent<GameUI>();
 	}
 
 	private void Start()
@@ -150,15 +154,15 @@ public class Guest : global::UnityEngine.MonoBehaviour
 
 	public void Reset()
 	{
-		((global::UnityEngine.Component)mImage).transform.localScale = new global::UnityEngine.Vector3(1f, 1f, 1f);
-		((global::UnityEngine.Component)this).transform.localPosition = new global::UnityEngine.Vector3(0f, 0f, 0f);
+		((Component)mImage).transform.localScale = new Vector3(1f, 1f, 1f);
+		((Component)this).transform.localPosition = new Vector3(0f, 0f, 0f);
 		mIsComplete = false;
 		mIsWaiting = false;
 		mIsPaused = false;
 		mElapsed = 0f;
 		// Walk speed is drawn at random around 0.5 so guests walk out of step; the animation rate
 		// follows it, e.g. walk speed 0.6 plays at 1.1 times speed.
-		mWalkSpeed = global::UnityEngine.Random.Range(0.4f, 0.6f) * mAnimSpeed;
+		mWalkSpeed = Random.Range(0.4f, 0.6f) * mAnimSpeed;
 		mAnimator.speed = (1f + (mWalkSpeed / mAnimSpeed - 0.5f)) * mAnimSpeed;
 		mAnimator.Play("Walk");
 		Walk();
@@ -174,7 +178,7 @@ public class Guest : global::UnityEngine.MonoBehaviour
 				// The wait ratio is taken both before and after this frame so the tutorial step
 				// below fires only on the frame it crosses 0.3.
 				float num = mElapsed / mWaitingTime;
-				mElapsed += global::UnityEngine.Time.deltaTime;
+				mElapsed += Time.deltaTime;
 				float num2 = mElapsed / mWaitingTime;
 				mBubbleEffect.SetFillAmount(num2);
 				// When the ordered food is already at max level, the guest is served at once
@@ -186,21 +190,21 @@ public class Guest : global::UnityEngine.MonoBehaviour
 
 				if (IsTutorial && num < 0.3f && num2 >= 0.3f)
 				{
-					mGameUI.StartTutorialStep(global::Melsanor.TUTORIAL_STEP.TAP_BUBBLE);
+					mGameUI.StartTutorialStep(TUTORIAL_STEP.TAP_BUBBLE);
 				}
 			}
 			else
 			{
 				// Before ordering, mElapsed counts the two-second stroll; WaitForFood resets it to
 				// zero before the wait timer starts.
-				mElapsed += global::UnityEngine.Time.deltaTime;
+				mElapsed += Time.deltaTime;
 				if (mElapsed >= 2f)
 				{
 					mElapsed = 0f;
 					ShowBubble();
 					if (IsTutorial)
 					{
-						mGameUI.StartTutorialStep(global::Melsanor.TUTORIAL_STEP.GUEST_ENTERED);
+						mGameUI.StartTutorialStep(TUTORIAL_STEP.GUEST_ENTERED);
 					}
 				}
 			}
@@ -215,9 +219,9 @@ public class Guest : global::UnityEngine.MonoBehaviour
 			// it.
 			if (IsTutorial)
 			{
-				if (mGameUI.GetTutorialStep() == global::Melsanor.TUTORIAL_STEP.TAP_BUBBLE)
+				if (mGameUI.GetTutorialStep() == TUTORIAL_STEP.TAP_BUBBLE)
 				{
-					mGameUI.StartTutorialStep(global::Melsanor.TUTORIAL_STEP.WAIT_FOR_GO_OUT);
+					mGameUI.StartTutorialStep(TUTORIAL_STEP.WAIT_FOR_GO_OUT);
 				}
 				else
 				{
@@ -236,20 +240,20 @@ public class Guest : global::UnityEngine.MonoBehaviour
 		iTween.Stop(base.gameObject);
 		// Tutorial guests always head to x = 3 so their position is predictable; other guests pick
 		// a random point within the floor.
-		global::UnityEngine.Vector3 vector = (IsTutorial ? new global::UnityEngine.Vector3(3f, 0f, 0f) : new global::UnityEngine.Vector3(global::UnityEngine.Random.Range(-1.88f, 3.75f), 0f, 0f));
+		Vector3 vector = (IsTutorial ? new Vector3(3f, 0f, 0f) : new Vector3(Random.Range(-1.88f, 3.75f), 0f, 0f));
 		// The sprite is mirrored in x so that it faces the direction of travel.
-		if (vector.x < ((global::UnityEngine.Component)this).transform.localPosition.x)
+		if (vector.x < ((Component)this).transform.localPosition.x)
 		{
-			((global::UnityEngine.Component)mImage).transform.localScale = new global::UnityEngine.Vector3(-0.01f, 0.01f, 1f);
+			((Component)mImage).transform.localScale = new Vector3(-0.01f, 0.01f, 1f);
 		}
 		else
 		{
-			((global::UnityEngine.Component)mImage).transform.localScale = new global::UnityEngine.Vector3(0.01f, 0.01f, 1f);
+			((Component)mImage).transform.localScale = new Vector3(0.01f, 0.01f, 1f);
 		}
-		global::System.Collections.Hashtable hashtable = new global::System.Collections.Hashtable();
+		Hashtable hashtable = new Hashtable();
 		hashtable.Add("position", vector);
 		hashtable.Add("speed", mWalkSpeed);
-		hashtable.Add("easetype", global::iTween.EaseType.linear);
+		hashtable.Add("easetype", iTween.EaseType.linear);
 		hashtable.Add("islocal", true);
 		// On completion Walk is called again, so the guest keeps picking new targets until it is
 		// stopped.
@@ -261,12 +265,12 @@ public class Guest : global::UnityEngine.MonoBehaviour
 	private void WalkOut()
 	{
 		iTween.Stop(base.gameObject);
-		((global::UnityEngine.Component)mImage).transform.localScale = new global::UnityEngine.Vector3(0.01f, 0.01f, 1f);
-		global::System.Collections.Hashtable hashtable = new global::System.Collections.Hashtable();
-		hashtable.Add("position", new global::UnityEngine.Vector3(4.65f, 0f, 0f));
+		((Component)mImage).transform.localScale = new Vector3(0.01f, 0.01f, 1f);
+		Hashtable hashtable = new Hashtable();
+		hashtable.Add("position", new Vector3(4.65f, 0f, 0f));
 		// Walking out runs at six times walk speed; FoodComplete doubled the animation to match.
 		hashtable.Add("speed", mWalkSpeed * 6f);
-		hashtable.Add("easetype", global::iTween.EaseType.linear);
+		hashtable.Add("easetype", iTween.EaseType.linear);
 		hashtable.Add("islocal", true);
 		// _Destroy is reached only when the walk-out tween completes.
 		hashtable.Add("oncomplete", "_Destroy");
@@ -277,7 +281,7 @@ public class Guest : global::UnityEngine.MonoBehaviour
 	private void ShowBubble()
 	{
 		int num = 1;
-		global::Protocol.MsgUserFood userFoodByUid = global::Melsanor.UserDataManager.instance.GetUserFoodByUid(mFoodToOrder.uid);
+		MsgUserFood userFoodByUid = UserDataManager.instance.GetUserFoodByUid(mFoodToOrder.uid);
 		if (userFoodByUid != null)
 		{
 			num = (int)userFoodByUid.lev;
@@ -301,7 +305,7 @@ public class Guest : global::UnityEngine.MonoBehaviour
 	{
 		mIsComplete = true;
 		mIsWaiting = false;
-		global::Protocol.MsgUserFood userFoodByUid = global::Melsanor.UserDataManager.instance.GetUserFoodByUid(mFoodToOrder.uid);
+		MsgUserFood userFoodByUid = UserDataManager.instance.GetUserFoodByUid(mFoodToOrder.uid);
 		// The sale counts only when the user owns the food; otherwise the bubble shows failure and
 		// the guest still leaves.
 		if (userFoodByUid != null)
@@ -322,12 +326,12 @@ public class Guest : global::UnityEngine.MonoBehaviour
 	{
 		// The guest kind's tip, dropped with its probability, is worth its rate times the sale
 		// price; it falls in the store until tapped. A tutorial guest has no guest kind.
-		global::Protocol.MsgTip tip = (mGuestInfo != null) ? global::GameDataManager.instance.GetTip(mGuestInfo.tip) : null;
-		if (tip != null && global::UnityEngine.Random.Range(0f, 1f) <= tip.prob)
+		MsgTip tip = (mGuestInfo != null) ? GameDataManager.instance.GetTip(mGuestInfo.tip) : null;
+		if (tip != null && Random.Range(0f, 1f) <= tip.prob)
 		{
-			global::UnityEngine.GameObject go = global::ResourceManager.instance.LoadAndInstantiate("UI/Tip", ((global::UnityEngine.Component)mStore).transform);
-			go.transform.position = ((global::UnityEngine.Component)this).transform.position;
-			go.GetComponent<global::Tip>().Amount = (ulong)((float)mStore.GetFoodSellPrice(false) * tip.rate);
+			GameObject go = ResourceManager.instance.LoadAndInstantiate("UI/Tip", ((Component)mStore).transform);
+			go.transform.position = ((Component)this).transform.position;
+			go.GetComponent<Tip>().Amount = (ulong)((float)mStore.GetFoodSellPrice(false) * tip.rate);
 		}
 	}
 
@@ -368,7 +372,7 @@ public class Guest : global::UnityEngine.MonoBehaviour
 		// behaves normally.
 		if (IsTutorial)
 		{
-			mGameUI.StartTutorialStep(global::Melsanor.TUTORIAL_STEP.TAP_COLLECT_BTN);
+			mGameUI.StartTutorialStep(TUTORIAL_STEP.TAP_COLLECT_BTN);
 			IsTutorial = false;
 		}
 	}
@@ -382,7 +386,7 @@ public class Guest : global::UnityEngine.MonoBehaviour
 		mBubbleEffect.Hide();
 		base.gameObject.SetActive(false);
 		mAnimSpeed = 1f;
-		base.gameObject.hideFlags = global::UnityEngine.HideFlags.HideInHierarchy;
+		base.gameObject.hideFlags = HideFlags.HideInHierarchy;
 	}
 }
 
