@@ -126,9 +126,9 @@ public class Guest : MonoBehaviour
 
 	private void Awake()
 	{
-		mImage = ((Component)((Component)this).transform.Find("Img")).GetComponent<Image>();
-		mAnimator = ((Component)mImage).GetComponent<Animator>();
-		mBubbleEffect = ((Component)((Component)this).transform.Find("Fx_Bubble")).GetComponent<Fx_Order>();
+		mImage = transform.Find("Img").GetComponent<Image>();
+		mAnimator = mImage.GetComponent<Animator>();
+		mBubbleEffect = transform.Find("Fx_Bubble").GetComponent<Fx_Order>();
 		mBubbleEffect.Parent = GetComponent<Guest>();
 		mGameUI = GameObject.Find("UI Root").GetComponent<GameUI>();
 	}
@@ -154,8 +154,8 @@ public class Guest : MonoBehaviour
 
 	public void Reset()
 	{
-		((Component)mImage).transform.localScale = new Vector3(1f, 1f, 1f);
-		((Component)this).transform.localPosition = new Vector3(0f, 0f, 0f);
+		mImage.transform.localScale = new Vector3(1f, 1f, 1f);
+		transform.localPosition = new Vector3(0f, 0f, 0f);
 		mIsComplete = false;
 		mIsWaiting = false;
 		mIsPaused = false;
@@ -242,13 +242,13 @@ public class Guest : MonoBehaviour
 		// a random point within the floor.
 		Vector3 vector = (IsTutorial ? new Vector3(3f, 0f, 0f) : new Vector3(Random.Range(-1.88f, 3.75f), 0f, 0f));
 		// The sprite is mirrored in x so that it faces the direction of travel.
-		if (vector.x < ((Component)this).transform.localPosition.x)
+		if (vector.x < transform.localPosition.x)
 		{
-			((Component)mImage).transform.localScale = new Vector3(-0.01f, 0.01f, 1f);
+			mImage.transform.localScale = new Vector3(-0.01f, 0.01f, 1f);
 		}
 		else
 		{
-			((Component)mImage).transform.localScale = new Vector3(0.01f, 0.01f, 1f);
+			mImage.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
 		}
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("position", vector);
@@ -265,7 +265,7 @@ public class Guest : MonoBehaviour
 	private void WalkOut()
 	{
 		iTween.Stop(base.gameObject);
-		((Component)mImage).transform.localScale = new Vector3(0.01f, 0.01f, 1f);
+		mImage.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("position", new Vector3(4.65f, 0f, 0f));
 		// Walking out runs at six times walk speed; FoodComplete doubled the animation to match.
@@ -329,8 +329,8 @@ public class Guest : MonoBehaviour
 		MsgTip tip = (mGuestInfo != null) ? GameDataManager.instance.GetTip(mGuestInfo.tip) : null;
 		if (tip != null && Random.Range(0f, 1f) <= tip.prob)
 		{
-			GameObject go = ResourceManager.instance.LoadAndInstantiate("UI/Tip", ((Component)mStore).transform);
-			go.transform.position = ((Component)this).transform.position;
+			GameObject go = ResourceManager.instance.LoadAndInstantiate("UI/Tip", mStore.transform);
+			go.transform.position = transform.position;
 			go.GetComponent<Tip>().Amount = (ulong)((float)mStore.GetFoodSellPrice(false) * tip.rate);
 		}
 	}

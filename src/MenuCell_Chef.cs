@@ -60,26 +60,26 @@ public class MenuCell_Chef : MonoBehaviour
 
 	private void Awake()
 	{
-		mBgImage = ((Component)((Component)this).transform.Find("Bg")).GetComponent<UISprite>();
-		mIcon = ((Component)((Component)this).transform.Find("RootInfo/Icon")).GetComponent<UISprite>();
-		mIconFB = ((Component)((Component)this).transform.Find("RootInfo/IconFB")).GetComponent<UITexture>();
-		mStar = ((Component)((Component)this).transform.Find("RootInfo/Star")).GetComponent<UISprite>();
-		mBgMatch = ((Component)((Component)this).transform.Find("BgMatch")).GetComponent<UISprite>();
-		mTypeIcon = ((Component)((Component)this).transform.Find("RootInfo/IconType")).GetComponent<UISprite>();
-		mProgressBar = ((Component)((Component)this).transform.Find("RootInfo/Progress")).GetComponent<UISprite>();
-		mNameLabel = ((Component)((Component)this).transform.Find("RootInfo/Name")).GetComponent<UILabel>();
-		mSkillDescLabel = ((Component)((Component)this).transform.Find("RootInfo/SkillDesc")).GetComponent<UILabel>();
-		mProgressLabel = ((Component)((Component)this).transform.Find("RootInfo/ProressTxt")).GetComponent<UILabel>();
-		mStatPriceLabel = ((Component)((Component)this).transform.Find("RootInfo/StatPrice")).GetComponent<UILabel>();
-		mStateGuestLabel = ((Component)((Component)this).transform.Find("RootInfo/StatGuest")).GetComponent<UILabel>();
-		mFloorLabel = ((Component)((Component)this).transform.Find("RootInfo/Floor")).GetComponent<UILabel>();
-		mRootInfo = ((Component)this).transform.Find("RootInfo");
-		mRootEmpty = ((Component)this).transform.Find("RootEmpty");
-		mDimmer = ((Component)this).transform.Find("Dim");
-		mBtnLocate = ((Component)((Component)this).transform.Find("BtnLocate")).GetComponent<UIButton>();
-		mBtnFire = ((Component)((Component)this).transform.Find("BtnFire")).GetComponent<UIButton>();
-		mBtnBuySlot = ((Component)((Component)this).transform.Find("BtnBuySlot")).GetComponent<UIButton>();
-		mBtnGradeUp = ((Component)((Component)this).transform.Find("BtnGradeUp")).GetComponent<UIButton>();
+		mBgImage = transform.Find("Bg").GetComponent<UISprite>();
+		mIcon = transform.Find("RootInfo/Icon").GetComponent<UISprite>();
+		mIconFB = transform.Find("RootInfo/IconFB").GetComponent<UITexture>();
+		mStar = transform.Find("RootInfo/Star").GetComponent<UISprite>();
+		mBgMatch = transform.Find("BgMatch").GetComponent<UISprite>();
+		mTypeIcon = transform.Find("RootInfo/IconType").GetComponent<UISprite>();
+		mProgressBar = transform.Find("RootInfo/Progress").GetComponent<UISprite>();
+		mNameLabel = transform.Find("RootInfo/Name").GetComponent<UILabel>();
+		mSkillDescLabel = transform.Find("RootInfo/SkillDesc").GetComponent<UILabel>();
+		mProgressLabel = transform.Find("RootInfo/ProressTxt").GetComponent<UILabel>();
+		mStatPriceLabel = transform.Find("RootInfo/StatPrice").GetComponent<UILabel>();
+		mStateGuestLabel = transform.Find("RootInfo/StatGuest").GetComponent<UILabel>();
+		mFloorLabel = transform.Find("RootInfo/Floor").GetComponent<UILabel>();
+		mRootInfo = transform.Find("RootInfo");
+		mRootEmpty = transform.Find("RootEmpty");
+		mDimmer = transform.Find("Dim");
+		mBtnLocate = transform.Find("BtnLocate").GetComponent<UIButton>();
+		mBtnFire = transform.Find("BtnFire").GetComponent<UIButton>();
+		mBtnBuySlot = transform.Find("BtnBuySlot").GetComponent<UIButton>();
+		mBtnGradeUp = transform.Find("BtnGradeUp").GetComponent<UIButton>();
 		this.SetBtnHandler("BtnFire", "OnBtnFire");
 		this.SetBtnHandler("BtnLocate", "OnBtnLocate");
 		this.SetBtnHandler("BtnBuySlot", "OnBtnBuySlot");
@@ -89,12 +89,12 @@ public class MenuCell_Chef : MonoBehaviour
 	private void Start()
 	{
 		base.useGUILayout = false;
-		((Component)((Component)this).transform.Find("BtnFire/Txt")).GetComponent<UILabel>().text = StringTable.Get("str.fire");
-		((Component)((Component)this).transform.Find("BtnLocate/Txt")).GetComponent<UILabel>().text = StringTable.Get("str.locate");
-		((Component)((Component)this).transform.Find("RootEmpty/EmptyTxt")).GetComponent<UILabel>().text = StringTable.Get("str.empty");
-		((Component)((Component)this).transform.Find("BtnBuySlot/Txt")).GetComponent<UILabel>().text = StringTable.Get("str.buy.slot");
-		((Component)((Component)this).transform.Find("RootInfo/TitlePrice")).GetComponent<UILabel>().text = StringTable.Get("str.stat.price");
-		((Component)((Component)this).transform.Find("RootInfo/TitleGuest")).GetComponent<UILabel>().text = StringTable.Get("str.stat.guest");
+		transform.Find("BtnFire/Txt").GetComponent<UILabel>().text = StringTable.Get("str.fire");
+		transform.Find("BtnLocate/Txt").GetComponent<UILabel>().text = StringTable.Get("str.locate");
+		transform.Find("RootEmpty/EmptyTxt").GetComponent<UILabel>().text = StringTable.Get("str.empty");
+		transform.Find("BtnBuySlot/Txt").GetComponent<UILabel>().text = StringTable.Get("str.buy.slot");
+		transform.Find("RootInfo/TitlePrice").GetComponent<UILabel>().text = StringTable.Get("str.stat.price");
+		transform.Find("RootInfo/TitleGuest").GetComponent<UILabel>().text = StringTable.Get("str.stat.guest");
 	}
 
 	private void Update()
@@ -104,15 +104,15 @@ public class MenuCell_Chef : MonoBehaviour
 	public void SetBuySlot(int index, MenuCell_Chef_OnTouch dele)
 	{
 		mBgImage.spriteName = ((index % 2 == 0) ? "ui_chefList_bl" : "ui_chefList_bg");
-		((Component)mRootInfo).gameObject.SetActive(false);
-		((Component)mRootEmpty).gameObject.SetActive(true);
-		((Component)mDimmer).gameObject.SetActive(true);
-		((Component)mBtnBuySlot).gameObject.SetActive(true);
-		((Component)mBtnLocate).gameObject.SetActive(false);
-		((Component)mBtnFire).gameObject.SetActive(false);
-		((Component)mBtnGradeUp).gameObject.SetActive(false);
+		mRootInfo.gameObject.SetActive(false);
+		mRootEmpty.gameObject.SetActive(true);
+		mDimmer.gameObject.SetActive(true);
+		mBtnBuySlot.gameObject.SetActive(true);
+		mBtnLocate.gameObject.SetActive(false);
+		mBtnFire.gameObject.SetActive(false);
+		mBtnGradeUp.gameObject.SetActive(false);
 		int v_int = GameDataManager.GetSetting("cost_buy_slot").v_int;
-		((Component)((Component)mBtnBuySlot).transform.Find("Cost")).GetComponent<UILabel>().text = v_int.ToString();
+		mBtnBuySlot.transform.Find("Cost").GetComponent<UILabel>().text = v_int.ToString();
 		// The buy button is enabled only when gems cover the configured slot cost; the int cost is
 		// widened for comparison with the unsigned gem count.
 		mBtnBuySlot.isEnabled = UserDataManager.instance.userEnc.Gem >= (ulong)(long)v_int;
@@ -124,13 +124,13 @@ public class MenuCell_Chef : MonoBehaviour
 	public void SetEmpty(int idx)
 	{
 		mBgImage.spriteName = ((idx % 2 == 0) ? "ui_chefList_bl" : "ui_chefList_bg");
-		((Component)mRootInfo).gameObject.SetActive(false);
-		((Component)mRootEmpty).gameObject.SetActive(true);
-		((Component)mDimmer).gameObject.SetActive(false);
-		((Component)mBtnBuySlot).gameObject.SetActive(false);
-		((Component)mBtnLocate).gameObject.SetActive(true);
-		((Component)mBtnFire).gameObject.SetActive(true);
-		((Component)mBtnGradeUp).gameObject.SetActive(false);
+		mRootInfo.gameObject.SetActive(false);
+		mRootEmpty.gameObject.SetActive(true);
+		mDimmer.gameObject.SetActive(false);
+		mBtnBuySlot.gameObject.SetActive(false);
+		mBtnLocate.gameObject.SetActive(true);
+		mBtnFire.gameObject.SetActive(true);
+		mBtnGradeUp.gameObject.SetActive(false);
 		// An empty slot shows the locate and fire buttons but keeps them disabled.
 		mBtnLocate.isEnabled = false;
 		mBtnFire.isEnabled = false;
@@ -146,12 +146,12 @@ public class MenuCell_Chef : MonoBehaviour
 		// cell's order must match that list.
 		int index = UserDataManager.instance.user.chefs.IndexOf(userChef);
 		mBgImage.spriteName = ((index % 2 == 0) ? "ui_chefList_bl" : "ui_chefList_bg");
-		((Component)mRootInfo).gameObject.SetActive(true);
-		((Component)mRootEmpty).gameObject.SetActive(false);
-		((Component)mDimmer).gameObject.SetActive(false);
-		((Component)mBtnBuySlot).gameObject.SetActive(false);
-		((Component)mBtnLocate).gameObject.SetActive(true);
-		((Component)mBtnFire).gameObject.SetActive(true);
+		mRootInfo.gameObject.SetActive(true);
+		mRootEmpty.gameObject.SetActive(false);
+		mDimmer.gameObject.SetActive(false);
+		mBtnBuySlot.gameObject.SetActive(false);
+		mBtnLocate.gameObject.SetActive(true);
+		mBtnFire.gameObject.SetActive(true);
 		mBtnLocate.isEnabled = true;
 		mBtnFire.isEnabled = true;
 		MsgChefGrade chefGradeByStar = GameDataManager.instance.GetChefGradeByStar(userChef.star);
@@ -160,40 +160,40 @@ public class MenuCell_Chef : MonoBehaviour
 		// is shown only at max level below three stars, so at three stars it stays hidden even
 		// when it would be enabled.
 		mBtnGradeUp.isEnabled = userChef.lev == chefGradeByStar.max_lv && UserDataManager.instance.CanPay(cost_gradeUp);
-		((Component)mBtnGradeUp).gameObject.SetActive(userChef.lev == chefGradeByStar.max_lv && userChef.star < 3);
+		mBtnGradeUp.gameObject.SetActive(userChef.lev == chefGradeByStar.max_lv && userChef.star < 3);
 		mIcon.spriteName = chef.icon;
 		if (userChef.is_facebook_friend)
 		{
-			((Component)mIcon).gameObject.SetActive(false);
-			((Component)mIconFB).gameObject.SetActive(true);
+			mIcon.gameObject.SetActive(false);
+			mIconFB.gameObject.SetActive(true);
 			MsgFacebookFriend facebookFriend = UserDataManager.instance.GetFacebookFriend(userChef.facebook_uid);
 			Texture2D facebookPhoto = Utils.GetFacebookPhoto(facebookFriend);
 			// Without a loaded photo the cell falls back to the regular chef sprite, but the name
 			// still comes from the friend record.
 			if (facebookPhoto != null)
 			{
-				((Component)mIcon).gameObject.SetActive(false);
-				((Component)mIconFB).gameObject.SetActive(true);
+				mIcon.gameObject.SetActive(false);
+				mIconFB.gameObject.SetActive(true);
 				mIconFB.mainTexture = facebookPhoto;
 			}
 			else
 			{
-				((Component)mIcon).gameObject.SetActive(true);
-				((Component)mIconFB).gameObject.SetActive(false);
+				mIcon.gameObject.SetActive(true);
+				mIconFB.gameObject.SetActive(false);
 			}
 			mNameLabel.text = facebookFriend.name;
 		}
 		else
 		{
-			((Component)mIcon).gameObject.SetActive(true);
-			((Component)mIconFB).gameObject.SetActive(false);
+			mIcon.gameObject.SetActive(true);
+			mIconFB.gameObject.SetActive(false);
 			mNameLabel.text = StringTable.Get(chef.name);
 		}
 		// The floor label and match colour need both a placed chef and a known region; otherwise
 		// the background stays grey.
 		if (userChef.floor > 0 && GameDataManager.instance.GetRegion(userChef.region) != null)
 		{
-			((Component)mFloorLabel).gameObject.SetActive(true);
+			mFloorLabel.gameObject.SetActive(true);
 			mFloorLabel.text = string.Format("{0}F", userChef.floor);
 			MsgUserStore userStore = UserDataManager.instance.GetUserStore(userChef.floor, userChef.region);
 			MsgStore store = GameDataManager.instance.GetStore(userStore.uid);
@@ -210,7 +210,7 @@ public class MenuCell_Chef : MonoBehaviour
 		}
 		else
 		{
-			((Component)mFloorLabel).gameObject.SetActive(false);
+			mFloorLabel.gameObject.SetActive(false);
 			mBgMatch.color = new Color(148f / 255f, 148f / 255f, 148f / 255f);
 		}
 		// skill_value is a fraction, shown as a whole percent, e.g. 0.155 shows as 15.
@@ -277,13 +277,13 @@ public class MenuCell_Chef : MonoBehaviour
 		// Infinity or NaN for the fill amount.
 		float num = (float)sales_count / (float)requiredSalesAmount;
 		mProgressBar.fillAmount = num;
-		((Component)mProgressBar).gameObject.SetActive(sales_count < requiredSalesAmount);
+		mProgressBar.gameObject.SetActive(sales_count < requiredSalesAmount);
 		mProgressLabel.text = string.Format("Lv.{0}", userChef.lev);
 		// At max level for the current star grade the bar is forced visible and full, whatever the
 		// sales ratio says.
 		if (userChef.lev == chefGradeByStar.max_lv)
 		{
-			((Component)mProgressBar).gameObject.SetActive(true);
+			mProgressBar.gameObject.SetActive(true);
 			mProgressBar.fillAmount = 1f;
 		}
 		mStatPriceLabel.text = string.Format("+{0}%", userChef.stat_price);
@@ -292,8 +292,8 @@ public class MenuCell_Chef : MonoBehaviour
 		// gives 2.5, which is two full segments and one half segment.
 		float val = (float)userChef.stat_price / 20f;
 		float val2 = (float)userChef.stat_guest / 20f;
-		Transform parent = ((Component)this).transform.Find("RootInfo/RootGaugePrice");
-		Transform parent2 = ((Component)this).transform.Find("RootInfo/RootGaugeGuest");
+		Transform parent = transform.Find("RootInfo/RootGaugePrice");
+		Transform parent2 = transform.Find("RootInfo/RootGaugeGuest");
 		FillGauge(parent, val);
 		FillGauge(parent2, val2);
 	}
@@ -302,7 +302,7 @@ public class MenuCell_Chef : MonoBehaviour
 	{
 		for (int i = 0; i < parent.childCount; i++)
 		{
-			UISprite component = ((Component)parent.GetChild(i)).GetComponent<UISprite>();
+			UISprite component = parent.GetChild(i).GetComponent<UISprite>();
 			float num = 0f;
 			// Segment i is full when val reaches i+1, otherwise it holds the leftover fraction
 			// clamped at zero; with val 2.5 the fills are 1, 1, 0.5, 0, 0.
