@@ -135,7 +135,7 @@ public class Guest : MonoBehaviour
 
 	private void Start()
 	{
-		base.useGUILayout = false;
+		useGUILayout = false;
 	}
 
 	private void OnEnable()
@@ -237,7 +237,7 @@ public class Guest : MonoBehaviour
 
 	private void Walk()
 	{
-		iTween.Stop(base.gameObject);
+		iTween.Stop(gameObject);
 		// Tutorial guests always head to x = 3 so their position is predictable; other guests pick
 		// a random point within the floor.
 		Vector3 vector = (IsTutorial ? new Vector3(3f, 0f, 0f) : new Vector3(Random.Range(-1.88f, 3.75f), 0f, 0f));
@@ -258,13 +258,13 @@ public class Guest : MonoBehaviour
 		// On completion Walk is called again, so the guest keeps picking new targets until it is
 		// stopped.
 		hashtable.Add("oncomplete", "Walk");
-		hashtable.Add("oncompletetarget", base.gameObject);
-		iTween.MoveTo(base.gameObject, hashtable);
+		hashtable.Add("oncompletetarget", gameObject);
+		iTween.MoveTo(gameObject, hashtable);
 	}
 
 	private void WalkOut()
 	{
-		iTween.Stop(base.gameObject);
+		iTween.Stop(gameObject);
 		mImage.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("position", new Vector3(4.65f, 0f, 0f));
@@ -274,8 +274,8 @@ public class Guest : MonoBehaviour
 		hashtable.Add("islocal", true);
 		// _Destroy is reached only when the walk-out tween completes.
 		hashtable.Add("oncomplete", "_Destroy");
-		hashtable.Add("oncompletetarget", base.gameObject);
-		iTween.MoveTo(base.gameObject, hashtable);
+		hashtable.Add("oncompletetarget", gameObject);
+		iTween.MoveTo(gameObject, hashtable);
 	}
 
 	private void ShowBubble()
@@ -340,14 +340,14 @@ public class Guest : MonoBehaviour
 		mIsPaused = pause;
 		// iTween motion is stopped on both pause and resume; resuming starts a new walk rather
 		// than continuing the old tween.
-		iTween.Stop(base.gameObject);
+		iTween.Stop(gameObject);
 		if (pause)
 		{
 			mBubbleEffect.Pause();
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 			return;
 		}
-		base.gameObject.SetActive(true);
+		gameObject.SetActive(true);
 		mBubbleEffect.Resume();
 		if (mIsComplete)
 		{
@@ -366,7 +366,7 @@ public class Guest : MonoBehaviour
 
 	private void _Destroy()
 	{
-		mStore.OnGuestMoveOut(base.gameObject);
+		mStore.OnGuestMoveOut(gameObject);
 		RemoveFromParent();
 		// The tutorial flag is cleared after the first guest leaves, so later reuse of this object
 		// behaves normally.
@@ -382,11 +382,11 @@ public class Guest : MonoBehaviour
 		// Pool return: the object is hidden and the state is cleared, and Reset prepares it for
 		// reuse.
 		mFloor = 0u;
-		iTween.Stop(base.gameObject);
+		iTween.Stop(gameObject);
 		mBubbleEffect.Hide();
-		base.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 		mAnimSpeed = 1f;
-		base.gameObject.hideFlags = HideFlags.HideInHierarchy;
+		gameObject.hideFlags = HideFlags.HideInHierarchy;
 	}
 }
 

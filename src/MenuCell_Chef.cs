@@ -88,7 +88,7 @@ public class MenuCell_Chef : MonoBehaviour
 
 	private void Start()
 	{
-		base.useGUILayout = false;
+		useGUILayout = false;
 		transform.Find("BtnFire/Txt").GetComponent<UILabel>().text = StringTable.Get("str.fire");
 		transform.Find("BtnLocate/Txt").GetComponent<UILabel>().text = StringTable.Get("str.locate");
 		transform.Find("RootEmpty/EmptyTxt").GetComponent<UILabel>().text = StringTable.Get("str.empty");
