@@ -177,10 +177,10 @@ public class Guest : MonoBehaviour
 			{
 				// The wait ratio is taken both before and after this frame so the tutorial step
 				// below fires only on the frame it crosses 0.3.
-				float num = mElapsed / mWaitingTime;
+				float prevWaitRatio = mElapsed / mWaitingTime;
 				mElapsed += Time.deltaTime;
-				float num2 = mElapsed / mWaitingTime;
-				mBubbleEffect.SetFillAmount(num2);
+				float waitRatio = mElapsed / mWaitingTime;
+				mBubbleEffect.SetFillAmount(waitRatio);
 				// When the ordered food is already at max level, the guest is served at once
 				// without waiting out the timer.
 				if (mElapsed >= mWaitingTime || mIsFoodMaxLevel)
@@ -188,7 +188,7 @@ public class Guest : MonoBehaviour
 					FoodComplete();
 				}
 
-				if (IsTutorial && num < 0.3f && num2 >= 0.3f)
+				if (IsTutorial && prevWaitRatio < 0.3f && waitRatio >= 0.3f)
 				{
 					mGameUI.StartTutorialStep(TUTORIAL_STEP.TAP_BUBBLE);
 				}
@@ -240,9 +240,9 @@ public class Guest : MonoBehaviour
 		iTween.Stop(gameObject);
 		// Tutorial guests always head to x = 3 so their position is predictable; other guests pick
 		// a random point within the floor.
-		Vector3 vector = (IsTutorial ? new Vector3(3f, 0f, 0f) : new Vector3(Random.Range(-1.88f, 3.75f), 0f, 0f));
+		Vector3 target = (IsTutorial ? new Vector3(3f, 0f, 0f) : new Vector3(Random.Range(-1.88f, 3.75f), 0f, 0f));
 		// The sprite is mirrored in x so that it faces the direction of travel.
-		if (vector.x < transform.localPosition.x)
+		if (target.x < transform.localPosition.x)
 		{
 			mImage.transform.localScale = new Vector3(-0.01f, 0.01f, 1f);
 		}
@@ -251,7 +251,7 @@ public class Guest : MonoBehaviour
 			mImage.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
 		}
 		Hashtable hashtable = new Hashtable();
-		hashtable.Add("position", vector);
+		hashtable.Add("position", target);
 		hashtable.Add("speed", mWalkSpeed);
 		hashtable.Add("easetype", iTween.EaseType.linear);
 		hashtable.Add("islocal", true);
@@ -280,15 +280,15 @@ public class Guest : MonoBehaviour
 
 	private void ShowBubble()
 	{
-		int num = 1;
-		MsgUserFood userFoodByUid = UserDataManager.instance.GetUserFoodByUid(mFoodToOrder.uid);
-		if (userFoodByUid != null)
+		int foodLevel = 1;
+		MsgUserFood userFood = UserDataManager.instance.GetUserFoodByUid(mFoodToOrder.uid);
+		if (userFood != null)
 		{
-			num = (int)userFoodByUid.lev;
+			foodLevel = (int)userFood.lev;
 		}
 		// A missing user food counts as level 1; max level means the level equals the number of
 		// upgrade entries.
-		mIsFoodMaxLevel = (int)mFoodToOrder.upgrade_list.Count == num;
+		mIsFoodMaxLevel = (int)mFoodToOrder.upgrade_list.Count == foodLevel;
 
 		string icon_small = mFoodToOrder.icon_small;
 		mBubbleEffect.ShowBubble(icon_small);
@@ -305,10 +305,10 @@ public class Guest : MonoBehaviour
 	{
 		mIsComplete = true;
 		mIsWaiting = false;
-		MsgUserFood userFoodByUid = UserDataManager.instance.GetUserFoodByUid(mFoodToOrder.uid);
+		MsgUserFood userFood = UserDataManager.instance.GetUserFoodByUid(mFoodToOrder.uid);
 		// The sale counts only when the user owns the food; otherwise the bubble shows failure and
 		// the guest still leaves.
-		if (userFoodByUid != null)
+		if (userFood != null)
 		{
 			mStore.FoodSold(mFoodToOrder);
 			mBubbleEffect.Pop();
