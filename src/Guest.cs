@@ -288,10 +288,9 @@ public class Guest : MonoBehaviour
 		}
 		// A missing user food counts as level 1; max level means the level equals the number of
 		// upgrade entries.
-		mIsFoodMaxLevel = (int)mFoodToOrder.upgrade_list.Count == foodLevel;
+		mIsFoodMaxLevel = mFoodToOrder.upgrade_list.Count == foodLevel;
 
-		string icon_small = mFoodToOrder.icon_small;
-		mBubbleEffect.ShowBubble(icon_small);
+		mBubbleEffect.ShowBubble(mFoodToOrder.icon_small);
 	}
 
 	public void WaitForFood()
