@@ -111,11 +111,11 @@ public class MenuCell_Chef : MonoBehaviour
 		mBtnLocate.gameObject.SetActive(false);
 		mBtnFire.gameObject.SetActive(false);
 		mBtnGradeUp.gameObject.SetActive(false);
-		int v_int = GameDataManager.GetSetting("cost_buy_slot").v_int;
-		mBtnBuySlot.transform.Find("Cost").GetComponent<UILabel>().text = v_int.ToString();
+		int slotCost = GameDataManager.GetSetting("cost_buy_slot").v_int;
+		mBtnBuySlot.transform.Find("Cost").GetComponent<UILabel>().text = slotCost.ToString();
 		// The buy button is enabled only when gems cover the configured slot cost; the int cost is
 		// widened for comparison with the unsigned gem count.
-		mBtnBuySlot.isEnabled = UserDataManager.instance.userEnc.Gem >= (ulong)(long)v_int;
+		mBtnBuySlot.isEnabled = UserDataManager.instance.userEnc.Gem >= (ulong)(long)slotCost;
 		// OnBtnClick is set without mChef, so BuySlot reports whatever chef this cell last held,
 		// or null.
 		OnBtnClick = dele;
@@ -155,11 +155,11 @@ public class MenuCell_Chef : MonoBehaviour
 		mBtnLocate.isEnabled = true;
 		mBtnFire.isEnabled = true;
 		MsgChefGrade chefGradeByStar = GameDataManager.instance.GetChefGradeByStar(userChef.star);
-		MsgPrice cost_gradeUp = chefGradeByStar.cost_gradeUp;
+		MsgPrice gradeUpCost = chefGradeByStar.cost_gradeUp;
 		// Grade-up is clickable only at max level for this star and when the cost can be paid; it
 		// is shown only at max level below three stars, so at three stars it stays hidden even
 		// when it would be enabled.
-		mBtnGradeUp.isEnabled = userChef.lev == chefGradeByStar.max_lv && UserDataManager.instance.CanPay(cost_gradeUp);
+		mBtnGradeUp.isEnabled = userChef.lev == chefGradeByStar.max_lv && UserDataManager.instance.CanPay(gradeUpCost);
 		mBtnGradeUp.gameObject.SetActive(userChef.lev == chefGradeByStar.max_lv && userChef.star < 3);
 		mIcon.spriteName = chef.icon;
 		if (userChef.is_facebook_friend)
@@ -264,7 +264,7 @@ public class MenuCell_Chef : MonoBehaviour
 			mTypeIcon.spriteName = "ui_icn_mx";
 			break;
 		}
-		ulong sales_count = userChef.sales_count;
+		ulong salesCount = userChef.sales_count;
 		ulong requiredSalesAmount = GameDataManager.instance.GetRequiredSalesAmount(userChef.lev + 1);
 		if (chef.skillType == MsgChef.ChefSkill.CHEF_SKILL_REDUCE_SALES_REQUIRED_BY_LEV)
 		{
@@ -275,9 +275,9 @@ public class MenuCell_Chef : MonoBehaviour
 		requiredSalesAmount = (ulong)Mathf.RoundToInt((float)requiredSalesAmount * UserDataManager.instance.GetChefExpReduceByResearch());
 		// If both reductions round the target down to zero, this divides by zero and gives
 		// Infinity or NaN for the fill amount.
-		float num = (float)sales_count / (float)requiredSalesAmount;
-		mProgressBar.fillAmount = num;
-		mProgressBar.gameObject.SetActive(sales_count < requiredSalesAmount);
+		float progress = (float)salesCount / (float)requiredSalesAmount;
+		mProgressBar.fillAmount = progress;
+		mProgressBar.gameObject.SetActive(salesCount < requiredSalesAmount);
 		mProgressLabel.text = string.Format("Lv.{0}", userChef.lev);
 		// At max level for the current star grade the bar is forced visible and full, whatever the
 		// sales ratio says.
@@ -290,24 +290,24 @@ public class MenuCell_Chef : MonoBehaviour
 		mStateGuestLabel.text = string.Format("+{0}%", userChef.stat_guest);
 		// Stats are scaled so that each 20 percent fills one gauge segment, e.g. stat_price 50
 		// gives 2.5, which is two full segments and one half segment.
-		float val = (float)userChef.stat_price / 20f;
-		float val2 = (float)userChef.stat_guest / 20f;
-		Transform parent = transform.Find("RootInfo/RootGaugePrice");
-		Transform parent2 = transform.Find("RootInfo/RootGaugeGuest");
-		FillGauge(parent, val);
-		FillGauge(parent2, val2);
+		float priceGauge = (float)userChef.stat_price / 20f;
+		float guestGauge = (float)userChef.stat_guest / 20f;
+		Transform priceGaugeRoot = transform.Find("RootInfo/RootGaugePrice");
+		Transform guestGaugeRoot = transform.Find("RootInfo/RootGaugeGuest");
+		FillGauge(priceGaugeRoot, priceGauge);
+		FillGauge(guestGaugeRoot, guestGauge);
 	}
 
 	private void FillGauge(Transform parent, float val)
 	{
 		for (int i = 0; i < parent.childCount; i++)
 		{
-			UISprite component = parent.GetChild(i).GetComponent<UISprite>();
-			float num = 0f;
+			UISprite segment = parent.GetChild(i).GetComponent<UISprite>();
+			float fill = 0f;
 			// Segment i is full when val reaches i+1, otherwise it holds the leftover fraction
 			// clamped at zero; with val 2.5 the fills are 1, 1, 0.5, 0, 0.
-			num = ((!((float)(i + 1) <= val)) ? Mathf.Max(0f, val - (float)i) : 1f);
-			component.fillAmount = num;
+			fill = ((!((float)(i + 1) <= val)) ? Mathf.Max(0f, val - (float)i) : 1f);
+			segment.fillAmount = fill;
 		}
 	}
 
