@@ -115,7 +115,7 @@ public class MenuCell_Chef : MonoBehaviour
 		mBtnBuySlot.transform.Find("Cost").GetComponent<UILabel>().text = slotCost.ToString();
 		// The buy button is enabled only when gems cover the configured slot cost; the int cost is
 		// widened for comparison with the unsigned gem count.
-		mBtnBuySlot.isEnabled = UserDataManager.instance.userEnc.Gem >= (ulong)(long)slotCost;
+		mBtnBuySlot.isEnabled = UserDataManager.instance.userEnc.Gem >= (ulong)slotCost;
 		// OnBtnClick is set without mChef, so BuySlot reports whatever chef this cell last held,
 		// or null.
 		OnBtnClick = dele;
@@ -303,10 +303,9 @@ public class MenuCell_Chef : MonoBehaviour
 		for (int i = 0; i < parent.childCount; i++)
 		{
 			UISprite segment = parent.GetChild(i).GetComponent<UISprite>();
-			float fill = 0f;
 			// Segment i is full when val reaches i+1, otherwise it holds the leftover fraction
 			// clamped at zero; with val 2.5 the fills are 1, 1, 0.5, 0, 0.
-			fill = ((!((float)(i + 1) <= val)) ? Mathf.Max(0f, val - (float)i) : 1f);
+			float fill = (i + 1 <= val) ? 1f : Mathf.Max(0f, val - i);
 			segment.fillAmount = fill;
 		}
 	}
