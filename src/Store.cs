@@ -309,22 +309,22 @@ public class Store : MonoBehaviour {
 		}
 
 		// Walks the cumulative probabilities until the roll falls inside one. If they sum to less
-		// than the roll, managerIndex stays 0.
+		// than the roll, guestUid stays 0.
 		float rand = UnityEngine.Random.Range (0f, 1f);
 		float prob = 0;
-		uint managerIndex = 0;
+		uint guestUid = 0;
 
-		foreach (var managerAndProb in mStore.upgrade_list[(int)mUserStore.lev - 1].guest_probs) {
-			prob += managerAndProb.prob;
+		foreach (var guestAndProb in mStore.upgrade_list[(int)mUserStore.lev - 1].guest_probs) {
+			prob += guestAndProb.prob;
 			if (rand <= prob) {
-				managerIndex = managerAndProb.uid;
+				guestUid = guestAndProb.uid;
 				break;
 			}
 		}
 
-		var manager = GameDataManager.instance.GetGuest (managerIndex);
+		var guestInfo = GameDataManager.instance.GetGuest (guestUid);
 
-		int guestIndex = GameDataManager.instance.guests.IndexOf (manager);
+		int guestIndex = GameDataManager.instance.guests.IndexOf (guestInfo);
 
 		GameObject nextGuest =  ObjectPoolManager.instance.GetGuestObject (guestIndex);
 
@@ -355,7 +355,7 @@ public class Store : MonoBehaviour {
 
 		Guest guest = nextGuest.GetComponent<Guest> ();
 		guest.WaitingTime = waitingTime;
-		guest.GuestInfo = manager;
+		guest.GuestInfo = guestInfo;
 		guest.Floor = mFloor;
 		guest.Food = GameDataManager.instance.GetFood (mStore.upgrade_list[(int)mUserStore.lev - 1].food_sell);
 
