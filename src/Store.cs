@@ -573,11 +573,11 @@ public class Store : MonoBehaviour {
 	/// Doubling the rate halves the interval.
 	/// </summary>
 	public void UpdateGuestInterval () {
-		float roleGuestRate = mDefaultGuestRate * 
+		float guestRate = mDefaultGuestRate * 
 			UserDataManager.instance.GetGuestVisitBonusByPassiveSkill () * mGuestBoostValue;
 
 		if(mWorkingChef != null){
-			roleGuestRate *= UserDataManager.instance.GetGuestVisitBonusByChef (mWorkingChef, mStore);
+			guestRate *= UserDataManager.instance.GetGuestVisitBonusByChef (mWorkingChef, mStore);
 		}
 
 		if (ActiveSkillManager.instance.IsGuestUpActive ()) {
@@ -585,18 +585,18 @@ public class Store : MonoBehaviour {
 			var guestSkill = GameDataManager.instance.GetSkill (Constants.GuestUpActiveSkillUid);
 			var userSkill = UserDataManager.instance.GetUserSkillByUid (guestSkill.uid);
 
-			roleGuestRate *= guestSkill.upgrade_list [(int)userSkill.lev - 1].value;
+			guestRate *= guestSkill.upgrade_list [(int)userSkill.lev - 1].value;
 
 			if(mWorkingChef != null){
 				// The increase-guest-visit chef skill adds its bonus only while the guest-up
 				// active skill is active.
 				if(mChefInfo.skillType == MsgChef.ChefSkill.CHEF_SKILL_INCREASE_GUEST_VISIT){
-					roleGuestRate *= (1f + mChefInfo.skill_value);
+					guestRate *= (1f + mChefInfo.skill_value);
 				}
 			}
 		}
 
-		mGuestInterval =  60f/roleGuestRate;
+		mGuestInterval =  60f/guestRate;
 	}
 
 	public void IncreaseGuestRate (float val) {
