@@ -554,8 +554,6 @@ public class Store : MonoBehaviour {
 					QuestManager.instance.FoodSoldNotMatching (food);
 				}
 
-				var chefIndex = UserDataManager.instance.user.chefs.IndexOf(mWorkingChef);
-
 				mGameUI.RefreshChefList();
 			}
 		}
