@@ -203,7 +203,7 @@ public class Store : MonoBehaviour {
 		var currentSales = mUserStore.total_sales_count;
 
 		// At max level the bar is shown full, because there is no next requirement to divide by.
-		if ((long)mUserStore.lev == mStore.upgrade_list.Count) {
+		if (mUserStore.lev == mStore.upgrade_list.Count) {
 			mExpBar.fillAmount = 1f;
 		} else {
 			mExpBar.fillAmount = (float)currentSales / (float)totalRequiredSales;
