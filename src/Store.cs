@@ -203,7 +203,7 @@ public class Store : MonoBehaviour {
 		var currentSales = mUserStore.total_sales_count;
 
 		// At max level the bar is shown full, because there is no next requirement to divide by.
-		if ((long)mUserStore.lev == mStore.upgrade_list.Count) {
+		if (mUserStore.lev == mStore.upgrade_list.Count) {
 			mExpBar.fillAmount = 1f;
 		} else {
 			mExpBar.fillAmount = (float)currentSales / (float)totalRequiredSales;
@@ -309,22 +309,22 @@ public class Store : MonoBehaviour {
 		}
 
 		// Walks the cumulative probabilities until the roll falls inside one. If they sum to less
-		// than the roll, managerIndex stays 0.
+		// than the roll, guestUid stays 0.
 		float rand = UnityEngine.Random.Range (0f, 1f);
 		float prob = 0;
-		uint managerIndex = 0;
+		uint guestUid = 0;
 
-		foreach (var managerAndProb in mStore.upgrade_list[(int)mUserStore.lev - 1].guest_probs) {
-			prob += managerAndProb.prob;
+		foreach (var guestAndProb in mStore.upgrade_list[(int)mUserStore.lev - 1].guest_probs) {
+			prob += guestAndProb.prob;
 			if (rand <= prob) {
-				managerIndex = managerAndProb.uid;
+				guestUid = guestAndProb.uid;
 				break;
 			}
 		}
 
-		var manager = GameDataManager.instance.GetGuest (managerIndex);
+		var guestInfo = GameDataManager.instance.GetGuest (guestUid);
 
-		int guestIndex = GameDataManager.instance.guests.IndexOf (manager);
+		int guestIndex = GameDataManager.instance.guests.IndexOf (guestInfo);
 
 		GameObject nextGuest =  ObjectPoolManager.instance.GetGuestObject (guestIndex);
 
@@ -355,7 +355,7 @@ public class Store : MonoBehaviour {
 
 		Guest guest = nextGuest.GetComponent<Guest> ();
 		guest.WaitingTime = waitingTime;
-		guest.GuestInfo = manager;
+		guest.GuestInfo = guestInfo;
 		guest.Floor = mFloor;
 		guest.Food = GameDataManager.instance.GetFood (mStore.upgrade_list[(int)mUserStore.lev - 1].food_sell);
 
@@ -554,8 +554,6 @@ public class Store : MonoBehaviour {
 					QuestManager.instance.FoodSoldNotMatching (food);
 				}
 
-				var chefIndex = UserDataManager.instance.user.chefs.IndexOf(mWorkingChef);
-
 				mGameUI.RefreshChefList();
 			}
 		}
@@ -573,11 +571,11 @@ public class Store : MonoBehaviour {
 	/// Doubling the rate halves the interval.
 	/// </summary>
 	public void UpdateGuestInterval () {
-		float roleGuestRate = mDefaultGuestRate * 
+		float guestRate = mDefaultGuestRate * 
 			UserDataManager.instance.GetGuestVisitBonusByPassiveSkill () * mGuestBoostValue;
 
 		if(mWorkingChef != null){
-			roleGuestRate *= UserDataManager.instance.GetGuestVisitBonusByChef (mWorkingChef, mStore);
+			guestRate *= UserDataManager.instance.GetGuestVisitBonusByChef (mWorkingChef, mStore);
 		}
 
 		if (ActiveSkillManager.instance.IsGuestUpActive ()) {
@@ -585,18 +583,18 @@ public class Store : MonoBehaviour {
 			var guestSkill = GameDataManager.instance.GetSkill (Constants.GuestUpActiveSkillUid);
 			var userSkill = UserDataManager.instance.GetUserSkillByUid (guestSkill.uid);
 
-			roleGuestRate *= guestSkill.upgrade_list [(int)userSkill.lev - 1].value;
+			guestRate *= guestSkill.upgrade_list [(int)userSkill.lev - 1].value;
 
 			if(mWorkingChef != null){
 				// The increase-guest-visit chef skill adds its bonus only while the guest-up
 				// active skill is active.
 				if(mChefInfo.skillType == MsgChef.ChefSkill.CHEF_SKILL_INCREASE_GUEST_VISIT){
-					roleGuestRate *= (1f + mChefInfo.skill_value);
+					guestRate *= (1f + mChefInfo.skill_value);
 				}
 			}
 		}
 
-		mGuestInterval =  60f/roleGuestRate;
+		mGuestInterval =  60f/guestRate;
 	}
 
 	public void IncreaseGuestRate (float val) {
